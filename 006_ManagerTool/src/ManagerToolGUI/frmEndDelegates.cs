@@ -1,0 +1,7 @@
+namespace ManagerTool.ManagerToolGUI
+{
+	/// <summary>
+	/// メソッドを登録した後、MakePreferenceFileメソッドで起動
+	/// </summary>
+	public delegate void frmEndEventHandler(bool blnSaveflg);
+}
