@@ -13,6 +13,7 @@
 
 using Minoza.DSS.RepositoryService.Core.CommandHandler.Command;
 using Minoza.DSS.RepositoryService.Core.CommandHandler.DCMCommand;
+using Minoza.DSS.RepositoryService.Core.Common;
 using Minoza.DSS.RepositoryService.Core.HTTPServer;
 using Minoza.DSS.RepositoryService.Core.Log;
 

@@ -19,7 +19,6 @@ using Minoza.DSS.RepositoryService.Core.CommandHandler.Command;
 using Minoza.DSS.RepositoryService.Core.CommandHandler.DCMCommand;
 using Minoza.DSS.RepositoryService.Core.Common;
 using Minoza.DSS.RepositoryService.Core.HTTPServer;
-using Minoza.DSS.RepositoryService.Core.Config;
 using Minoza.DSS.RepositoryService.Core.Log;
 
 namespace Minoza.DSS.RepositoryService.Core.CommandHandler

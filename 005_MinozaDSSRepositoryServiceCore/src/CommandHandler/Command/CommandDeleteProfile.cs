@@ -107,7 +107,7 @@ namespace Minoza.DSS.RepositoryService.Core.CommandHandler.Command
 
         string GetCommandString()
         {
-            RequestCommand requestComm = (profileType == ProfileType.User) ? RequestCommand.CommandDeleteUserProfile : RequestCommand.CommandDeleteGroupProfile;
+            RequestCommand requestComm = (profileType == ProfileType.User) ? RequestCommand.delete_user_profile : RequestCommand.delete_group_profile;
             return requestComm.ToString();
         }
 

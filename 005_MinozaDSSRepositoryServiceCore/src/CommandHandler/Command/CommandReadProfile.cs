@@ -146,7 +146,7 @@ namespace Minoza.DSS.RepositoryService.Core.CommandHandler.Command
 
         private string GetCommandString()
         {
-            RequestCommand requestCmd = this.profileType == ProfileType.User ? RequestCommand.get_user_profile : RequestCommand.get_group_profile;
+            RequestCommand requestCmd = this.profileType == ProfileType.User ? RequestCommand.read_user_profile : RequestCommand.read_group_profile;
 
             return requestCmd.ToString();
         }

@@ -158,7 +158,7 @@ namespace Minoza.DSS.RepositoryService.Core.CommandHandler.Command
 
         private string GetCommandString()
         {
-            RequestCommand requestCmd = this.profileType == ProfileType.User ? RequestCommand.set_user_profile : RequestCommand.set_group_profile;
+            RequestCommand requestCmd = this.profileType == ProfileType.User ? RequestCommand.write_user_profile : RequestCommand.write_group_profile;
 
             return requestCmd.ToString();
         }
