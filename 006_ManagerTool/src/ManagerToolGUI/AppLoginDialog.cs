@@ -191,8 +191,8 @@ namespace ManagerTool.ManagerToolGUI
 			MTOptionConfiguration Opt = config.clsOption;
 			string currentLang = Opt.strLanguage; // ex)"ja" "en"
 			GlossaryLibrary.api GA;
-			GA = new VelvodorDataEscCodeCnv();
-			GA.VelvodorCreateGlossInstance(Resources.cGLOSSARY_FILE_KEY, currentLang);
+			GA = new OlyDataEscCodeCnv();
+			GA.OlyCreateGlossInstance(Resources.cGLOSSARY_FILE_KEY, currentLang);
 
 			// The title joins two glossary entries with a single space.
 			this.Text = string.Format("{0} {1}", GA.GetDataString(1000), GA.GetDataString(1442));

@@ -202,9 +202,9 @@ namespace ManagerTool.ManagerToolGUI
             MTOptionConfiguration opts = instance.clsOption;
             string strLang = opts.strLanguage;
 
-            api apiGloss = new VelvodorDataEscCodeCnv();
+            api apiGloss = new OlyDataEscCodeCnv();
 
-            apiGloss.VelvodorCreateGlossInstance(Resources.cGLOSSARY_FILE_KEY, strLang);
+            apiGloss.OlyCreateGlossInstance(Resources.cGLOSSARY_FILE_KEY, strLang);
 
             _strYes = apiGloss.GetDataString(1003);
             _strNo  = apiGloss.GetDataString(1004);
