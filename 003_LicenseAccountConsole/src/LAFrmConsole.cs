@@ -2313,7 +2313,7 @@ namespace LicenseAccountConsole
             // Only the first dropped file is used. DragEnter accepts a single file only.
             string Droppath = ((string[])objDropFiles)[0];
             if (clsParent.ReadLicenseDat(Droppath, out strLicenseDataDM, out strLicenseDataTM)
-                != LAFrmMain.LicenseAuth.Success)
+                != LAFrmMain.enumLicenseDatResult.Succsess)
             {
                 MessageBox.Show(clsParent.clsCombase.SYSERRL09,
                     clsParent.clsCombase.strSYSmessageLicenseTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);

@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 using GlossaryLibrary;
 using LicenseAccountConsole.Configuration;
+using ManagerTool.ManagerToolGUI;
 
 namespace LicenseAccountConsole
 {

@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
+using ManagerTool.ManagerToolGUI;
 
 namespace LicenseAccountConsole
 {
