@@ -298,7 +298,10 @@ namespace LicenseAccountConsole
         /// <param name="e"></param>
         private void LAFrmConsole_Resize(object sender, EventArgs e)
         {
-            if (this._blnStartForm)
+            // The resize made while the designer lays the form out comes before MdiParent is set:
+            // asking for the handle then would make the window before it is an MDI child, and
+            // Mono never shows such a window inside the parent.
+            if (this._blnStartForm && this.IsHandleCreated)
             {
                 // Passing 0 returns the window's own system menu, whose Close item is then greyed.
                 IntPtr hMenu = GetSystemMenu(((Form)sender).Handle, 0);
@@ -465,6 +468,9 @@ namespace LicenseAccountConsole
                 StreamReader sReader = new StreamReader(wRes.GetResponseStream(), Encoding.UTF8);
 
                 ReceiveFromService(sReader);
+                // Frees the connection; unclosed responses use up the two allowed per host and
+                // the next request then waits for ever.
+                wRes.Close();
                 return true;
 
             }
@@ -810,13 +816,13 @@ namespace LicenseAccountConsole
                 switch (clsParent.OutAccountType)
                 {
                     case LAFrmMain.enumOutListStatus.OnlineUsers:
-                        if (AccountDataChild.StatusData != "Connected")
+                        if (AccountDataChild.StatusData != clsParent.clsCombase.DispConnect)
                         {
                             continue;
                         }
                         break;
                     case LAFrmMain.enumOutListStatus.OfflineUsers:
-                        if (AccountDataChild.StatusData != "Disconnected")
+                        if (AccountDataChild.StatusData != clsParent.clsCombase.DispDisconnect)
                         {
                             continue;
                         }
@@ -1905,6 +1911,7 @@ namespace LicenseAccountConsole
                 StreamReader StreamRead = new StreamReader(wRes.GetResponseStream(), Encoding.UTF8);
 
                 string rItem = StreamRead.ReadLine();
+                wRes.Close();
                 // Success only means a reply arrived. Its content is read but not checked, and the
                 // list is rebuilt afterwards with get_all_accounts.
                 e.Result = _cstrQueryAllSuccess;
