@@ -17,6 +17,17 @@ namespace LicenseAccountConsole
             InitializeComponent();
         }
 
+        /// <summary>
+        /// LAProgressDialog.Show waits until this form is activated. A window is never activated
+        /// where no window manager runs (Mono under Xvfb), so the form reports its activation
+        /// itself once it is shown; LAProgressDialog takes the first report only.
+        /// </summary>
+        protected override void OnShown(EventArgs e)
+        {
+            base.OnShown(e);
+            OnActivated(EventArgs.Empty);
+        }
+
         private void InitializeComponent()
         {
             this.lblMessage = new System.Windows.Forms.Label();

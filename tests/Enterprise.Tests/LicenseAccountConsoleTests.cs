@@ -126,8 +126,9 @@ namespace Enterprise.Tests
                 _la.Accounts.Add(new[] { "dave", "PC-D", "127.0.0.5", "Transcription Module R6", "01", "20261204T090000" });
                 _la.Requests.Clear();
                 Menu(main, "ActionRefresh").PerformClick();
-                Ui.WaitFor(() => main.clsCon.lvwAccount.Items.Count == 4);
+                Ui.WaitFor(() => _la.Names().Length == 2, () => string.Join(";", _la.Names()) + " forms: " + string.Join(",", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + (f.Visible ? "+" : "-"))));
                 Assert.Equal(new[] { "query_all_accounts", "get_all_accounts" }, _la.Names());
+                Ui.WaitFor(() => main.clsCon.lvwAccount.Items.Count == 4);
                 Assert.Contains("dave", Names(main.clsCon));
             });
         }
@@ -533,18 +534,23 @@ namespace Enterprise.Tests
                 target.BeginInvoke((MethodInvoker)(() => { try { step.Item2(target); } catch (Exception e) { _error = _error ?? e; } }));
             }
 
-            public static void WaitFor(Func<bool> cond)
+            public static void WaitFor(Func<bool> cond, Func<string> what = null)
             {
                 DateTime end = DateTime.Now.AddSeconds(20);
                 while (!cond() && DateTime.Now < end) { Application.DoEvents(); Thread.Sleep(20); }
-                Assert.True(cond());
+                Assert.True(cond(), what == null ? null : what());
             }
 
             public static void Run(Action<Ui> body)
             {
                 Ui ui = new Ui();
+                bool autoInstall = WindowsFormsSynchronizationContext.AutoInstall;
+                WindowsFormsSynchronizationContext.AutoInstall = false;
                 Thread th = new Thread(() =>
                 {
+                    // As on the program's one UI thread: completions of background work come back here
+                    // (Mono's WindowsFormsSynchronizationContext posts to the first UI thread only).
+                    SynchronizationContext.SetSynchronizationContext(new UiContext());
                     var timer = new System.Windows.Forms.Timer { Interval = 50 };
                     timer.Tick += (s, e) => ui.Tick();
                     timer.Start();
@@ -554,9 +560,20 @@ namespace Enterprise.Tests
                 });
                 th.SetApartmentState(ApartmentState.STA);
                 th.Start();
-                Assert.True(th.Join(TimeSpan.FromSeconds(90)), "UI test hung");
+                bool ended = th.Join(TimeSpan.FromSeconds(90));
+                WindowsFormsSynchronizationContext.AutoInstall = autoInstall;
+                Assert.True(ended, "UI test hung");
                 if (ui._error != null) throw new Exception(ui._error.Message, ui._error);
             }
+        }
+
+        sealed class UiContext : SynchronizationContext
+        {
+            readonly Control _control = new Control();
+            public UiContext() { _control.CreateControl(); }
+            public override void Post(SendOrPostCallback d, object state) { _control.BeginInvoke(d, state); }
+            public override void Send(SendOrPostCallback d, object state) { _control.Invoke(d, state); }
+            public override SynchronizationContext CreateCopy() { return this; }
         }
 
         /// <summary>

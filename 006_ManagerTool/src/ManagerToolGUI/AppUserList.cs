@@ -76,7 +76,8 @@ namespace ManagerTool.ManagerToolGUI
           foreach ( string str in names )
           {
             // valiableの取得
-            if ( str.Substring( 0, 4 ) == AppUserList.dataRegKeyFormat.Substring( 0, 4 ) )
+            // Key names are case-insensitive (Mono's registry hands them back in lower case).
+            if ( String.Compare( str.Substring( 0, 4 ), AppUserList.dataRegKeyFormat.Substring( 0, 4 ), StringComparison.OrdinalIgnoreCase ) == 0 )
             {
               string strId = (str.Substring( 4 ));
               if ( UInt32.TryParse( strId, out id ) )
