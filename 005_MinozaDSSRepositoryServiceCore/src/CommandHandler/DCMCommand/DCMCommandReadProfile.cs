@@ -70,6 +70,10 @@ namespace Minoza.DSS.RepositoryService.Core.CommandHandler.DCMCommand
             builder.AppendLine(@"  <response command=""dcm_read_user_profile"" version=""" + XmlUtil.Esc(this.executeVersion.ToString()) + @"""/>");
             builder.AppendLine("  <data>");
             builder.AppendLine("    <target>" + XmlUtil.Esc(this.targetName) + "</target>");
+            if (this.needLock)
+            {
+                builder.AppendLine("    <lockid>" + XmlUtil.Esc(this.lockID) + "</lockid>");
+            }
             builder.AppendLine("    <profile>" + XmlUtil.Esc(this.b64Profile) + "</profile>");
             builder.AppendLine("  </data>");
             builder.AppendLine("  <result>" + XmlUtil.Esc(this.result.ToString("D")) + "</result>");
