@@ -19,12 +19,16 @@ namespace Enterprise.Tests
         const string Key = @"Software\Minoza\ODMSR6\Repository Service";
         readonly RepositoryServiceCore core = new RepositoryServiceCore();
         readonly string oldRegistry = Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH");
+        // Redirect.xml's folder, which the service creates under CommonApplicationData (/usr/share on Mono).
+        readonly string redirectFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"Minoza\ODMSR6\RepositoryService");
+        readonly bool redirectFolderExisted;
         public readonly string Root = Path.Combine(Path.GetTempPath(), "rs-tests-" + Guid.NewGuid().ToString("N"));
         public readonly int Port;
 
         public RepositoryServiceFixture()
         {
             Directory.CreateDirectory(Root);
+            redirectFolderExisted = Directory.Exists(redirectFolder);
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Root, "registry"));
             var l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();
@@ -46,6 +50,9 @@ namespace Enterprise.Tests
             Registry.LocalMachine.DeleteSubKeyTree(Key, false);
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", oldRegistry);
             try { Directory.Delete(Root, true); } catch (IOException) { }
+            // RedirectMode lifts its redirect, which removes Redirect.xml; the empty folder goes too.
+            if (!redirectFolderExisted)
+                try { Directory.Delete(redirectFolder); } catch (IOException) { }
         }
 
         public string Send(string endpoint, string body)
