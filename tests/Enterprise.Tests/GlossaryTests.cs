@@ -96,17 +96,23 @@ namespace Enterprise.Tests
                 new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory });
             try
             {
-                Thread ui = new Thread(() => domain.ExecuteAssembly(
-                    Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VersionDialogExample.exe"), new[] { "ENU" }));
+                Exception error = null;
+                Thread ui = new Thread(() =>
+                {
+                    // Kept here: an exception left on this thread would end the whole test run.
+                    try { domain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VersionDialogExample.exe"), new[] { "ENU" }); }
+                    catch (Exception e) { error = e; }
+                });
                 ui.Start();
                 string[] texts = null;
-                for (int i = 0; i < 100 && texts == null; i++)
+                for (int i = 0; i < 100 && texts == null && ui.IsAlive; i++)
                 {
                     Thread.Sleep(100);
                     domain.DoCallBack(ReadAndCloseVersionForm);
                     texts = (string[])domain.GetData("texts");
                 }
                 Assert.True(ui.Join(10000));
+                Assert.Null(error);
                 Assert.Equal(new[] { "System Configuration Program Version", "OK", "This product is licensed to: ", "Warning: " },
                     texts.Take(4));
                 Assert.StartsWith("This computer program is protected", texts[4]);
