@@ -164,10 +164,12 @@ namespace Enterprise.Tests
         static string Result(XmlDocument d) { return d.SelectSingleNode("/dss_service/result").InnerText; }
         static string Data(XmlDocument d) { return d.SelectSingleNode("/dss_service/data").InnerXml; }
 
+        /// <summary>Polls up to 10 s; a file read while the service writes it counts as not yet.</summary>
         static bool WaitFor(Func<bool> done)
         {
-            for (int i = 0; i < 100 && !done(); i++) Thread.Sleep(100);
-            return done();
+            for (int i = 0; i < 100; i++, Thread.Sleep(100))
+                try { if (done()) return true; } catch (XmlException) { } catch (IOException) { }
+            return false;
         }
 
         /// <summary>A control thread object that is not running, on files of its own, for the rules behind the jobs.</summary>
@@ -252,7 +254,7 @@ namespace Enterprise.Tests
                 var ctx = client.EndGetContext(pending);
                 string query = new StreamReader(ctx.Request.InputStream).ReadToEnd();
                 Assert.Contains("<request name=\"query_reg_account\"/>", query);
-                Thread.Sleep(300);
+                Thread.Sleep(100); // the service waits at most 1 s for Alpha's answer
                 Assert.False(reply.IsCompleted); // Beta gave no answer (a dummy one counts), Alpha not yet
                 byte[] answer = Encoding.UTF8.GetBytes(query.Replace("<request", "<response").Replace("<status></status>", "<status>01</status>"));
                 ctx.Response.ContentLength64 = answer.Length;
