@@ -31,15 +31,6 @@ namespace Enterprise.Tests
         readonly byte[] _confSaved;
         readonly FakeLA _la = new FakeLA();
 
-        static LicenseAccountConsoleTests()
-        {
-            // The native stand-ins (LicenseAccountConsole.exe.config maps user32 etc. to them) are
-            // looked for beside the exe, which the test runner may have shadow-copied elsewhere.
-            string exeDir = Path.GetDirectoryName(typeof(LAFrmMain).Assembly.Location);
-            foreach (string so in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "lib*.so"))
-                if (exeDir != Path.GetDirectoryName(so)) File.Copy(so, Path.Combine(exeDir, Path.GetFileName(so)), true);
-        }
-
         public LicenseAccountConsoleTests()
         {
             using (RegistryKey k = Registry.ClassesRoot.OpenSubKey(UsersKey)) { if (k != null) Save(k, ""); }
