@@ -230,7 +230,7 @@ namespace Enterprise.Tests
                 ui.On<AppLoginDialog>(d => Assert.True(d.Visible));
                 ui.On<AppLoginDialog>(d => Login(d, "admin", "s3cret"));
                 LAFrmMain main = ui.Main(_la.Port);
-                Assert.Equal(main.clsCombase.strPasswordIncorrect, ui.Messages.Last());
+                Assert.Equal(main.clsCombase.strPasswordIncorrect.Replace("\\n", "\n"), ui.Messages.Last());
                 Assert.True(main.PasswordFlg);
                 Assert.Equal("admin", F<string>(main, "_appLoginUser"));
                 Assert.Single(main.MdiChildren);
