@@ -67,14 +67,14 @@ namespace Enterprise.Tests
                 Assert.True(serialShown);
                 Assert.True(main.GlossaryInitFlg && main.LicenseKeyFlg && main.PasswordFlg);
                 LAFrmConsole con = Assert.IsType<LAFrmConsole>(Assert.Single(main.MdiChildren));
+                Assert.True(con.Visible);
                 // Restricted: no licences listed, the two trial rows and the "trial over" status.
                 Assert.Equal(new[] { main.clsCombase.DispFreeTrial, main.clsCombase.DispFreeTrial },
                     con.lvwLicense.Items.Cast<ListViewItem>().Select(i => i.Text));
                 Assert.Equal(main.clsCombase.DispExpired, con.lvwLicense.Items[0].SubItems[1].Text);
                 Assert.Equal(main.clsCombase.DispStatusTrialOver, main.Statuslbl.Text);
                 Assert.Single(Tree(con).Nodes[0].Nodes);
-                Assert.Equal(LAFrmMain.enumOperatingMode.TrialPeriodOver == main.CheckOperatingMode()
-                    || LAFrmMain.enumOperatingMode.InvalidLicense == main.CheckOperatingMode(), true);
+                Assert.Contains(main.CheckOperatingMode(), new[] { LAFrmMain.enumOperatingMode.TrialPeriodOver, LAFrmMain.enumOperatingMode.InvalidLicense });
             });
         }
 
