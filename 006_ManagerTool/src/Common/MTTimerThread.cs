@@ -1,12 +1,8 @@
 using System;
 using System.Threading;
 using System.Windows.Forms;
-using ManagerTool.StatusMonitor;
 using ManagerTool.Configuration;
 using Microsoft.Win32;
-using ManagerTool.View;
-using CSS.PM.Service.Library.Pf.Utils;
-using RSController.BLogic;
 using System.IO;
 
 namespace ManagerTool.Common

@@ -198,17 +198,17 @@ namespace ManagerTool.Configuration
                         {
                             XmlNode clsNode;
                             clsNode =
-                                clsDocument.SelectSingleNode(cXML_SUB_BLOCK_SELECT + MTOptionConfiguration.cXML_TAG);
+                                clsDocument.SelectSingleNode(cXML_SUB_BLOCK_SELECT + MTOptionConfiguration.cCONF_NAME);
                             if (clsOptionConf.setProperty(clsNode, bReaded))
                             {
                                 strReferenceLogMessage = "MTWindowConfiguration";
                                 clsNode =
-                                    clsDocument.SelectSingleNode(cXML_SUB_BLOCK_SELECT + MTWindowConfiguration.cXML_TAG);
+                                    clsDocument.SelectSingleNode(cXML_SUB_BLOCK_SELECT + MTWindowConfiguration.cCONF_NAME);
                                 clsWindowConf.setProperty(clsNode, bReaded);
 
                                 strReferenceLogMessage = "MTOtherConfiguration";
                                 clsNode =
-                                    clsDocument.SelectSingleNode(cXML_SUB_BLOCK_SELECT + MTOtherConfiguration.cXML_TAG);
+                                    clsDocument.SelectSingleNode(cXML_SUB_BLOCK_SELECT + MTOtherConfiguration.cCONF_NAME);
                                 clsOtherConf.setProperty(clsNode, bReaded);
                             }
                         }

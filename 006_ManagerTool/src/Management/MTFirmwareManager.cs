@@ -142,7 +142,7 @@ namespace ManagerTool.Management
                 if (fnSearchModule == null) {
                     fnSearchModule = delegate(MTModule obj) {
                         return (obj.compareTo(clsMTModule) == true &&
-                                (obj.intState != MTModule.cSTATE_NONEXIST && obj.intState != 6 && obj.intState != 5)) ? true : false;
+                                (obj.intState != (int)MTModule.State.stateNonDownload && obj.intState != 6 && obj.intState != 5)) ? true : false;
                     };
                 }
                 if(clsPackage.getModule(fnSearchModule) == null) {
@@ -348,7 +348,7 @@ namespace ManagerTool.Management
                 clsFirm.strExtname = clsModule.strExtname;
                 // Converted modules start as NONEXIST; this only describes the stored record, and
                 // no file exists yet.
-                clsFirm.intState = MTModule.cSTATE_NONEXIST;
+                clsFirm.intState = (int)MTModule.State.stateNonDownload;
                 clsFirm.strFilesize = clsModule.strFilesize;
 
                 // Keyed by version, so duplicate versions in the source throw here.

@@ -9,11 +9,9 @@ using System.Collections.Generic;
 using WindowsInstaller;
 using ManagerTool.Configuration;
 using ManagerTool.ManagerToolXML;
-using ManagerTool.ManagerTool_UI;
 using ManagerTool.Module;
 using ManagerTool.Repository;
 using ManagerTool.Common;
-using ManagerTool.ManagerTool_UI.Common;
 
 namespace ManagerTool.Management
 {

@@ -555,7 +555,7 @@ namespace ManagerTool.Management
             // manager is never null on a failed call.
             Return emReturn = clsRepository.CreateOptionManager(emCategory, enumUserType, out strProfileName, strKeyGroupName, out cloOptMan);
 
-            if (emReturn != Return.SUCCESS)
+            if (emReturn != Return.retSuccess)
             {
                 throw new OptionManagerInitializeException(emReturn, emCategory, enumUserType, strKeyGroupName);
             }
@@ -594,7 +594,7 @@ namespace ManagerTool.Management
             Return emReturn = clsRepository.CreateOptionManager(emCategory, enumUserType, out strProfileName,
                                             strKeyGroupName, strGroupName2, strUserName, out cloOptMan);
 
-            if (emReturn != Return.SUCCESS)
+            if (emReturn != Return.retSuccess)
             {
                 throw new OptionManagerInitializeException(emReturn, emCategory, enumUserType, strKeyGroupName);
             }

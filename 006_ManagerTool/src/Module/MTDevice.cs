@@ -30,7 +30,7 @@ namespace ManagerTool.Module
                     value == cODMS_DT_MODULE)
                 {
                     hstTargetPublishGroup.Clear();
-                    hstTargetPublishGroup.Add(MTModuleClass.cAUTHORS, null);
+                    hstTargetPublishGroup.Add(MTPackage.cAUTHORS, null);
                 }
 
             }

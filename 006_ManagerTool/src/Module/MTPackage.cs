@@ -39,22 +39,22 @@ namespace ManagerTool.Module
     public delegate bool dlgSelectOpt(MTModule n);
     public static bool dlgSelectOpt_NonDownload(MTModule n)
     {
-      if (n.intState == (int)dictState.enumStateWait) { return true; } else { return false; }
+      if (n.intState == (int)MTModule.State.stateNonDownload) { return true; } else { return false; }
     }
 
     public static bool dlgSelectOpt_DownloadNow(MTModule n)
     {
-      if (n.intState == (int)dictState.enumStateNotInstalled) { return true; } else { return false; }
+      if (n.intState == (int)MTModule.State.stateDownloadNow) { return true; } else { return false; }
     }
 
     public static bool dlgSelectOpt_FailNonDownload(MTModule n)
     {
-      if (n.intState == (int)dictState.enumStateWait || n.intState == (int)dictState.enumStateInstallFail) { return true; } else { return false; }
+      if (n.intState == (int)MTModule.State.stateNonDownload || n.intState == (int)MTModule.State.stateDownloadFailure) { return true; } else { return false; }
     }
 
     public static bool dlgSelectOpt_Exist(MTModule n)
     {
-      if (n.intState != (int)dictState.enumStateWOW64 && !(n.intState == (int)dictState.enumStatePublishUpdateNoDictIDError)) { return true; } else { return false; }
+      if (n.intState != (int)MTModule.State.stateRemove && !(n.intState == (int)MTModule.State.stateUninstall)) { return true; } else { return false; }
     }
 
     public static bool dlgSelectOpt_Version(MTModule n, string strVersion)
@@ -70,12 +70,12 @@ namespace ManagerTool.Module
 
     public static bool dlgSelectOpt_DownloadSuccess(MTModule n)
     {
-      if (n.intState == (int)dictState.enumStateDLSuccess || n.intState == (int)dictState.enumStateDLStop) { return true; } else { return false; }
+      if (n.intState == (int)MTModule.State.stateDownloadSuccessNonChoice || n.intState == (int)MTModule.State.stateDownloadSuccessChoice) { return true; } else { return false; }
     }
 
     public static bool dlgSelectOpt_InstallOrUninstall(MTModule n)
     {
-      if (n.intState == (int)dictState.enumStateDLSuccess || n.intState == (int)dictState.enumStateDLStop || n.intState == (int)dictState.enumStatePublishUpdateNoDictIDError) { return true; } else { return false; }
+      if (n.intState == (int)MTModule.State.stateDownloadSuccessNonChoice || n.intState == (int)MTModule.State.stateDownloadSuccessChoice || n.intState == (int)MTModule.State.stateUninstall) { return true; } else { return false; }
     }
 
     public static bool dlgSelectOpt_State(MTModule n, int intState, string strVersion)

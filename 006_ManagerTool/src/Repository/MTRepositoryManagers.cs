@@ -86,7 +86,7 @@ namespace ManagerTool.Repository
                         {
                             rk.SetValue(cREG_REPO_VAL_PATH, strR5RepositoryPath);
                             rk.SetValue(cREG_REPO_VAL_NAME, cREPO_R5_DEFAULT_NAME);
-                            rk.SetValue(cREG_REPO_VAL_TYPE, (uint)RepositoryType.DSSR5Repository, RegistryValueKind.DWord);
+                            rk.SetValue(cREG_REPO_VAL_TYPE, (uint)RepositoryType.R5, RegistryValueKind.DWord);
                             rk.SetValue(cREG_REPO_VAL_INTERVAL, 600, RegistryValueKind.DWord);
                             rk.SetValue(cREG_REPO_VAL_PORT, 0, RegistryValueKind.DWord);
                             rk.SetValue(cREG_REPO_VAL_ADDRESS, "");
@@ -95,11 +95,11 @@ namespace ManagerTool.Repository
                         }
                         else
                         {
-                            if (uiFeedRepoType == (UInt32)RepositoryType.DSSR5Repository)
+                            if (uiFeedRepoType == (UInt32)RepositoryType.R5)
                             {
                                 return;
                             }
-                            else if (uiFeedRepoType == (UInt32)RepositoryType.DSSR5Odms)
+                            else if (uiFeedRepoType == (UInt32)RepositoryType.ODMS)
                             {
                                 objFeedRepoType = rk.GetValue(cREG_REPO_VAL_PATH);
                                 if (objFeedRepoType == null)

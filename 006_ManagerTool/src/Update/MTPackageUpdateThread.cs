@@ -13,7 +13,6 @@ namespace ManagerTool.Update
     using ManagerTool.Configuration;
     using ManagerTool.Management;
     using ManagerTool.Module;
-    using ManagerTool.Resources;
 
     using com.pelnotia.Update;
 

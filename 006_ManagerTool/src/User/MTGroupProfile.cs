@@ -4,7 +4,6 @@ using ManagerTool.Configuration;
 using ManagerTool.Module;
 using ManagerTool.Repository;
 using ManagerTool.Common;
-using ManagerTool.GlossaryController;
 
 namespace ManagerTool.User
 {

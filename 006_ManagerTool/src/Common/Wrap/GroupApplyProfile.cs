@@ -1,11 +1,10 @@
 using System.Collections;
 using MTGroupApplyProfile = OptionManagement.GroupApplyProfile;
 using MTGroupApplyProfileR5 = OptionManagementR5.GroupApplyProfile;
-using MTOptionManager = OptionManager.OptionManager;
+using MTOptionManager = ManagerTool.Common.Wrap.OptionManager;
 
 namespace ManagerTool.Common.Wrap
 {
-    using DSS.ManagerTool.Common;
 
     /// <summary>
     /// GroupApplyProfileクラス

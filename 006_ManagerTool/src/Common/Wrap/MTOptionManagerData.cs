@@ -1,6 +1,3 @@
-using CssService;
-using CssService3;
-using CssService5;
 
 namespace ManagerTool.Common.Wrap
 {

@@ -25,6 +25,8 @@ namespace ManagerTool.Common.Wrap
         VER_R5 = 0,
         /// <summary>R6</summary>
         VER_R6 = 1,
+        /// <summary>R5.9</summary>
+        VER_R5_9 = 2,
     }
 
     /// <summary>

@@ -1,11 +1,10 @@
 using System;
-using MTOptionManager = OptionManager.OptionManager;
+using MTOptionManager = ManagerTool.Common.Wrap.OptionManager;
 using MTOptionMerge = OptionManagement.OptionMerge;
 using MTOptionMergeR5 = OptionManagementR5.OptionMerge;
 
 namespace ManagerTool.Common.Wrap
 {
-  using DSS.ManagerTool.Common;
   
     /// <summary>
     /// OptionMergeクラス

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using DSS.ManagerTool.Common;
 using MTOptionBaseForm = OptionDialog.OptionBaseForm;
 using MTOptionBaseFormR5 = OptionDialogR5.OptionBaseForm;
-using MTOptionManager = OptionManager.OptionManager;
+using MTOptionManager = ManagerTool.Common.Wrap.OptionManager;
 
 namespace ManagerTool.Common.Wrap.OptionDialogWrap
 {
