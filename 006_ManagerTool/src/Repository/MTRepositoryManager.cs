@@ -42,7 +42,8 @@ namespace ManagerTool.Repository
         private const string cREDIRECT_FILE_NAME = "Redirect.xml";
         private const string cSOFTWARE_UPDATE_FILE_NAME = "SoftwareUpdate.xml";
         private const string cFIRMWARE_UPDATE_FILE_NAME = "FirmwareUpdate.xml";
-        private const string cSCP_TEMP_FOLDER = @"Minoza\SCP";
+        private const string cSCP_TEMP_FOLDER_1 = "Minoza";
+        private const string cSCP_TEMP_FOLDER_2 = "SCP";
         private const string cCAB_EXTENSION = ".cab";
 
         private const string cRS_TYPE_AUTHOR = "author";
@@ -463,7 +464,7 @@ namespace ManagerTool.Repository
         /// <summary>The local folder a Repository Service's profiles are copied to.</summary>
         private string getRSProfileRoot()
         {
-            return Path.Combine(Path.Combine(Path.GetTempPath(), cSCP_TEMP_FOLDER), "Repository" + RepositoryOrder);
+            return Path.Combine(Path.Combine(Path.Combine(Path.GetTempPath(), cSCP_TEMP_FOLDER_1), cSCP_TEMP_FOLDER_2), "Repository" + RepositoryOrder);
         }
 
         /// <summary>The folder of user or group profiles (for a Repository Service, its local copy).</summary>
@@ -533,7 +534,8 @@ namespace ManagerTool.Repository
             {
                 strPath = readProfileFromRS(enumType, clsProfile.getKeyStr(), bWithLock);
             }
-            else if (!string.IsNullOrEmpty(clsProfile.strFileName) && File.Exists(clsProfile.strFileName))
+            else if (!string.IsNullOrEmpty(clsProfile.strFileName) && File.Exists(clsProfile.strFileName)
+                && samePath(Path.GetDirectoryName(clsProfile.strFileName), getProfileFolder(enumType)))
             {
                 strPath = clsProfile.strFileName;
             }
@@ -1135,6 +1137,7 @@ namespace ManagerTool.Repository
             Return emReturn = clsOptMan.Initialize(emRepositoryVer, RepositoryOrder, emCategory, enumUserType, strPath);
             if (emReturn != Return.retSuccess)
             {
+                logging.Error("MTRepositoryManager", "openProfile", "[{0}] cannot be opened: {1}.", strPath, emReturn);
                 throw new OptionManagerInitializeException(emReturn, emCategory, enumUserType, strPath);
             }
             loadIdentifiers(clsOptMan);

@@ -109,22 +109,29 @@ namespace ManagerTool.Repository
             }
         }
 
-        /// <summary>The body of an HTTP answer with status 200.</summary>
+        /// <summary>The body of an HTTP answer with status 200 (lines end in CR LF, or LF as the service writes them on Mono).</summary>
         private static string GetBody(byte[] aryAnswer)
         {
             string strAnswer = Encoding.UTF8.GetString(aryAnswer);
             int iHeaderEnd = strAnswer.IndexOf("\r\n\r\n", StringComparison.Ordinal);
+            int iSeparator = 4;
+            int iLf = strAnswer.IndexOf("\n\n", StringComparison.Ordinal);
+            if (iHeaderEnd < 0 || (iLf >= 0 && iLf < iHeaderEnd))
+            {
+                iHeaderEnd = iLf;
+                iSeparator = 2;
+            }
             if (iHeaderEnd < 0)
             {
                 throw new IOException("The Repository Service gave no answer.");
             }
-            string strStatusLine = strAnswer.Substring(0, strAnswer.IndexOf("\r\n", StringComparison.Ordinal));
+            string strStatusLine = strAnswer.Substring(0, strAnswer.IndexOf('\n')).TrimEnd('\r');
             string[] aryStatus = strStatusLine.Split(' ');
             if (aryStatus.Length < 2 || aryStatus[1] != "200")
             {
                 throw new IOException("The Repository Service answered: " + strStatusLine);
             }
-            return strAnswer.Substring(iHeaderEnd + 4);
+            return strAnswer.Substring(iHeaderEnd + iSeparator);
         }
     }
 }
