@@ -111,6 +111,12 @@ namespace com.pelnotia.Update
                         break;
                     }
                     args.Exception = ex;
+                    WebException clsWebEx = ex as WebException;
+                    if (clsWebEx != null && clsWebEx.Status == WebExceptionStatus.ProtocolError)
+                    {
+                        // the server answered (404, 500, ...): asking again gives the same answer
+                        break;
+                    }
                 }
             }
             _clsRequest = null;
