@@ -1,5 +1,5 @@
 // Stand-in for the maker's update download library com.pelnotia.Update: Downloader fetches one URI (http, https
-// or file) into a file, retrying Retry more times on a network error, with progress events; DownloadEventArgs and
+// or file) into a file, retrying Retry more times on a network error (not on an error answer), with progress events; DownloadEventArgs and
 // DownloadEventHandler carry them. Only the members 006_ManagerTool calls.
 //   ProgressInitEvent     - the response came, MaxLength known (-1 when the server gives none)
 //   ProgressChangedEvent  - Percentage went up
