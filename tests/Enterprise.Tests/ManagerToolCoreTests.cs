@@ -66,6 +66,27 @@ namespace Enterprise.Tests
             confDirExisted = Directory.GetFiles(ConfDir).Length > 0;
             MTConfiguration.getInstance().clsOther.dtmPackageLastUpdate = new MTDTMClass();
             MTRepositoryManagers.getInstance().ReadRepositorySetting();
+            // as the main form's start does for a folder repository
+            Repo("Folder").DeleteRedirectFile(FolderRepo);
+            Repo("Folder").createFolderTree2(FolderRepo);
+        }
+
+        /// <summary>One Repository Service command, answered result code.</summary>
+        public int RsCommand(string command, params string[] data)
+        {
+            var sb = new System.Text.StringBuilder();
+            for (int i = 0; i < data.Length; i += 2)
+                sb.Append("<" + data[i] + ">" + System.Security.SecurityElement.Escape(data[i + 1]) + "</" + data[i] + ">");
+            byte[] b = System.Text.Encoding.UTF8.GetBytes("<repo_service><request command=\"" + command + "\" version=\"1\"/><data>" + sb + "</data></repo_service>");
+            using (var client = new TcpClient("127.0.0.1", RsPort))
+            {
+                var stream = client.GetStream();
+                byte[] h = System.Text.Encoding.ASCII.GetBytes("POST /RepositoryService/ HTTP/1.1\r\nHost: 127.0.0.1\r\nContent-Length: " + b.Length + "\r\n\r\n");
+                stream.Write(h, 0, h.Length);
+                stream.Write(b, 0, b.Length);
+                string reply = new StreamReader(stream).ReadToEnd();
+                return int.Parse(System.Text.RegularExpressions.Regex.Match(reply, "<result>(\\d+)</result>").Groups[1].Value);
+            }
         }
 
         public static void SeedRepository(int order, RepositoryType type, string name, string path, string address, int port)
@@ -173,7 +194,6 @@ namespace Enterprise.Tests
         public void UsersAndGroupsAreManaged(string name)
         {
             var repo = fx.Repo(name);
-            if (repo.emRepositoryType != RepositoryType.ODMS_Service) repo.createFolderTree2(repo.strRepositoryPath);
             var authors = repo.clsUserManagers[MTUserManagers.cAUTHORS_STR];
             string strProfile;
             string run = Guid.NewGuid().ToString("N").Substring(0, 6);
@@ -233,6 +253,100 @@ namespace Enterprise.Tests
             authors.deleteProfile(authors.getLoUserProfile(u2));
             Assert.Null(InRepo(repo, typeof(MTUserProfile), u1));
             Assert.Null(authors.getLoUserProfile(u2));
+        }
+    
+        static string ProfileXml(string login, string first)
+        {
+            return "<Profile Version=\"6.0.0\"><IdInformation><Property><Author type=\"1\" enable=\"1\"><UserIdentifier><LoginID>" + login
+                + "</LoginID><FirstName>" + first + "</FirstName><Group></Group></UserIdentifier></Author></Property></IdInformation></Profile>";
+        }
+
+        /// <summary>Another client writes (or with first null deletes) a user profile in the repository.</summary>
+        void BehindItsBack(MTRepositoryManager repo, string login, string first)
+        {
+            string file = Path.Combine(fx.FolderRepo, "R6", "UserProfiles", "User", login + ".xml");
+            if (repo.emRepositoryType == RepositoryType.ODMS_Service)
+                Assert.Equal(0, first == null ? fx.RsCommand("delete_user_profile", "target", login)
+                    : fx.RsCommand("write_user_profile", "target", login, "profile", Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(ProfileXml(login, first)))));
+            else if (first == null) File.Delete(file);
+            else
+            {
+                File.WriteAllText(file, ProfileXml(login, first));
+                File.SetLastWriteTime(file, DateTime.Now.AddMinutes(first.Length));
+            }
+        }
+
+        [Theory]
+        [InlineData("Folder")]
+        [InlineData("Service")]
+        public void WatchThreadPicksUpProfilesChangedBehindItsBack(string name)
+        {
+            var repo = fx.Repo(name);
+            var watch = new MTRepositoryWatchThread(repo);
+            repo.clsRepoWatchThread = watch;
+            var authors = repo.clsUserManagers[MTUserManagers.cAUTHORS_STR];
+            string login = "w" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            try
+            {
+                BehindItsBack(repo, login, "One");
+                watch.execTimeUpEvent(null, EventArgs.Empty);
+                Assert.Equal("One", authors.getLoUserProfile(login).clsUserIdentifier.strFirstName);
+                BehindItsBack(repo, login, "Second");
+                watch.execTimeUpEvent(null, EventArgs.Empty);
+                Assert.Equal("Second", authors.getLoUserProfile(login).clsUserIdentifier.strFirstName);
+                Assert.True(repo.blnAvailable);
+                BehindItsBack(repo, login, null);
+                watch.execTimeUpEvent(null, EventArgs.Empty);
+                Assert.Null(authors.getLoUserProfile(login));
+            }
+            finally
+            {
+                repo.clsRepoWatchThread = null;
+                watch.Dispose();
+            }
+        }
+
+        /// <summary>The configuration singleton read afresh, as at a new start of the program.</summary>
+        static MTConfiguration RestartConfiguration()
+        {
+            typeof(MTConfiguration).GetField("_clsConfiguration", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            return MTConfiguration.getInstance();
+        }
+
+        [Fact]
+        public void ConfigurationIsWrittenAndReadAndTheR5OneMigrated()
+        {
+            string r6 = MTManagerToolXML.convAbsoluteFilePath("ManagerToolCommonConfig.xml");
+            string r5Dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Minoza", "DSSPlayerPro", "ManagerTool");
+            bool r5DirExisted = Directory.Exists(r5Dir);
+            var conf = MTConfiguration.getInstance();
+            try
+            {
+                conf.clsOption.intAutoUpdateInterval = 3;
+                conf.clsOption.timPackageUpdateStartTime.setTIMEByString("04:30:00");
+                conf.saveConfiguration();
+                conf = RestartConfiguration();
+                Assert.Equal(3, conf.clsOption.intAutoUpdateInterval);
+                Assert.Equal(new TimeSpan(4, 30, 0), conf.clsOption.timPackageUpdateStartTime.tmsValue);
+
+                // no R6 file: the R5 one is read, and the next save writes it as R6
+                Directory.CreateDirectory(r5Dir);
+                File.Move(r6, Path.Combine(r5Dir, "ManagerToolConfig.xml"));
+                var doc = new XmlDocument();
+                doc.Load(Path.Combine(r5Dir, "ManagerToolConfig.xml"));
+                doc.SelectSingleNode("//Update/Interval").InnerText = "05";
+                doc.Save(Path.Combine(r5Dir, "ManagerToolConfig.xml"));
+                conf = RestartConfiguration();
+                Assert.Equal(5, conf.clsOption.intAutoUpdateInterval);
+                conf.saveConfiguration();
+                Assert.True(File.Exists(r6));
+                Assert.Equal(5, RestartConfiguration().clsOption.intAutoUpdateInterval);
+            }
+            finally
+            {
+                if (!r5DirExisted) Directory.Delete(r5Dir, true);
+                RestartConfiguration().clsOther.dtmPackageLastUpdate = new MTDTMClass();
+            }
         }
     }
 }
