@@ -62,6 +62,13 @@ namespace Enterprise.Tests
             SeedRepository(1, RepositoryType.ODMS, "Folder", FolderRepo, "", 0);
             SeedRepository(2, RepositoryType.ODMS_Service, "Service", "", "127.0.0.1", RsPort);
 
+            // The native stand-in (libkernel32.so) lies beside ManagerTool.dll as a run has it, also where the
+            // test runner's shadow copy of ManagerTool.dll (with its .config) was made.
+            Assembly mt = typeof(MTRepositoryManager).Assembly;
+            string bin = Path.GetDirectoryName(new Uri(mt.CodeBase).LocalPath), shadow = Path.GetDirectoryName(mt.Location);
+            foreach (string so in Directory.GetFiles(bin, "*.so"))
+                if (!File.Exists(Path.Combine(shadow, Path.GetFileName(so)))) File.Copy(so, Path.Combine(shadow, Path.GetFileName(so)));
+
             ConfDir = Path.GetDirectoryName(MTManagerToolXML.convAbsoluteFilePath("x"));
             confDirExisted = Directory.GetFiles(ConfDir).Length > 0;
             MTConfiguration.getInstance().clsOther.dtmPackageLastUpdate = new MTDTMClass();
@@ -346,6 +353,238 @@ namespace Enterprise.Tests
             {
                 if (!r5DirExisted) Directory.Delete(r5Dir, true);
                 RestartConfiguration().clsOther.dtmPackageLastUpdate = new MTDTMClass();
+            }
+        }
+    
+        // ---- software, firmware and updates ----
+
+        /// <summary>
+        /// The update server stand-in (stubs/UpdateServer) laid out in a folder and served on a free port, with
+        /// the olservice.dat that points the ManagerTool at it in its UpdateService folder.
+        /// </summary>
+        sealed class UpdateSite : IDisposable
+        {
+            readonly HttpListener listener = new HttpListener();
+            readonly string site, serviceDir;
+
+            public UpdateSite(string root)
+            {
+                site = Path.Combine(root, "site-" + Guid.NewGuid().ToString("N"));
+                serviceDir = MTConfiguration.getUpdateServiceDirPath();
+                int port = ManagerToolFixture.FreePort();
+                string repoRoot = AppDomain.CurrentDomain.BaseDirectory;
+                while (!Directory.Exists(Path.Combine(repoRoot, "stubs", "UpdateServer"))) repoRoot = Path.GetDirectoryName(repoRoot.TrimEnd('/'));
+                var psi = new System.Diagnostics.ProcessStartInfo("bash", "\"" + Path.Combine(repoRoot, "stubs", "UpdateServer", "make-update-site.sh")
+                    + "\" \"" + site + "\" " + port + " \"" + Path.GetDirectoryName(serviceDir) + "\"") { UseShellExecute = false };
+                using (var p = System.Diagnostics.Process.Start(psi)) { p.WaitForExit(); Assert.Equal(0, p.ExitCode); }
+                listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                listener.Start();
+                new Thread(Serve) { IsBackground = true }.Start();
+            }
+
+            void Serve()
+            {
+                try
+                {
+                    while (true)
+                    {
+                        var ctx = listener.GetContext();
+                        string file = Path.Combine(site, Uri.UnescapeDataString(ctx.Request.Url.AbsolutePath).TrimStart('/'));
+                        if (File.Exists(file))
+                        {
+                            byte[] b = File.ReadAllBytes(file);
+                            ctx.Response.ContentLength64 = b.Length;
+                            ctx.Response.OutputStream.Write(b, 0, b.Length);
+                        }
+                        else ctx.Response.StatusCode = 404;
+                        ctx.Response.Close();
+                    }
+                }
+                catch (Exception) { }
+            }
+
+            public void Dispose()
+            {
+                listener.Close();
+                Directory.Delete(serviceDir, true);
+            }
+        }
+
+        /// <summary>A PE file holding one resource (type and name: "#n" numbers or strings), as a Windows tool makes them.</summary>
+        static void WritePe(string path, string type, string name, byte[] data)
+        {
+            var rs = new MemoryStream();
+            var w = new BinaryWriter(rs);
+            Action<int, bool> dir = (entryName, sub) => { };
+            // directory tree: type -> name -> language 0 -> data entry; strings after it, then the data
+            int strings = 0x58, nameStr = strings, typeStr = strings;
+            var str = new MemoryStream();
+            Func<string, uint> entryId = n =>
+            {
+                if (n.StartsWith("#")) return uint.Parse(n.Substring(1));
+                uint off = (uint)(strings + str.Length);
+                str.Write(BitConverter.GetBytes((ushort)n.Length), 0, 2);
+                foreach (char c in n) str.Write(BitConverter.GetBytes((ushort)c), 0, 2);
+                return 0x80000000u | off;
+            };
+            uint typeId = entryId(type), nameId = entryId(name);
+            int dataOff = (int)((strings + str.Length + 3) & ~3);
+            Action<uint, uint> directory = (id, target) =>
+            {
+                w.Write(0u); w.Write(0u); w.Write((ushort)0); w.Write((ushort)0);
+                w.Write((ushort)((id & 0x80000000u) != 0 ? 1 : 0)); w.Write((ushort)((id & 0x80000000u) != 0 ? 0 : 1));
+                w.Write(id); w.Write(target);
+            };
+            directory(typeId, 0x80000018u);
+            directory(nameId, 0x80000030u);
+            directory(0u, 0x48u);
+            w.Write((uint)(0x1000 + dataOff)); w.Write((uint)data.Length); w.Write(0u); w.Write(0u);
+            w.Write(str.ToArray());
+            while (rs.Length < dataOff) w.Write((byte)0);
+            w.Write(data);
+            byte[] rsrc = rs.ToArray();
+
+            var pe = new byte[0x200 + rsrc.Length];
+            pe[0] = (byte)'M'; pe[1] = (byte)'Z';
+            BitConverter.GetBytes(0x40).CopyTo(pe, 0x3C);
+            new byte[] { (byte)'P', (byte)'E', 0, 0 }.CopyTo(pe, 0x40);
+            BitConverter.GetBytes((ushort)0x14c).CopyTo(pe, 0x44);
+            BitConverter.GetBytes((ushort)1).CopyTo(pe, 0x46);
+            BitConverter.GetBytes((ushort)0xE0).CopyTo(pe, 0x54);
+            BitConverter.GetBytes((ushort)0x10b).CopyTo(pe, 0x58);
+            BitConverter.GetBytes(16).CopyTo(pe, 0x58 + 92);
+            BitConverter.GetBytes(0x1000).CopyTo(pe, 0x58 + 96 + 16);
+            BitConverter.GetBytes(rsrc.Length).CopyTo(pe, 0x58 + 96 + 20);
+            int sec = 0x58 + 0xE0;
+            System.Text.Encoding.ASCII.GetBytes(".rsrc").CopyTo(pe, sec);
+            BitConverter.GetBytes(rsrc.Length).CopyTo(pe, sec + 8);
+            BitConverter.GetBytes(0x1000).CopyTo(pe, sec + 12);
+            BitConverter.GetBytes(rsrc.Length).CopyTo(pe, sec + 16);
+            BitConverter.GetBytes(0x200).CopyTo(pe, sec + 20);
+            rsrc.CopyTo(pe, 0x200);
+            File.WriteAllBytes(path, pe);
+        }
+
+        static string UpdateXml(MTRepositoryManager repo, string folder, string file)
+        {
+            string path = Path.Combine(repo.strRepositoryPath, folder, "UpdateInfo", file);
+            return File.Exists(path) ? File.ReadAllText(path) : string.Empty;
+        }
+
+        /// <summary>What the package task form does with a file the user adds: store it, mark it downloaded, list it, enter it in the update XML.</summary>
+        static void AddFile(MTRepositoryManager repo, MTPackageManager mgr, MTPackage pkg, MTModule module, FileInfo file)
+        {
+            repo.addPackageFile(mgr.strPackageGroupName, pkg, module, file);
+            module.intState = (int)MTModule.State.stateDownloadSuccessNonChoice;
+            mgr.addModule(pkg, module);
+            if (mgr is MTSoftwareManager) repo.addSoftModuleToPackageUpdateXML(pkg, module);
+            else repo.addModuleToPackageUpdateXML(mgr.strPackageGroupName, pkg, module);
+        }
+
+        [Fact]
+        public void SoftwareIsAddedPublishedAndRemoved()
+        {
+            var repo = fx.Repo("Folder");
+            var sw = repo.clsMTSoftwareManager;
+            string pkgName;
+            MTPackageManager.CheckAddRetrun why;
+            MTPackage pkg;
+            // a patch .exe is told by its TITLE resource (an .msi is read by makeModuleInstFromFile, whose
+            // Marshal.ReleaseComObject calls Mono refuses for the stand-in's plain objects)
+            string exe = Path.Combine(fx.Root, "patch.exe");
+            WritePe(exe, "#10", "TITLE", System.Text.Encoding.ASCII.GetBytes("ODMS patch (ODMS-6.3.0-4)\0"));
+            MTModule module = sw.makeModuleFromPatch(new FileInfo(exe), out pkgName, out why);
+            Assert.Equal(MTPackageManager.CheckAddRetrun.addPossible, why);
+            Assert.Equal("Patch", pkgName);
+            Assert.Equal("6.3.0", module.strVersion);
+            Assert.Equal("4", module.strNumber);
+            Assert.Equal(MTPackageManager.CheckAddRetrun.addPossible, sw.checkAddFile(new FileInfo(exe), pkgName, module, out pkg));
+            AddFile(repo, sw, pkg, module, new FileInfo(exe));
+            Assert.Equal(MTPackageManager.CheckAddRetrun.addDuplex, sw.checkAddFile(new FileInfo(exe), pkgName, module, out pkg));
+            Assert.True(File.Exists(Path.Combine(repo.strRepositoryPath, "Softwares", "patch.exe")));
+            Assert.Contains("version=\"6.3.0\"", UpdateXml(repo, "Softwares", "SoftwareUpdate.xml"));
+            // the repository's software list now holds it: a new manager reads it back
+            MTModule listed = ((MTPackage)new MTSoftwareManager(repo).hstPackageList[pkgName]).getModule(m => m.strVersion == "6.3.0");
+            Assert.Equal((int)MTModule.State.stateDownloadSuccessNonChoice, listed.intState);
+
+            // published to a user: the user's update XML installs it; removed: it goes from there
+            module.addPublish(MTUserManagers.cAUTHORS_STR, "pub");
+            repo.createGroupXUpdateXML(MTUserManagers.cAUTHORS_STR, "pub", sw);
+            string userXml = Path.Combine("Authors", "pub.xml");
+            Assert.Contains("<action>1</action>", UpdateXml(repo, "Softwares", userXml));
+            sw.removeModuleForPatch((MTPackage)sw.hstPackageList["Patch"], module, false);
+            Assert.DoesNotContain("6.3.0", UpdateXml(repo, "Softwares", userXml));
+            repo.deleteGroupXUpdateXML(MTUserManagers.cAUTHORS_STR, "pub");
+            Assert.Equal(string.Empty, UpdateXml(repo, "Softwares", userXml));
+        }
+
+        [Fact]
+        public void FirmwareIsAddedPublishedAndRemoved()
+        {
+            var repo = fx.Repo("Folder");
+            var fw = repo.clsMTFirmwareManager;
+            string exe = Path.Combine(fx.Root, "DS7000_2.2.0.exe");
+            WritePe(exe, "BIN", "#204", System.Text.Encoding.ASCII.GetBytes("[AppPackageInfo]\r\npackage=DS-7000\r\nmodule=DS-7000\r\n"
+                + "type=exe\r\nfilename=DS7000_2.2.0.exe\r\npubuser=a\r\n[FIRMWARE]\r\nversion=2.2.0\r\n\0"));
+            string pkgName;
+            MTPackageManager.CheckAddRetrun why;
+            MTModule module = fw.makeModuleInstFromFile(new FileInfo(exe), out pkgName, out why);
+            Assert.Equal(MTPackageManager.CheckAddRetrun.addPossible, why);
+            Assert.Equal("DS-7000", pkgName);
+            Assert.Equal("2.2.0", module.strVersion);
+            MTPackage pkg;
+            Assert.Equal(MTPackageManager.CheckAddRetrun.addPossible, fw.checkAddFile(new FileInfo(exe), pkgName, module, out pkg));
+            AddFile(repo, fw, pkg, module, new FileInfo(exe));
+            Assert.True(File.Exists(Path.Combine(repo.strRepositoryPath, "Firmwares", "DS7000_2.2.0.exe")));
+            Assert.Contains("version=\"2.2.0\"", UpdateXml(repo, "Firmwares", "FirmwareUpdate.xml"));
+
+            module.addPublish(MTUserManagers.cAUTHORS_STR, "pubfw");
+            repo.createGroupXUpdateXML(MTUserManagers.cAUTHORS_STR, "pubfw", fw);
+            Assert.Contains("2.2.0", UpdateXml(repo, "Firmwares", Path.Combine("Authors", "pubfw.xml")));
+            fw.removeModule(pkg, module);
+            Assert.DoesNotContain("2.2.0", UpdateXml(repo, "Firmwares", Path.Combine("Authors", "pubfw.xml")));
+            Assert.Equal((int)MTModule.State.stateRemove,
+                ((MTPackage)new MTFirmwareManager(repo).hstPackageList["DS-7000"]).getModule(m => m.strVersion == "2.2.0").intState);
+        }
+
+        [Fact]
+        public void UpdatesAreCheckedAndDownloadedFromTheUpdateServer()
+        {
+            var repo = fx.Repo("Folder");
+            using (new UpdateSite(fx.Root))
+            {
+                var mt = new MTManagerToolUpdateThread("ManagerToolUpdateTest");
+                try
+                {
+                    Assert.True(mt.checkUpdate());
+                    Assert.Equal("99.0.0", mt.clsNewManagerToolInfo.strVersion);
+                }
+                finally { mt.stopAutoUpdate(); mt.Dispose(); }
+
+                foreach (var mgr in new MTPackageManager[] { repo.clsMTSoftwareManager, repo.clsMTFirmwareManager })
+                {
+                    var thread = new MTPackageUpdateThread(mgr);
+                    try
+                    {
+                        Assert.True(thread.checkUpdate(false, null));
+                        bool soft = mgr is MTSoftwareManager;
+                        var pkg = (MTPackage)mgr.hstPackageList[soft ? "ODMS R6 DM/TM" : "DS-3500"];
+                        MTModule module = pkg.getModule(MTPackage.dlgSelectOpt_NonDownload);
+                        var end = new ManualResetEvent(false);
+                        Exception error = null;
+                        thread.evtEndAutoDownload += (s, e) => end.Set();
+                        thread.evtErrorAutoDownload += (s, e) => { error = e.GetException(); end.Set(); };
+                        thread.startDownload(pkg, module);
+                        Assert.True(end.WaitOne(30000));
+                        Assert.Null(error);
+                        string folder = Path.Combine(repo.strRepositoryPath, soft ? "Softwares" : "Firmwares");
+                        Assert.True(File.Exists(Path.Combine(folder, module.strFilename)));
+                        Assert.True(File.Exists(Path.Combine(folder, module.strDescription)));
+                        if (soft) Assert.True(File.Exists(Path.Combine(folder, Path.GetFileNameWithoutExtension(module.strFilename), "setup.exe")));
+                        Assert.Contains(module.strVersion, UpdateXml(repo, soft ? "Softwares" : "Firmwares", soft ? "SoftwareUpdate.xml" : "FirmwareUpdate.xml"));
+                    }
+                    finally { thread.stopAutoUpdate(); thread.Dispose(); }
+                }
             }
         }
     }

@@ -21,8 +21,8 @@ namespace ManagerTool.Repository
     ///
     /// Folder repository layout (ODMS; R5 has R5 in place of R6):
     ///   &lt;path&gt;\R6\UserProfiles\User\&lt;login ID&gt;.xml, ...\Group\&lt;group name&gt;.xml   profiles
-    ///   &lt;path&gt;\Softwares\&lt;package&gt;\...                                        software files
-    ///   &lt;path&gt;\Firmwares\&lt;package&gt;\...                                        firmware files
+    ///   &lt;path&gt;\Softwares\&lt;module file&gt; (a cabinet also unpacked beside)       software files
+    ///   &lt;path&gt;\Firmwares\&lt;module file&gt;                                          firmware files
     ///   &lt;path&gt;\{Softwares|Firmwares}\UpdateInfo\...                             update XMLs
     ///   &lt;path&gt;\Redirect.xml                                                   left where data moved away
     /// A Repository Service repository keeps its profiles in the service; they are copied to a local
@@ -451,7 +451,7 @@ namespace ManagerTool.Repository
         /// <summary>The path, relative to the repository folder, of a package's files for the custom installation wizard.</summary>
         public string GetWizardPaht(string strGroupName, MTPackage clsPackage)
         {
-            return "\\" + getPackageFolderName(strGroupName) + "\\" + clsPackage.strName + "\\";
+            return "\\" + getPackageFolderName(strGroupName) + "\\";
         }
 
         /// <summary>The profile root folder of a folder repository at strPath.</summary>
@@ -1363,9 +1363,10 @@ namespace ManagerTool.Repository
             return strGroupName == MTFirmwareManager.cGROUP_NAME ? cFOLDER_FIRMWARES : cFOLDER_SOFTWARES;
         }
 
+        /// <summary>The folder of a group's module files (their names carry the version, so one folder holds all packages).</summary>
         private string getPackageFolder(string strGroupName, MTPackage clsPackage)
         {
-            return Path.Combine(Path.Combine(strRepositoryPath, getPackageFolderName(strGroupName)), clsPackage.strName);
+            return Path.Combine(strRepositoryPath, getPackageFolderName(strGroupName));
         }
 
         /// <summary>
