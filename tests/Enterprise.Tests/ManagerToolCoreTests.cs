@@ -587,5 +587,155 @@ namespace Enterprise.Tests
                 }
             }
         }
+    
+        // ---- the rules the jobs rest on ----
+
+        [Fact]
+        public void RepositorySettingsStopAtTheFirstEmptySlotAndAMissingSlotFails()
+        {
+            FieldInfo single = typeof(MTRepositoryManagers).GetField("_clsRepositoryManagers", BindingFlags.NonPublic | BindingFlags.Static);
+            object kept = single.GetValue(null);
+            try
+            {
+                ManagerToolFixture.SeedRepository(2, RepositoryType.NONE, "", "", "", 0);
+                single.SetValue(null, null);
+                MTRepositoryManagers.getInstance().ReadRepositorySetting();
+                Assert.Equal(new[] { "Folder" }, MTRepositoryManagers.GetAllRepositoryManager().Select(r => r.Name).ToArray());
+                MTRepositoryManagers.GetRepositoryManager("Folder").clsMTFirmwareUpdateThread.stopAutoUpdate();
+
+                Registry.LocalMachine.DeleteSubKeyTree(ManagerToolFixture.RepoKey + "\\2");
+                single.SetValue(null, null);
+                var ex = Assert.ThrowsAny<Exception>(() => MTRepositoryManagers.getInstance().ReadRepositorySetting());
+                Assert.Equal("MTRepositoryException", ex.GetType().Name);
+                MTRepositoryManagers.GetRepositoryManager("Folder").clsMTFirmwareUpdateThread.stopAutoUpdate();
+            }
+            finally
+            {
+                single.SetValue(null, kept);
+                ManagerToolFixture.SeedRepository(2, RepositoryType.ODMS_Service, "Service", "", "127.0.0.1", fx.RsPort);
+            }
+        }
+
+        [Fact]
+        public void AccessChecksTellWhatIsWrong()
+        {
+            var folder = fx.Repo("Folder");
+            Assert.Equal(0, folder.CheckRepositoryAccess(fx.FolderRepo));
+            Assert.Equal(1, folder.CheckRepositoryAccess(Path.Combine(fx.Root, "missing")));
+            Assert.Equal(1, MTRepositoryManager.CheckNetworkAccess(Path.Combine(fx.Root, "missing"), IntPtr.Zero));
+            Assert.False(MTRepositoryManager.CheckShareFolder(Path.Combine(fx.Root, "missing")));
+            Assert.True(MTRepositoryManager.CheckRepositoryServiceAvailable("127.0.0.1", fx.RsPort));
+            Assert.False(MTRepositoryManager.CheckRepositoryServiceAvailable("127.0.0.1", ManagerToolFixture.FreePort()));
+            var closed = new MTRepositoryManager(new MTRepositorySetting { Type = RepositoryType.ODMS_Service, strAddress = "127.0.0.1", PortNumber = ManagerToolFixture.FreePort() });
+            Assert.Equal(3, closed.CheckRepositoryAccess(string.Empty));
+            Assert.False(closed.InitialRepositoryService(false));
+            Assert.Equal(string.Empty, closed.strRepositoryPath);
+        }
+
+        static MTUserProfile Entry(string login, string file, int minute, string first = "F")
+        {
+            var p = new MTUserProfile { strFileName = file, dtFileDateTime = new DateTime(2026, 1, 1, 0, minute, 0) };
+            p.clsUserIdentifier.strLoginID = login;
+            p.clsUserIdentifier.strFirstName = first;
+            return p;
+        }
+
+        [Fact]
+        public void ProfileListsDifferByFileOnAFolderAndByContentOnTheService()
+        {
+            var repo = fx.Repo("Folder");
+            var local = new List<MTProfileClass> { Entry("a", "/r/a.xml", 1), Entry("b", "/r/b.xml", 1), Entry("c", "/r/c.xml", 1) };
+            var inRepo = new List<MTProfileClass> { Entry("a", "/r/A.xml", 1), Entry("b", "/r/b.xml", 2), Entry("d", "/r/d.xml", 1) };
+            Assert.Equal(new[] { "d" }, repo.selectAddedUserList(inRepo, local).Select(p => p.getKeyStr()));
+            Assert.Equal(new[] { "c" }, repo.selectDeletedUserList(inRepo, local).Select(p => p.getKeyStr()));
+            Assert.Equal(new[] { "b" }, repo.selectUpdatedUserList(inRepo, local).Select(p => p.getKeyStr()));
+
+            local = new List<MTProfileClass> { Entry("a", "", 0), Entry("b", "", 0), Entry("c", "", 0) };
+            inRepo = new List<MTProfileClass> { Entry("A", "", 0), Entry("b", "", 0, "G"), Entry("d", "", 0) };
+            Assert.Equal(new[] { "d" }, repo.selectAddedUserListRS(inRepo, local).Select(p => p.getKeyStr()));
+            Assert.Equal(new[] { "c" }, repo.selectDeletedUserListRS(inRepo, local).Select(p => p.getKeyStr()));
+            Assert.Equal(new[] { "A", "b" }, repo.selectUpdatedUserListRS(inRepo, local).Select(p => p.getKeyStr()));
+        }
+
+        [Theory]
+        [InlineData(MTModule.State.stateDownloadSuccessChoice, "<action>1</action>")]
+        [InlineData(MTModule.State.stateUninstall, "<action>2</action>")]
+        [InlineData(MTModule.State.stateNonDownload, null)]
+        [InlineData(MTModule.State.stateRemove, null)]
+        public void UserUpdateXmlTellsWhatToDoWithEachPublishedModule(MTModule.State state, string expected)
+        {
+            var repo = fx.Repo("Folder");
+            var pkg = new MTDevice { strName = "DS-5000", strBaseUrl = "" };
+            var module = new MTFirmUpdateModule { strName = "DS-5000", strVersion = "1.0." + (int)state, strType = "exe", strFilename = "f.exe", intState = (int)state };
+            module.addPublish(MTUserManagers.cTRANSRS_STR, "x");
+            module.addPublish(MTUserManagers.cAUTHORS_STR, "y");
+            pkg.addModule(module);
+            repo.clsMTFirmwareManager.hstPackageList["DS-5000"] = pkg;
+            try
+            {
+                repo.createGroupXUpdateXML(MTUserManagers.cTRANSRS_STR, "x", repo.clsMTFirmwareManager);
+                string xml = UpdateXml(repo, "Firmwares", Path.Combine(MTUserManagers.cTRANSRS_STR, "x.xml"));
+                if (expected == null) Assert.DoesNotContain("<module", xml);
+                else Assert.Contains(expected, xml);
+                repo.createGroupXUpdateXML(MTUserManagers.cTRANSRS_STR, "y", repo.clsMTFirmwareManager);
+                Assert.DoesNotContain("<module", UpdateXml(repo, "Firmwares", Path.Combine(MTUserManagers.cTRANSRS_STR, "y.xml")));
+            }
+            finally { repo.clsMTFirmwareManager.hstPackageList.Remove("DS-5000"); }
+        }
+
+        [Theory]
+        [InlineData("1.2", "1.10", -1)]
+        [InlineData("6.9.0", "6.9", 0)]
+        [InlineData("99.0.0", "6.9.1.5", 1)]
+        public void VersionsCompareByNumber(string a, string b, int expected)
+        {
+            Assert.Equal(expected, ModuleBase.compareVersion(a, b));
+        }
+
+        [Fact]
+        public void VersionsWithoutAPointOrOverFourPartsAreRefused()
+        {
+            Assert.Throws<FormatException>(() => ModuleBase.compareVersion("6", "6.0"));
+            Assert.Throws<FormatException>(() => ModuleBase.compareVersion("1.2.3.4.5", "6.0"));
+        }
+
+        [Fact]
+        public void AutoDownloadSettingsFollowTheRepositoryOrder()
+        {
+            var repo = fx.Repo("Folder");
+            var xml = MTManagerToolXML.getInstance();
+            var pkg = (MTPackage)repo.clsMTFirmwareManager.hstPackageList["DS-3500"];
+            try
+            {
+                pkg.intAutoDownload = 1;
+                Assert.Equal(1, xml.ReadAutoDownloadSetting(xml.readPackageListData("Firmware", 1), "DS-3500"));
+                Assert.Equal(0, xml.ReadAutoDownloadSetting(xml.readPackageListData("Software", 1), "DS-3500"));
+                MTManagerToolXML.convertAutoDownloadSettings(1, 3);
+                Assert.Null(xml.readPackageListData("Firmware", 1));
+                Assert.Equal(1, xml.ReadAutoDownloadSetting(xml.readPackageListData("Firmware", 3), "DS-3500"));
+                MTManagerToolXML.convertAutoDownloadSettings(3, 0);
+                Assert.Null(xml.readPackageListData("Firmware", 3));
+            }
+            finally { pkg.intAutoDownload = 0; }
+        }
+
+        [Fact]
+        public void DateTimesAndTimesAreParsedInTheirFileForms()
+        {
+            var dtm = new MTDTMClass("20260314T151617");
+            Assert.Equal(new DateTime(2026, 3, 14, 15, 16, 17), dtm.dtmValue);
+            Assert.Equal("20260314T151617", dtm.getOutputString());
+            Assert.False(dtm.setDtmByString("2026-03-14 15:16:17"));
+            Assert.Equal(new DateTime(2026, 3, 14, 15, 16, 17), dtm.dtmValue);
+            Assert.Throws<FormatException>(() => new MTDTMClass("19000101"));
+            Assert.True(new MTDTMClass("19000101T000000") < dtm);
+
+            var tim = new MTTIMEClass("7:05");
+            Assert.Equal(new TimeSpan(7, 5, 0), tim.tmsValue);
+            Assert.Equal("07:05:00", tim.getOutputFileString());
+            Assert.Equal("07:05", tim.getOutputDialogString());
+            Assert.Throws<ArgumentException>(() => tim.setTIMEByString("25:00:00"));
+            Assert.Equal(new TimeSpan(7, 5, 0), tim.tmsValue);
+        }
     }
 }
