@@ -10,7 +10,7 @@ namespace ManagerTool.Common
     public class MTDTMClass
     {
         /// <summary>Text form written to and read from the XML files.</summary>
-        public const string cDTM_FORMAT = "yyyyMMdd'T'HHmmss";
+        private const string cDTM_FORMAT = "yyyyMMdd'T'HHmmss";
 
         public delegate void dlgChangeEvent(object sender, EventArgs e);
         public event dlgChangeEvent evtDtmChangeEvt;
@@ -64,11 +64,6 @@ namespace ManagerTool.Common
         public string getOutputString()
         {
             return _dtmValue.ToString(cDTM_FORMAT, CultureInfo.InvariantCulture);
-        }
-
-        public override string ToString()
-        {
-            return getOutputString();
         }
 
         public static bool operator >(MTDTMClass lhs, MTDTMClass rhs)

@@ -40,8 +40,8 @@ namespace ManagerTool.ManagerToolXML
         private const string cXML_GROUP_PACK_LIST_SPECIFY_PATH = cXML_PACKAGE_LIST + "[@" + cXML_ATB_NAME + "='{0}']";
 
         /// <summary>Package lists in a repository.</summary>
-        public const string cSOFTWARE_LIST_FILE_NAME = "SoftwareList.xml";
-        public const string cFIRMWARE_LIST_FILE_NAME = "FirmwareList.xml";
+        private const string cSOFTWARE_LIST_FILE_NAME = "SoftwareList.xml";
+        private const string cFIRMWARE_LIST_FILE_NAME = "FirmwareList.xml";
         private const string cXML_SOFTWARE_LIST_ROOT = "software_list";
         private const string cXML_FIRMWARE_LIST_ROOT = "firmware_list";
         private const string cXML_ATB_BASE_URL = "base_url";
@@ -74,17 +74,7 @@ namespace ManagerTool.ManagerToolXML
         /// <exception cref="XmlException">the file is no XML</exception>
         public XmlDocument readConfiguration()
         {
-            lock (thisLock)
-            {
-                string strConfFilePath = getAbsoluteConfFilePath();
-                if (!File.Exists(strConfFilePath))
-                {
-                    throw new FileNotFoundException(strConfFilePath);
-                }
-                XmlDocument clsXmlDoc = new XmlDocument();
-                clsXmlDoc.Load(strConfFilePath);
-                return clsXmlDoc;
-            }
+            return loadConfFile(getAbsoluteConfFilePath());
         }
 
         /// <summary>
@@ -93,17 +83,7 @@ namespace ManagerTool.ManagerToolXML
         /// <exception cref="FileNotFoundException">no R5 configuration file</exception>
         public XmlDocument readR5Configuration()
         {
-            lock (thisLock)
-            {
-                string strConfFilePath = getR5ConfFilePath();
-                if (!File.Exists(strConfFilePath))
-                {
-                    throw new FileNotFoundException(strConfFilePath);
-                }
-                XmlDocument clsXmlDoc = new XmlDocument();
-                clsXmlDoc.Load(strConfFilePath);
-                return clsXmlDoc;
-            }
+            return loadConfFile(getR5ConfFilePath());
         }
 
         /// <summary>
@@ -348,6 +328,20 @@ namespace ManagerTool.ManagerToolXML
         #endregion
 
         #region Private methods
+        private static XmlDocument loadConfFile(string strConfFilePath)
+        {
+            lock (thisLock)
+            {
+                if (!File.Exists(strConfFilePath))
+                {
+                    throw new FileNotFoundException(strConfFilePath);
+                }
+                XmlDocument clsXmlDoc = new XmlDocument();
+                clsXmlDoc.Load(strConfFilePath);
+                return clsXmlDoc;
+            }
+        }
+
         private static string getAbsoluteConfFilePath()
         {
             return convAbsoluteFilePath(cCONF_FILE_NAME);

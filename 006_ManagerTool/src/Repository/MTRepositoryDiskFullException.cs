@@ -15,12 +15,6 @@ namespace ManagerTool.Repository
             get { return _strPath; }
         }
 
-        public MTRepositoryDiskFullException(string strPath)
-            : base((Exception)null)
-        {
-            _strPath = strPath;
-        }
-
         public MTRepositoryDiskFullException(Exception ex, string strPath)
             : base(ex)
         {

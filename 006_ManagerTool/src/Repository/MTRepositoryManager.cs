@@ -1202,57 +1202,48 @@ namespace ManagerTool.Repository
             return clsProfile;
         }
 
-        /// <summary>Fills a pool entry from the loaded identifier of one half; false when it is not loaded.</summary>
+        /// <summary>
+        /// Fills a pool entry from the loaded identifier of one half (R6 or R5 library); false when it is
+        /// not loaded. The two libraries' identifier classes have the same fields.
+        /// </summary>
         private static bool fillFromIdentifier(OptionManager clsOptMan, UserType enumUserType, MTProfileClass clsProfile)
         {
+            object clsId;
             if (clsOptMan.clsR6._clsOptionManager != null)
             {
-                if (enumUserType == UserType.Author)
-                {
-                    OptionManagement.CfgIdAuthorIdentifier clsId = clsOptMan.clsR6._clsCfgIdAuthorIdentifier;
-                    return clsId != null && fill(clsProfile, clsId.strLoginID, clsId.strFirstName, clsId.strLastName, clsId.strFullName,
-                        clsId.strEmailAddress, clsId.strPhoneNumber, clsId.strDepartment, clsId.strNetworkEnvironment, clsId.strGroup,
-                        clsId.strUserNotes, clsId.strGroupName, clsId.strGroupNotes);
-                }
-                OptionManagement.CfgIdTranscriptionistIdentifier clsIdT = clsOptMan.clsR6._clsCfgIdTranscriptionistIdentifier;
-                return clsIdT != null && fill(clsProfile, clsIdT.strLoginID, clsIdT.strFirstName, clsIdT.strLastName, clsIdT.strFullName,
-                    clsIdT.strEmailAddress, clsIdT.strPhoneNumber, clsIdT.strDepartment, clsIdT.strNetworkEnvironment, clsIdT.strGroup,
-                    clsIdT.strUserNotes, clsIdT.strGroupName, clsIdT.strGroupNotes);
+                clsId = enumUserType == UserType.Author
+                    ? (object)clsOptMan.clsR6._clsCfgIdAuthorIdentifier : clsOptMan.clsR6._clsCfgIdTranscriptionistIdentifier;
             }
-            if (clsOptMan.clsR5._clsOptionManager != null)
+            else if (clsOptMan.clsR5._clsOptionManager != null)
             {
-                if (enumUserType == UserType.Author)
-                {
-                    OptionManagementR5.CfgIdAuthorIdentifier clsId = clsOptMan.clsR5._clsCfgIdAuthorIdentifier;
-                    return clsId != null && fill(clsProfile, clsId.strLoginID, clsId.strFirstName, clsId.strLastName, clsId.strFullName,
-                        clsId.strEmailAddress, clsId.strPhoneNumber, clsId.strDepartment, clsId.strNetworkEnvironment, clsId.strGroup,
-                        clsId.strUserNotes, clsId.strGroupName, clsId.strGroupNotes);
-                }
-                OptionManagementR5.CfgIdTranscriptionistIdentifier clsIdT = clsOptMan.clsR5._clsCfgIdTranscriptionistIdentifier;
-                return clsIdT != null && fill(clsProfile, clsIdT.strLoginID, clsIdT.strFirstName, clsIdT.strLastName, clsIdT.strFullName,
-                    clsIdT.strEmailAddress, clsIdT.strPhoneNumber, clsIdT.strDepartment, clsIdT.strNetworkEnvironment, clsIdT.strGroup,
-                    clsIdT.strUserNotes, clsIdT.strGroupName, clsIdT.strGroupNotes);
+                clsId = enumUserType == UserType.Author
+                    ? (object)clsOptMan.clsR5._clsCfgIdAuthorIdentifier : clsOptMan.clsR5._clsCfgIdTranscriptionistIdentifier;
             }
-            return false;
-        }
-
-        private static bool fill(MTProfileClass clsProfile, string strLoginID, string strFirstName, string strLastName, string strFullName,
-            string strEmailAddress, string strPhoneNumber, string strDepartment, string strNetworkEnv, string strGroup, string strNotes,
-            string strGroupName, string strGroupNotes)
-        {
-            UserIdentifier clsId = clsProfile.clsUserIdentifier;
-            clsId.strLoginID = strLoginID;
-            clsId.strFirstName = strFirstName;
-            clsId.strLastName = strLastName;
-            clsId.strFullName = strFullName;
-            clsId.strEmailAddress = strEmailAddress;
-            clsId.strPhoneNumber = strPhoneNumber;
-            clsId.strDepartment = strDepartment;
-            clsId.strNetworkEnv = strNetworkEnv;
-            clsId.strGroup = strGroup;
-            clsId.strNotes = strNotes;
-            clsProfile.clsGroupIdentifier.strName = strGroupName;
-            clsProfile.clsGroupIdentifier.strNotes = strGroupNotes;
+            else
+            {
+                return false;
+            }
+            if (clsId == null)
+            {
+                return false;
+            }
+            Func<string, string> field = delegate(string strName)
+            {
+                return (string)clsId.GetType().GetField(strName).GetValue(clsId) ?? string.Empty;
+            };
+            UserIdentifier clsUser = clsProfile.clsUserIdentifier;
+            clsUser.strLoginID = field("strLoginID");
+            clsUser.strFirstName = field("strFirstName");
+            clsUser.strLastName = field("strLastName");
+            clsUser.strFullName = field("strFullName");
+            clsUser.strEmailAddress = field("strEmailAddress");
+            clsUser.strPhoneNumber = field("strPhoneNumber");
+            clsUser.strDepartment = field("strDepartment");
+            clsUser.strNetworkEnv = field("strNetworkEnvironment");
+            clsUser.strGroup = field("strGroup");
+            clsUser.strNotes = field("strUserNotes");
+            clsProfile.clsGroupIdentifier.strName = field("strGroupName");
+            clsProfile.clsGroupIdentifier.strNotes = field("strGroupNotes");
             return true;
         }
 

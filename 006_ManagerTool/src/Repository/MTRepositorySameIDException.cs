@@ -12,10 +12,5 @@ namespace ManagerTool.Repository
             : base()
         {
         }
-
-        public MTRepositorySameIDException(Exception ex)
-            : base(ex)
-        {
-        }
     }
 }
