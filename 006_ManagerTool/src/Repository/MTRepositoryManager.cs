@@ -670,10 +670,7 @@ namespace ManagerTool.Repository
         public static MTProfileClass convertRepoProfileToLoProfile(OptionManager clsOptionManager, Type type)
         {
             loadIdentifiers(clsOptionManager);
-            UserType enumUserType = (clsOptionManager.GetclsIdAuthorIdentifier_Enable() == 1
-                || clsOptionManager.GetclsIdTranscIdentifier_Enable() != 1)
-                ? UserType.Author : UserType.Transcriptionist;
-            return convertProfile(clsOptionManager, type, enumUserType);
+            return convertProfile(clsOptionManager, type, mainHalf(clsOptionManager));
         }
 
         /// <summary>
@@ -1247,43 +1244,38 @@ namespace ManagerTool.Repository
             return true;
         }
 
-        private static string getLoginID(OptionManager clsOptMan)
+        /// <summary>The half a profile is known by: the author half if enabled, else the transcriptionist half.</summary>
+        private static UserType mainHalf(OptionManager clsOptMan)
         {
-            string strLoginID = clsOptMan.GetclsIdAuthorIdentifier_Enable() == 1 || clsOptMan.GetclsIdTranscIdentifier_Enable() != 1
-                ? clsOptMan.GetclsIdAuthorIdentifier_LoginID() : clsOptMan.GetclsIdTranscIdentifier_LoginID();
-            if (string.IsNullOrEmpty(strLoginID))
-            {
-                strLoginID = clsOptMan.GetclsIdTranscIdentifier_LoginID();
-            }
-            if (string.IsNullOrEmpty(strLoginID))
-            {
-                throw new MTRepositoryFileFormatException(clsOptMan.GetProfileName());
-            }
-            return strLoginID;
+            return clsOptMan.GetclsIdAuthorIdentifier_Enable() == 1 || clsOptMan.GetclsIdTranscIdentifier_Enable() != 1
+                ? UserType.Author : UserType.Transcriptionist;
         }
 
-        /// <summary>A group profile's name (GroupIdentifier/Name of its enabled half).</summary>
-        private static string getGroupName(OptionManager clsOptMan)
+        /// <summary>The identification of a profile's main half; a profile with no name of its kind is refused.</summary>
+        private static MTProfileClass mainIdentity(OptionManager clsOptMan, bool blnGroup)
         {
-            string strName = clsOptMan.GetclsIdAuthorIdentifier_Enable() == 1 || clsOptMan.GetclsIdTranscIdentifier_Enable() != 1
-                ? clsOptMan.GetclsIdAuthorIdentifier_GroupName() : clsOptMan.GetclsIdTranscriptionistIdentifier_GroupName();
-            if (string.IsNullOrEmpty(strName))
-            {
-                strName = clsOptMan.GetclsIdTranscriptionistIdentifier_GroupName();
-            }
-            if (string.IsNullOrEmpty(strName))
+            MTProfileClass clsProfile = blnGroup ? (MTProfileClass)new MTGroupProfile() : new MTUserProfile();
+            if (!fillFromIdentifier(clsOptMan, mainHalf(clsOptMan), clsProfile) || string.IsNullOrEmpty(clsProfile.getKeyStr()))
             {
                 throw new MTRepositoryFileFormatException(clsOptMan.GetProfileName());
             }
-            return strName;
+            return clsProfile;
+        }
+
+        private static string getLoginID(OptionManager clsOptMan)
+        {
+            return mainIdentity(clsOptMan, false).getKeyStr();
+        }
+
+        /// <summary>A group profile's name (GroupIdentifier/Name of its main half).</summary>
+        private static string getGroupName(OptionManager clsOptMan)
+        {
+            return mainIdentity(clsOptMan, true).getKeyStr();
         }
 
         private static string getGroupNotes(OptionManager clsOptMan)
         {
-            XmlNode clsNode = clsOptMan.GetclsIdAuthorIdentifier_Enable() == 1 || clsOptMan.GetclsIdTranscIdentifier_Enable() != 1
-                ? clsOptMan.GetclsIdAuthorIdentifier_XML_FirstChild() : clsOptMan.GetclsIdTranscIdentifier_XML_FirstChild();
-            XmlNode clsNotes = clsNode == null ? null : clsNode.SelectSingleNode(MTProfileClass.cXML_GRP_ELEM_IDENTIFIER + "/" + MTProfileClass.cXML_USR_GRP_ELEM_NOTES);
-            return clsNotes == null ? string.Empty : clsNotes.InnerText;
+            return mainIdentity(clsOptMan, true).clsGroupIdentifier.strNotes;
         }
 
         /// <summary>Sets the group a user profile belongs to, in each half it holds.</summary>
