@@ -189,14 +189,7 @@ namespace ManagerTool.ManagerToolXML
                 {
                     clsRoot.SetAttribute(cXML_ATB_BASE_URL, string.Empty);
                 }
-                foreach (XmlNode clsOld in clsRoot.SelectNodes(MTPackageManager.cMODULE_TAG))
-                {
-                    XmlAttribute clsName = clsOld.Attributes[cXML_ATB_NAME];
-                    if (clsName != null && clsName.Value == clsPackage.strName)
-                    {
-                        clsRoot.RemoveChild(clsOld);
-                    }
-                }
+                removeNamed(clsRoot, MTPackageManager.cMODULE_TAG, clsPackage.strName);
                 foreach (MTModule clsModule in clsPackage.hstModules.Values)
                 {
                     clsRoot.AppendChild(clsDoc.ImportNode(clsModule.toXml(), true));
@@ -221,14 +214,7 @@ namespace ManagerTool.ManagerToolXML
                     clsDoc = createDocument(cXML_FIRMWARE_LIST_ROOT);
                 }
                 XmlElement clsRoot = clsDoc.DocumentElement;
-                foreach (XmlNode clsOld in clsRoot.SelectNodes(MTPackageManager.cPACKAGE_TAG))
-                {
-                    XmlAttribute clsName = clsOld.Attributes[cXML_ATB_NAME];
-                    if (clsName != null && clsName.Value == clsPackage.strName)
-                    {
-                        clsRoot.RemoveChild(clsOld);
-                    }
-                }
+                removeNamed(clsRoot, MTPackageManager.cPACKAGE_TAG, clsPackage.strName);
                 if (clsPackage.strBaseUrl == null)
                 {
                     clsPackage.strBaseUrl = string.Empty;
@@ -358,6 +344,19 @@ namespace ManagerTool.ManagerToolXML
         private static string getListFilePath(MTRepositoryManager clsRepository, string strFolder, string strFileName)
         {
             return Path.Combine(Path.Combine(clsRepository.strRepositoryPath, strFolder), strFileName);
+        }
+
+        /// <summary>Removes the strTag children of clsRoot whose name attribute is strName.</summary>
+        private static void removeNamed(XmlElement clsRoot, string strTag, string strName)
+        {
+            foreach (XmlNode clsOld in clsRoot.SelectNodes(strTag))
+            {
+                XmlAttribute clsName = clsOld.Attributes[cXML_ATB_NAME];
+                if (clsName != null && clsName.Value == strName)
+                {
+                    clsRoot.RemoveChild(clsOld);
+                }
+            }
         }
 
         private static XmlDocument createDocument(string strRoot)

@@ -1065,36 +1065,23 @@ namespace ManagerTool.Repository
         private void writeProfileToRS(MTProfileClass.Type enumType, string strKey)
         {
             string strPath = getProfilePath(enumType, strKey);
-            List<KeyValuePair<string, string>> lstParams = MTRepositoryServiceClient.Params(
-                "target", strKey, "profile", Convert.ToBase64String(File.ReadAllBytes(strPath)));
-            string strLockKey = enumType + "/" + strKey;
-            lock (_hstLockID)
-            {
-                string strLockID;
-                if (_hstLockID.TryGetValue(strLockKey, out strLockID))
-                {
-                    lstParams.Add(new KeyValuePair<string, string>("lockid", strLockID));
-                    _hstLockID.Remove(strLockKey);
-                }
-            }
-            int iResult;
-            try
-            {
-                getRSClient().Request("write_" + rsKind(enumType) + "_profile", 1, lstParams, out iResult);
-            }
-            catch (Exception ex)
-            {
-                throw new MTRepositoryServiceException(ex, Name);
-            }
-            if (iResult != MTRepositoryServiceClient.cRESULT_SUCCESS)
-            {
-                throw new MTRepositoryServiceException(Name);
-            }
+            sendLockedProfileCommand("write_" + rsKind(enumType) + "_profile", enumType, strKey,
+                MTRepositoryServiceClient.Params("target", strKey, "profile", Convert.ToBase64String(File.ReadAllBytes(strPath))));
         }
 
         private void deleteProfileInRS(MTProfileClass.Type enumType, string strKey)
         {
-            List<KeyValuePair<string, string>> lstParams = MTRepositoryServiceClient.Params("target", strKey);
+            sendLockedProfileCommand("delete_" + rsKind(enumType) + "_profile", enumType, strKey,
+                MTRepositoryServiceClient.Params("target", strKey));
+        }
+
+        /// <summary>
+        /// Sends a write or delete of a profile, with the lock ID of its locked read if one is held (used up
+        /// by it). A profile the service no longer has counts as done for a delete.
+        /// </summary>
+        private void sendLockedProfileCommand(string strCommand, MTProfileClass.Type enumType, string strKey,
+            List<KeyValuePair<string, string>> lstParams)
+        {
             string strLockKey = enumType + "/" + strKey;
             lock (_hstLockID)
             {
@@ -1108,7 +1095,7 @@ namespace ManagerTool.Repository
             int iResult;
             try
             {
-                getRSClient().Request("delete_" + rsKind(enumType) + "_profile", 1, lstParams, out iResult);
+                getRSClient().Request(strCommand, 1, lstParams, out iResult);
             }
             catch (Exception ex)
             {
