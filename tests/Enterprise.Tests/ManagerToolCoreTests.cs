@@ -239,11 +239,18 @@ namespace Enterprise.Tests
             authors.addUserProfile(cop);
             Assert.NotNull(InRepo(repo, typeof(MTUserProfile), u2));
 
-            // group edit (notes) with group apply passes the group on to its users
+            // the group's dialog saves a setting and new notes; group apply passes the chosen setting on to its users
+            gop = authors.getProfile(group, false);
+            var xml = new XmlDocument();
+            xml.Load(gop.GetProfileName());
+            xml.SelectSingleNode("Profile/AuthorInformation/Option").InnerXml = "<Microphone>1</Microphone>";
+            xml.Save(gop.GetProfileName());
+            if (repo.emRepositoryType == RepositoryType.ODMS_Service) repo.SetGroupProfileToRS(g1);
             gop = authors.getProfile(group, false);
             SetGroup(gop, g1, "second notes");
-            group = authors.UpdateGroupProfile(group, gop, new Hashtable());
+            group = authors.UpdateGroupProfile(group, gop, new Hashtable { { "Microphone", true } });
             Assert.Equal("second notes", InRepo(repo, typeof(MTGroupProfile), g1).clsGroupIdentifier.strNotes);
+            Assert.Contains("<Microphone>1</Microphone>", File.ReadAllText(authors.getProfile(authors.getLoUserProfile(u1), false).GetProfileName()));
 
             // rename the group: its member follows
             gop = authors.getProfile(group, false);
