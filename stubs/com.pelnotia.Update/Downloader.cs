@@ -3,7 +3,7 @@
 // DownloadEventHandler carry them. Only the members 006_ManagerTool calls.
 //   ProgressInitEvent     - the response came, MaxLength known (-1 when the server gives none)
 //   ProgressChangedEvent  - Percentage went up
-//   DownloadErrorEvent    - the download failed for good (args.Exception), followed by ProgressFinishedEvent
+//   DownloadErrorEvent    - the download failed for good (args.Exception; the file is removed), then ProgressFinishedEvent
 //   ProgressFinishedEvent - always last: done (Percentage 100), cancelled (below 100) or failed (args.Exception set)
 // Download returns when the download has ended; it does not throw for a failed download.
 using System;
@@ -123,6 +123,14 @@ namespace com.pelnotia.Update
 
             if (args.Exception != null && !_blnCancel)
             {
+                // what a failed download wrote is not the resource: it goes
+                try
+                {
+                    File.Delete(strFilePath);
+                }
+                catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException || ex is ArgumentException)
+                {
+                }
                 Raise(DownloadErrorEvent, args);
             }
             else

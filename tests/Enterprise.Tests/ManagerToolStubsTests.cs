@@ -243,10 +243,12 @@ namespace Enterprise.Tests
 
                 sbEvents.Length = 0;
                 intRequests = 0;
+                File.WriteAllText(Path.Combine(_strDir, "missing.xml"), "");   // as Path.GetTempFileName leaves it
                 clsDl.Download("http://127.0.0.1:" + intPort + "/missing.xml", Path.Combine(_strDir, "missing.xml"));
                 Assert.Equal("error finished", sbEvents.ToString());
                 Assert.IsType<WebException>(clsLast.Exception);
                 Assert.Equal(1, intRequests);   // an error answer is not asked again
+                Assert.False(File.Exists(Path.Combine(_strDir, "missing.xml")));
             }
             finally
             {
