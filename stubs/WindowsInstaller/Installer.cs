@@ -7,7 +7,8 @@
 // of this stand-in, which ApplyTransform reads back; a real .mst is refused with a COMException.
 // 006 creates the Installer with `new Installer()` of its own coclass declaration ManagerTool.Management.Installer;
 // with this stand-in that declaration is a class derived from WindowsInstaller.Installer.
-// Failures surface as COMException, as from the COM library.
+// Failures surface as COMException, as from the COM library. Its objects are plain managed objects, not COM
+// objects: Marshal.ReleaseComObject refuses them with an ArgumentException (Mono has no COM objects off Windows).
 using System;
 using System.Runtime.InteropServices;
 
