@@ -276,7 +276,9 @@ namespace Enterprise.Tests
             var cmd = new CmdData { blnRequest = false, strData = LAServiceFixture.Envelope("response", "query_reg_account", Acc("Alpha", 5999, DM, status)) };
             queue.GetType().GetMethod("Enqueue", new[] { typeof(CmdData) }).Invoke(queue, new object[] { cmd });
             var want = new[] { expected, "Beta:4002:01" }.Where(a => a != null).ToArray();
-            Assert.True(WaitFor(() => Accounts(fx.AccountFile).SequenceEqual(want)), string.Join(",", Accounts(fx.AccountFile)));
+            // The account file is read again only when the wait fails: the service may be writing it right now.
+            bool updated = WaitFor(() => Accounts(fx.AccountFile).SequenceEqual(want));
+            Assert.True(updated, updated ? "" : string.Join(",", Accounts(fx.AccountFile)));
         }
 
         [Theory]
