@@ -1,3 +1,4 @@
+extern alias LAC;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,10 +10,10 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
-using LicenseAccountConsole;
-using LicenseAccountConsole.Configuration;
-using LicenseAccountConsole.Configuration.XML;
-using ManagerTool.ManagerToolGUI;
+using LAC::LicenseAccountConsole;
+using LAC::LicenseAccountConsole.Configuration;
+using LAC::LicenseAccountConsole.Configuration.XML;
+using LAC::ManagerTool.ManagerToolGUI;
 using Microsoft.Win32;
 using Xunit;
 
