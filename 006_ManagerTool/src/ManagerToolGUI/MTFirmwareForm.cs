@@ -6,9 +6,8 @@ using System.IO;
 using System.Security;
 using System.Windows.Forms;
 using GlossaryLibrary;
-using GlossaryLibrary.OlyDataKeep;
+using static GlossaryLibrary.OlyDataKeep;
 using ManagerTool.Common;
-using ManagerTool.Common.CommData;
 using ManagerTool.Common.Wrap;
 using ManagerTool.Configuration;
 using ManagerTool.Management;
@@ -165,7 +164,7 @@ namespace ManagerTool.ManagerToolGUI
                         // downloaded, add it to the in-memory package, then write the package
                         // update XML.
                         subRepository.addPackageFile(subRepository.clsMTFirmwareManager.strPackageGroupName, _clsPackage, module, selectedFile);
-                        module.intState = MTModule.State.DownloadSuccess;
+                        module.intState = (int)MTModule.State.stateDownloadSuccessNonChoice;
                         subRepository.clsMTFirmwareManager.addModule(_clsPackage, module);
                         subRepository.addModuleToPackageUpdateXML(subRepository.clsMTFirmwareManager.strPackageGroupName,_clsPackage, module);
                     }
@@ -295,8 +294,8 @@ namespace ManagerTool.ManagerToolGUI
             // Downloading swaps in Cancel. Info is enabled only when the module has a description.
             switch (objMod.intState)
             {
-                case MTModule.State.LatestAvailable:
-                case MTModule.State.DownloadSuccess:
+                case (int)MTModule.State.stateDownloadSuccessChoice:
+                case (int)MTModule.State.stateDownloadSuccessNonChoice:
                     this.hstActionList[_MenuRemove].blnEnable = true;
                     this.hstActionList[_MenuDownload].blnEnable = false;
                     this.hstActionList[_MenuInfo].blnEnable = true;
@@ -310,8 +309,8 @@ namespace ManagerTool.ManagerToolGUI
                     }
                     break;
 
-                case MTModule.State.Published:
-                case MTModule.State.DownloadError:
+                case (int)MTModule.State.stateNonDownload:
+                case (int)MTModule.State.stateDownloadFailure:
                     this.hstActionList[_MenuRemove].blnEnable = false;
                     this.hstActionList[_MenuDownload].blnEnable = true;
                     if (!string.IsNullOrEmpty(objMod.strDescription))
@@ -324,7 +323,7 @@ namespace ManagerTool.ManagerToolGUI
                     }
                     break;
 
-                case MTModule.State.Downloading:
+                case (int)MTModule.State.stateDownloadNow:
                     if (!string.IsNullOrEmpty(objMod.strDescription))
                     {
                         this.hstActionList[_MenuInfo].blnEnable = true;
@@ -379,14 +378,14 @@ namespace ManagerTool.ManagerToolGUI
                 {
                     listModule.Items.Clear();
                     //チェックボックスの設定
-                    this.chkAutoDownload.Checked = package.intAutoDownload == MTPackage.AutoDownload.AutoDownloadOn;
+                    this.chkAutoDownload.Checked = package.intAutoDownload == (int)MTPackage.AutoDownload.downloadEnable;
 
                     var enumerator = package.hstModules.GetEnumerator();
                     while (enumerator.MoveNext())
                     {
                         objMod = (MTModule)enumerator.Value;
                         // Modules marked Disabled by checkOldModule are not listed.
-                        if (objMod.intState == MTModule.State.Disabled)
+                        if (objMod.intState == (int)MTModule.State.stateRemove)
                             continue;
                         var item = new ListViewItem();
                         //全部再描画する際に通るように こうしておかないと リスト内のアプリ更新時に再描画できない
@@ -444,7 +443,7 @@ namespace ManagerTool.ManagerToolGUI
                 {
                     //自動ダウンロードの設定を変えた場合
                     //チェックボックスの設定
-                    this.chkAutoDownload.Checked = package.intAutoDownload == MTPackage.AutoDownload.AutoDownloadOn;
+                    this.chkAutoDownload.Checked = package.intAutoDownload == (int)MTPackage.AutoDownload.downloadEnable;
                 }
             }
             catch (NullReferenceException e)
@@ -665,16 +664,16 @@ namespace ManagerTool.ManagerToolGUI
                 return;
             }
             //未ダウンロード、ダウンロード中、ダウンロード失敗時は公開先を選択できないようにする
-            if (objMod.intState == MTModule.State.Published ||
-                objMod.intState == MTModule.State.Downloading ||
-                objMod.intState == MTModule.State.DownloadError)
+            if (objMod.intState == (int)MTModule.State.stateNonDownload ||
+                objMod.intState == (int)MTModule.State.stateDownloadNow ||
+                objMod.intState == (int)MTModule.State.stateDownloadFailure)
             {
                 this.treePublish.BackColor = System.Drawing.Color.Gray;
                 return;
             }
             // pubNone and pubManager have nothing to show here. Authors and typists are tested as
             // separate flags, so both groups can be listed.
-            if (objMod.intPubUser == MTModule.PubUserKind.pubNone ||
+            if (objMod.intPubUser == MTModule.PubUserKind.pubNon ||
                 objMod.intPubUser == MTModule.PubUserKind.pubManager)
             {
                 this.treePublish.BackColor = System.Drawing.Color.Gray;
@@ -721,7 +720,7 @@ namespace ManagerTool.ManagerToolGUI
                     MTModule module = module_kvp.Value;
                     if (userlist.Count == iUserIndex && userlist.Count != 0)
                     {
-                        module.intState = MTModule.State.Disabled;
+                        module.intState = (int)MTModule.State.stateRemove;
                     }
                     if (module.hstPublishInfo.Count != 0)
                     {
@@ -781,7 +780,7 @@ namespace ManagerTool.ManagerToolGUI
                         {
                             //do nothing
                         }
-                        mod.intState = MTModule.State.Published;
+                        mod.intState = (int)MTModule.State.stateNonDownload;
                         this.stopTimer(mod);
                     }
                 }
@@ -1205,7 +1204,7 @@ namespace ManagerTool.ManagerToolGUI
             {
                 MTDownloadEventArgs obj = (MTDownloadEventArgs)e;
 
-                obj.Module.intState = MTModule.State.Downloading;
+                obj.Module.intState = (int)MTModule.State.stateDownloadNow;
 
                 // The first module of a new batch resets the completion flag, starts the status
                 // animation and clears the modules cancelled in the previous batch.
@@ -1248,7 +1247,7 @@ namespace ManagerTool.ManagerToolGUI
                 {
                     _aryDownloadModule.Remove(obj.Module);
 
-                    obj.Module.intState = MTModule.State.DownloadSuccess;
+                    obj.Module.intState = (int)MTModule.State.stateDownloadSuccessNonChoice;
                     //ダウンロード終了後にフォームの表示を到達可に切り替える
                     MTModule objSelect = null;
                     if (this.Visible)
@@ -1301,7 +1300,7 @@ namespace ManagerTool.ManagerToolGUI
                     _aryCancelModule.Remove(obj.Module);
                     _aryCanceledModule.Add(obj.Module);
 
-                    obj.Module.intState = MTModule.State.Published;
+                    obj.Module.intState = (int)MTModule.State.stateNonDownload;
                     finishDownload();
                 }
             };
@@ -1337,7 +1336,7 @@ namespace ManagerTool.ManagerToolGUI
                     if (_aryDownloadModule.Contains(updException.Downloader.Module))
                     {
                         _aryDownloadModule.Remove(updException.Downloader.Module);
-                        updException.Downloader.Module.intState = MTModule.State.DownloadError;
+                        updException.Downloader.Module.intState = (int)MTModule.State.stateDownloadFailure;
                     }
                 }
                 // The message is chosen by the exact runtime type of the exception, so a derived
