@@ -817,7 +817,7 @@ namespace ManagerTool.ManagerToolGUI
 
                 DSSOutputlog(this.ToString(), "MTMainForm", "■■■時間計測開始地点A■■■");
                 int intResult = getAccessRepository();
-                if (MTConfiguration.getInstance().clsOption.intBackgroundRun != MTOptionConfiguration.BackGround.None)
+                if (MTConfiguration.getInstance().clsOption.intBackgroundRun != MTOptionConfiguration.BackGround.Off)
                 {
                     _blnBGRepository = false;
                 }
@@ -2361,7 +2361,7 @@ namespace ManagerTool.ManagerToolGUI
             ShellLink lnkFile = new ShellLink();
             lnkFile.TargetPath = myPath;
             lnkFile.WorkingDirectory = Path.GetDirectoryName(myPath);
-            lnkFile.DisplayMode = ShellLink.ldm.Normal;
+            lnkFile.DisplayMode = 1;    // SW_SHOWNORMAL
             lnkFile.Save(strShortcutPath);
         }
 

@@ -472,6 +472,13 @@ namespace ManagerTool.ManagerToolGUI
             {
                 _strSysLanguage = strLang;
             }
+        }
+
+        /// <summary>
+        /// モジュール一覧の列見出しをグロッサリの文言にします
+        /// </summary>
+        protected void initListView()
+        {
             colName.Text = _ColmnName;
             colVersion.Text = _ColmnVersion;
         }

@@ -58,8 +58,10 @@ namespace ManagerTool.ManagerToolGUI
             }
             textSet();
             initializeActionElems();
+            initListView();
 
-            _objTaskIcon = Properties.Resources.TaskSoftware;
+            // アイコン画像は無いので空の画像(タスクバーの大きさ)
+            _objTaskIcon = new Bitmap(80, 60);
             _blnEnable = false;
             _intContextID = cHELP_SOFT_CONTEXT_ID;
 
@@ -403,7 +405,7 @@ namespace ManagerTool.ManagerToolGUI
 
         protected override MTPackageUpdateThread GetPackageUpdateThread(MTRepositoryManager repository)
         {
-            return repository.clsMTSoftwareUpdateThread;
+            return getSoftwareUpdateThread(repository);
         }
 
         public override void dispose()
@@ -509,7 +511,7 @@ namespace ManagerTool.ManagerToolGUI
             addAction(_MenuRemove, this.cmdRemove, Properties.Resources.PackageRemove, true);
             _hstActionList.Add((intCounter++).ToString(), MTTaskActionElem.Separator);
             addAction(_MenuInfo, this.cmdProperty, Properties.Resources.Infomation, true);
-            addAction(_MenuCustom, this.cmdCustom, Properties.Resources.Custom, true);
+            addAction(_MenuCustom, this.cmdCustom, new Bitmap(22, 22), true);
         }
 
         private void addAction(string strName, MTTaskActionElem.dlgActionDelg action, Image icon, bool blnVisible)
@@ -568,7 +570,6 @@ namespace ManagerTool.ManagerToolGUI
             rGLS_DLG_ERR_INVALID_MSI_FILE = olyApi.GetDataString(1153);
             rGLS_DLG_ERR_NO_REPO_FOR_MSI = olyApi.GetDataString(1154);
             rGLS_DLG_ERR_CUSTOM_NOT_SUPPORTED = olyApi.GetDataString(1317);
-            initGlossary();
         }
         #endregion
 
