@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.Windows.Forms;
 using GlossaryLibrary;
-using OptionManager;
 using ManagerTool.Configuration;
 using ManagerTool.Properties;
 
@@ -265,7 +264,7 @@ namespace ManagerTool.ManagerToolGUI
 			AppUserInfo.SetResult setResult = _appUserInfo.Set(loginID,newPassIn);
 			
 			// ユーザが入力した情報の検査
-			if(setResult == AppUserInfo.SetResult.SetOK)
+			if(setResult == AppUserInfo.SetResult.SetSuccess)
 			{
 				// ユーザが入力した情報で、管理者権限のあるものかどうか
 				if (_appUserList.LogonAuth(_appUserInfo.UserName, _appUserInfo.Password) == true)

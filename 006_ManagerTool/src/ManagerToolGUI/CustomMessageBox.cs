@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using GlossaryLibrary;
 using ManagerTool.Configuration;
 using ManagerTool.Properties;
-using OptionManager;
 
 
 namespace ManagerTool.ManagerToolGUI

@@ -156,7 +156,7 @@ namespace ManagerTool.ManagerToolGUI
             bool err = false;
 
             AppUserInfo.SetResult res = _appUserInfo.Set(strUserName, strSetPassword);
-            if (res == AppUserInfo.SetResult.Done)
+            if (res == AppUserInfo.SetResult.SetSuccess)
             {
                 // ログオンIDの重複チェック
                 bool errDplLogin = false;

@@ -2,7 +2,6 @@ using System;
 using Microsoft.Win32;
 using System.Windows.Forms;
 using System.Security.Principal;
-using ManagerTool.Common.Code;
 using ManagerTool.Properties;
 
 namespace ManagerTool.ManagerToolGUI

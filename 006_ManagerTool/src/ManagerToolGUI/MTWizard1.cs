@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.IO;
 using ManagerTool.Common;
-using ManagerTool.CommonGUI;
 using ManagerTool.Common.Wrap;
 using System.IO.Pipes;
 

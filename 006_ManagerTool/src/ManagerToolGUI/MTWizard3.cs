@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Windows.Forms;
-using Gloss = Glossary.Glossary;
 using ManagerTool.Common.Wrap;
 
 namespace ManagerTool.ManagerToolGUI

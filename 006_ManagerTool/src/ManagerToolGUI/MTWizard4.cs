@@ -7,7 +7,6 @@ using System.Text;
 using System.Windows.Forms;
 using ManagerTool.Common;
 using ManagerTool.Common.Wrap;
-using ManagerTool.ManagerWeb;
 
 
 namespace ManagerTool.ManagerToolGUI
@@ -25,6 +24,15 @@ namespace ManagerTool.ManagerToolGUI
         /// R6専用グループ内コントロール移動量
         /// </summary>
         private const int CONTROL_MOVE_TO_LEFT = 5;
+
+        /// <summary>
+        /// imgIcoの画像インデックス（インストールする／しない）
+        /// </summary>
+        private enum enumImageIndex
+        {
+            Install = 0,
+            NotInstall = 1,
+        }
 
         /// <summary>
         /// グローバル配列[Key=機能コード;Value=ツリーノード]
@@ -71,16 +79,16 @@ namespace ManagerTool.ManagerToolGUI
             this.Language = strLang;
             initText();
             //タイトル表記
-            this.SetTopName(Gloss.GetDataString((int)Gloss.GlossID.ManagerTool_Wizard4_Title));
+            this.SetTopName(Gloss.GetDataString(1285));
             //展開ノード領域テキスト
-            lblExp1.Text = Gloss.GetDataString((int)Gloss.GlossID.ManagerTool_Wizard4_Label1);
+            lblExp1.Text = Gloss.GetDataString(1286);
             //コンテキストメニューテキスト
-            inst.Text = Gloss.GetDataString((int)Gloss.GlossID.ManagerTool_Wizard4_ToolStripMenuItem1);
-            notinst.Text = Gloss.GetDataString((int)Gloss.GlossID.ManagerTool_Wizard4_ToolStripMenuItem2);
-            grpExp1.Text = Gloss.GetDataString((int)Gloss.GlossID.ManagerTool_Wizard4_GroupBox1);
-            grpExp2.Text = Gloss.GetDataString((int)Gloss.GlossID.ManagerTool_Wizard4_GroupBox2);
-            lblExp3.Text = Gloss.GetDataString((int)Gloss.GlossID.ManagerTool_Wizard4_Label3);
-            lblExp2.Text = Gloss.GetDataString((int)Gloss.GlossID.ManagerTool_Wizard4_Label2);
+            inst.Text = Gloss.GetDataString(1291);
+            notinst.Text = Gloss.GetDataString(1292);
+            grpExp1.Text = Gloss.GetDataString(1287);
+            grpExp2.Text = Gloss.GetDataString(1288);
+            lblExp3.Text = Gloss.GetDataString(1290);
+            lblExp2.Text = Gloss.GetDataString(1289);
 
             //R6の場合はレイアウトを調整
             if ((clsRepository.emRepositoryVer == RepositoryVer.VER_R6))
@@ -94,7 +102,7 @@ namespace ManagerTool.ManagerToolGUI
                 // Switches the top-level name so the menu handlers recognize the R6 root node.
                 _strTopLevelModuleName = ODMS_MODULE_NAME;
                 //展開ノード領域テキスト
-                lblExp1.Text = Gloss.GetDataString((int)Gloss.GlossID.DDSMTOOL_R6_INSTALL_TOP_R6);
+                lblExp1.Text = Gloss.GetDataString(1279);
                 lblExp1.Left -= CONTROL_MOVE_TO_LEFT;
                 trvComponent.Left -= CONTROL_MOVE_TO_LEFT;
             }
@@ -522,8 +530,8 @@ namespace ManagerTool.ManagerToolGUI
         /// <param name="e"></param>
         private void btnCan_Click(object sender, EventArgs e)
         {
-            string strMessage = Gloss.GetDataString((int)Gloss.GlossID.ManagerTool_Wizard4_Message1);
-            string strMessageTitle = Gloss.GetDataString((int)Gloss.GlossID.ManagerTool_Common_MessageBox_Title);
+            string strMessage = Gloss.GetDataString(1323);
+            string strMessageTitle = Gloss.GetDataString(1254);
 
             if (MessageBox.Show(strMessage,
                 strMessageTitle,

@@ -54,7 +54,6 @@ namespace ManagerTool.ManagerToolGUI
 		/// <summary>
 		/// Button codes sent by the pages shown here: 0 for cancel, 1 or 2 for next, -1 for back.
 		/// </summary>
-		public delegate void btnNextFormEventHandler(Point objWindowPos,int intBTN); 
 		protected btnNextFormEventHandler _dgtbtnNextForm;
 		public event btnNextFormEventHandler btnNextForm 
 		{ 
@@ -62,7 +61,6 @@ namespace ManagerTool.ManagerToolGUI
 			remove{_dgtbtnNextForm -= value;}
 		}
 
-		public delegate void frmEndEventHandler(bool blnReboot);
 		protected frmEndEventHandler _dgtfrmEnd;
 		public event frmEndEventHandler frmEnd 
 		{ 
@@ -70,7 +68,6 @@ namespace ManagerTool.ManagerToolGUI
 			remove{_dgtfrmEnd -= value;}
 		}
 
-		public delegate string GetFilePathEventHandler();
 		protected GetFilePathEventHandler _dgtGetFilePath;
 		public event GetFilePathEventHandler GetFilePath 
 		{ 
@@ -78,7 +75,6 @@ namespace ManagerTool.ManagerToolGUI
 			remove{_dgtGetFilePath -= value;}
 		}
 
-		public delegate void frmDispSettingEventHandler(int insIndex,int intControl,Size objMaxRange);
 		protected frmDispSettingEventHandler  _dgtfrmDispSetting;
 		public event frmDispSettingEventHandler frmDispSetting
 		{ 
@@ -86,7 +82,6 @@ namespace ManagerTool.ManagerToolGUI
 			remove{_dgtfrmDispSetting -= value;}
 		}
 
-		public delegate void ProfileManagementEventHandler(bool bLocal);
 		protected ProfileManagementEventHandler _dgtProfileLocal;
 		public event ProfileManagementEventHandler ProfileLocal
 		{ 

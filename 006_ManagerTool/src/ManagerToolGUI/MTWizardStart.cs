@@ -5,8 +5,6 @@ namespace ManagerTool.ManagerToolGUI
 	using System.Drawing;
 	using System.Windows.Forms;
 
-	using BaseGUI;
-	using BaseLogic;
 	using ManagerTool.Common.Wrap;
 	using ManagerTool.Properties;
 

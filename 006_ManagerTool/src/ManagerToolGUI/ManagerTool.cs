@@ -4,10 +4,8 @@ using DateTime = System.DateTime;
 using Diagnostics = System.Diagnostics;
 
 // Option Manager決め打ちをなくす場合に利用
-using OptionManager;
 using OptionDialog;
 // Option Manager決め打ち対応版を利用
-using OptionManagerR5;
 using OptionDialogR5;
 
 namespace ManagerTool.ManagerToolGUI
@@ -15,7 +13,7 @@ namespace ManagerTool.ManagerToolGUI
 	/// <summary>
 	/// String resource IDs used by the application.
 	/// </summary>
-	public class ManagerTool
+	public class ManagerToolIDS
 	{
 		#region Constant value string ID defined to string resource.
 		// アプリケーション名称

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using DSS.ManagerTool.Common;
 using MTOptionBaseForm = OptionDialog.OptionBaseForm;
 using MTOptionBaseFormR5 = OptionDialogR5.OptionBaseForm;
 using MTOptionManager = ManagerTool.Common.Wrap.OptionManager;
