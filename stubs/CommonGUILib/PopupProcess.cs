@@ -1,12 +1,12 @@
-// Stand-in for DSS.CommonGUILib.PopupProcess (outside code: the maker's common GUI library). A small
-// borderless "please wait" window with an animation picture and a message, as MTMainForm uses it while
-// it waits for downloads to end on exit. Only the members the callers use.
+// Stand-in for DSS.CommonGUILib.PopupProcess (outside code, the maker's GUI library): a small borderless
+// window with a picture and a message that a program shows while it is busy (006's MTMainForm shows it
+// while it waits for its threads to end). Written from its callers: SetLocationCenter, ProcessMessage,
+// PictureBoxImage.
 using System.Drawing;
 using System.Windows.Forms;
 
 namespace DSS.CommonGUILib
 {
-    /// <summary>A borderless window that shows a picture and a message while something runs.</summary>
     public class PopupProcess : Form
     {
         private readonly PictureBox _picture = new PictureBox();
@@ -36,17 +36,18 @@ namespace DSS.CommonGUILib
             set { _message.Text = value; }
         }
 
-        /// <summary>The (animated) picture.</summary>
+        /// <summary>The (animated) picture shown at the left.</summary>
         public Image PictureBoxImage
         {
             get { return _picture.Image; }
             set { _picture.Image = value; }
         }
 
-        /// <summary>Places the window at the centre of the owner form.</summary>
+        /// <summary>Places the popup at the centre of the given window.</summary>
         public void SetLocationCenter(Form owner)
         {
-            Location = new Point(owner.Left + (owner.Width - Width) / 2, owner.Top + (owner.Height - Height) / 2);
+            Rectangle r = owner.Bounds;
+            Location = new Point(r.Left + (r.Width - Width) / 2, r.Top + (r.Height - Height) / 2);
         }
     }
 }
