@@ -1257,6 +1257,8 @@ namespace ManagerTool.ManagerToolGUI
                 btnCancel.Text = _strCancel;
                 btnCancel.SetBounds(217, 264, 75, 26);
                 btnCancel.DialogResult = DialogResult.Cancel;
+                // the selection is read before the dialog closes (its tree forgets it with its window)
+                string strSelected = null;
                 btnMove.Click += delegate
                 {
                     if (tree.SelectedNode == null)
@@ -1264,6 +1266,7 @@ namespace ManagerTool.ManagerToolGUI
                         showDialog(_strErrNoTargetGroup, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                         return;
                     }
+                    strSelected = tree.SelectedNode.Name;
                     dlg.DialogResult = DialogResult.OK;
                 };
                 dlg.Controls.AddRange(new Control[] { lbl, tree, btnMove, btnCancel });
@@ -1273,7 +1276,7 @@ namespace ManagerTool.ManagerToolGUI
                 {
                     return false;
                 }
-                strTarget = tree.SelectedNode.Name;
+                strTarget = strSelected;
                 return true;
             }
         }

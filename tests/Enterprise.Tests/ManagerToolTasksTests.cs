@@ -1,0 +1,456 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Threading;
+using System.Windows.Forms;
+using GlossaryLibrary;
+using ManagerTool.Configuration;
+using ManagerTool.Management;
+using ManagerTool.ManagerToolXML;
+using ManagerTool.ManagerToolGUI;
+using ManagerTool.Module;
+using ManagerTool.Repository;
+using ManagerTool.Update;
+using ManagerTool.User;
+using Xunit;
+
+namespace Enterprise.Tests
+{
+    /// <summary>
+    /// The System Configuration Program's task jobs, each started from just behind the licence check: the main form is
+    /// built as its constructor builds it after licenseCheck (which stays in force and is never passed), on the folder
+    /// repository and the Repository Service of ManagerToolFixture. Every test runs on a UI thread of its own; the modal
+    /// dialogs it opens are answered in turn (an unexpected one is cancelled and fails the test), so none can hang.
+    /// </summary>
+    [Collection("ManagerTool")]
+    public class ManagerToolTasksTests
+    {
+        const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+        readonly ManagerToolFixture fx;
+        public ManagerToolTasksTests(ManagerToolFixture fixture) { fx = fixture; }
+
+        // ---- reflection and glossary helpers ----
+        static FieldInfo Field(Type t, string name)
+        {
+            for (; t != null; t = t.BaseType) { var f = t.GetField(name, Any); if (f != null) return f; }
+            throw new MissingFieldException(name);
+        }
+        static T Get<T>(object o, string name) { return (T)Field(o.GetType(), name).GetValue(o); }
+        static void Set(object o, string name, object value) { Field(o.GetType(), name).SetValue(o, value); }
+        static object Call(object o, string name, params object[] args)
+        {
+            for (Type t = o.GetType(); t != null; t = t.BaseType)
+            {
+                var m = t.GetMethods(Any).FirstOrDefault(x => x.Name == name && x.GetParameters().Length == args.Length);
+                if (m != null) return m.Invoke(o, args);
+            }
+            throw new MissingMethodException(name);
+        }
+        static string Gloss(int id)
+        {
+            api gloss = new OlyDataEscCodeCnv();
+            gloss.OlyCreateGlossInstance("ManagerTool", "ENU");
+            return gloss.GetDataString(id);
+        }
+
+        /// <summary>
+        /// The main form as MTMainForm() leaves it when licenseCheck lets it on: the same steps in the same order
+        /// (InitializeComponent, the glossary texts, then everything after the check), with no licence check made.
+        /// </summary>
+        static MTMainForm BehindTheLicenceCheck()
+        {
+            var form = (MTMainForm)FormatterServices.GetUninitializedObject(typeof(MTMainForm));
+            typeof(Form).GetConstructor(Type.EmptyTypes).Invoke(form, null);
+            // MTMainForm's field initialisers
+            Set(form, "_hstManageTaskList", new Dictionary<string, IMTManagerTask>());
+            Set(form, "_aryTaskMenuControls", new Dictionary<string, ToolStripMenuItem>());
+            Set(form, "_blnDispMode", true);
+            Set(form, "_sizeWindowsFormSize", new Size(800, 600));
+            Set(form, "_hstRepoProgressValue", new Dictionary<string, int>());
+            Set(form, "_stpProgressBar", new ToolStripProgressBar());
+            Set(form, "_stpRepoProgressBar", new ToolStripProgressBar());
+            Set(form, "_stpLabel", new ToolStripLabel());
+            Set(form, "objRepoProgressLock", new object());
+            foreach (var f in typeof(MTMainForm).GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.FieldType == typeof(string)))
+                f.SetValue(form, string.Empty);
+            Call(form, "InitializeComponent");
+            Call(form, "initTextByGloss");
+            // licenseCheck() stands here. After it: no application login is set up, which the constructor takes
+            // as the administrator; the repositories were read by the fixture as the constructor reads them.
+            Assert.False(new AppUserList(@"CLSID\{4762527D-52FB-4078-8D1C-F6F2951A61C1}\ProgID").IsNeedAuth());
+            Set(form, "_appLoginUser", "Admin");
+            Call(form, "getAccessRepository");
+            Call(form, "initializeFormLayout");
+            Call(form, "CreateHandle");
+            Call(form, "initialManagementTask");
+            Call(form, "initialTimerThread");
+            Call(form, "reflectWindowConfiguration", MTConfiguration.getInstance().clsWindow);
+            Call(form, "reflectConfiguration", null, MTConfiguration.getInstance().clsOption);
+            Call(form, "initMDIChild", form, EventArgs.Empty);
+            return form;
+        }
+
+        /// <summary>Closes the program as File / Exit does, then gives the repositories fresh threads for the next start.</summary>
+        void Exit(MTMainForm form)
+        {
+            if (!form.IsDisposed) Get<ToolStripMenuItem>(form, "exitToolStripMenuItem").PerformClick();
+            // while a repository check runs, the program waits for it and closes when it ends
+            Assert.True(WaitFor(() => form.IsDisposed), "the program did not end");
+            // what a new process would start without: the update threads left registered
+            MTUpdateManager updates = MTUpdateManager.getInstance();
+            foreach (var thread in updates.hstUpdateThreads.ToList())
+            {
+                thread.Value.stopAutoUpdate();
+                updates.RemoveUpdateThread(thread.Key);
+            }
+            foreach (MTRepositoryManager repo in MTRepositoryManagers.GetAllRepositoryManager())
+            {
+                repo.clsRepoWatchThread = null;
+                repo.Initialize();
+                if (repo.emRepositoryType == RepositoryType.ODMS_Service) repo.InitialRepositoryService(false);
+            }
+        }
+
+        /// <summary>
+        /// Runs body with a main form just behind the licence check on a UI thread of its own, then exits the program.
+        /// Each dialog that opens meanwhile goes to the next answer; the texts of all dialogs are returned.
+        /// </summary>
+        List<string> WithMainForm(Action<MTMainForm> body, params Action<Form>[] answers)
+        {
+            // the program saves its configuration (a machine-wide file) when it ends: put it back afterwards
+            string confFile = MTManagerToolXML.convAbsoluteFilePath("ManagerToolCommonConfig.xml");
+            byte[] conf = File.Exists(confFile) ? File.ReadAllBytes(confFile) : null;
+            try { return WithMainFormOnUiThread(body, answers); }
+            finally
+            {
+                if (conf != null) File.WriteAllBytes(confFile, conf); else File.Delete(confFile);
+                typeof(MTConfiguration).GetField("_clsConfiguration", Any).SetValue(null, null);
+                MTConfiguration.getInstance().clsOther.dtmPackageLastUpdate = new ManagerTool.Common.MTDTMClass();
+            }
+        }
+
+        List<string> WithMainFormOnUiThread(Action<MTMainForm> body, Action<Form>[] answers)
+        {
+            var texts = new List<string>();
+            Exception error = null;
+            var ui = new Thread(() =>
+            {
+                var handled = new HashSet<Form>();
+                int next = 0;
+                var timer = new System.Windows.Forms.Timer { Interval = 100 };
+                timer.Tick += delegate
+                {
+                    foreach (Form dlg in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && !handled.Contains(f)).ToList())
+                    {
+                        handled.Add(dlg);
+                        texts.Add(DialogText(dlg));
+                        // answered from the message loop, not from this tick: an answer may open a dialog of its own
+                        Action<Form> answer = next < answers.Length ? answers[next++]
+                            : d => { texts.Add("unexpected"); d.DialogResult = DialogResult.Cancel; };
+                        dlg.BeginInvoke((MethodInvoker)(() => answer(dlg)));
+                    }
+                };
+                try
+                {
+                    timer.Start();
+                    MTMainForm form = BehindTheLicenceCheck();
+                    try { body(form); }
+                    finally { Exit(form); }
+                }
+                catch (Exception e) { error = e; }
+                finally { timer.Dispose(); }
+            });
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            Assert.True(ui.Join(120000), "the UI thread hangs");
+            if (error != null) throw new Exception("UI thread: " + error, error);
+            Assert.DoesNotContain("unexpected", texts);
+            return texts;
+        }
+
+        static string DialogText(Form dlg)
+        {
+            FieldInfo f = dlg.GetType().GetField("msgbox_text", Any);   // Mono's MessageBox form
+            return f != null ? (string)f.GetValue(dlg) : dlg.Text;
+        }
+
+        static Action<Form> Answer(DialogResult result) { return dlg => dlg.DialogResult = result; }
+
+        /// <summary>Pumps messages until cond holds (or 20 s pass).</summary>
+        static bool WaitFor(Func<bool> cond)
+        {
+            for (int i = 0; i < 400 && !cond(); i++) { Application.DoEvents(); Thread.Sleep(50); }
+            return cond();
+        }
+
+        static T Task<T>(MTMainForm form) where T : class
+        {
+            return Get<Dictionary<string, IMTManagerTask>>(form, "_hstManageTaskList").Values.OfType<T>().Single();
+        }
+
+        /// <summary>Switches to the task as its task bar button does and runs an action as the Action menu does.</summary>
+        static void Activate(MTMainForm form, IMTManagerTask task)
+        {
+            Get<ToolStrip>(form, "stpTaskBar").Items[task.strTaskName].PerformClick();
+            Application.DoEvents();
+        }
+        static void Action(MTMainForm form, int glossId)
+        {
+            string name = Gloss(glossId);
+            ToolStripItem item = Get<ToolStripMenuItem>(form, "actionToolStripMenuItem").DropDownItems.Cast<ToolStripItem>().Single(i => i.Name == name);
+            Assert.True(item.Enabled, name + " is not enabled");
+            item.PerformClick();
+            Application.DoEvents();
+        }
+        /// <summary>What the user form drags (MTDragDropItem: a list item under a tree node, or a tree node).</summary>
+        static object Drag(params object[] args)
+        {
+            return Activator.CreateInstance(typeof(MTUserForm).Assembly.GetType("ManagerTool.ManagerToolGUI.MTDragDropItem"), args);
+        }
+        static DragDropEffects Effect(object drag, TreeNode target)
+        {
+            return (DragDropEffects)typeof(MTUserForm).GetMethod("dropEffect", Any).Invoke(null, new[] { drag, target });
+        }
+        /// <summary>The user list's row of a logon ID (group rows have no further columns).</summary>
+        static ListViewItem Row(ListView list, string login)
+        {
+            return list.Items.Cast<ListViewItem>().Single(i => i.SubItems.Count > 1 && i.SubItems[1].Text == login);
+        }
+        static bool Enabled(IMTManagerTask task, int glossId) { return task.hstActionList[Gloss(glossId)].blnEnable; }
+
+        static TreeNode Node(TreeView tree, params string[] path)
+        {
+            TreeNodeCollection nodes = tree.Nodes;
+            TreeNode node = null;
+            foreach (string name in path) { node = nodes.Cast<TreeNode>().Single(n => n.Name == name); nodes = node.Nodes; }
+            return node;
+        }
+
+        string Run() { return Guid.NewGuid().ToString("N").Substring(0, 6); }
+
+        static MTGroupProfile NewGroup(MTUserManager mgr, string name)
+        {
+            string p;
+            var op = mgr.getDefaultProfile(string.Empty, MTProfileClass.Type.Group, out p);
+            op.GetCfgIdAuthorIdentifier();
+            op.clsR6._clsCfgIdAuthorIdentifier.strGroupName = name;
+            op.SetCfgIdAuthorIdentifier();
+            op.Save();
+            return mgr.addGroupProfile(op);
+        }
+        static MTUserProfile NewUser(MTUserManager mgr, string login)
+        {
+            string p;
+            var op = mgr.getDefaultProfile(string.Empty, MTProfileClass.Type.User, out p);
+            op.GetCfgIdAuthorIdentifier();
+            op.SetUserProperty(new OptionDialog.UserProperty { UserName = login, FirstName = "F" + login }, ManagerTool.Common.Wrap.ProfileType.Author);
+            return mgr.addUserProfile(op);
+        }
+
+        // ================= the start and the main window =================
+
+        [Fact]
+        public void TasksAreJoinedSwitchedAndTheViewsToggle()
+        {
+            WithMainForm(form =>
+            {
+                ToolStrip taskBar = Get<ToolStrip>(form, "stpTaskBar");
+                Assert.Equal(new[] { Gloss(1037), Gloss(1038), Gloss(1039) },
+                    taskBar.Items.OfType<ToolStripButton>().Select(b => b.Name).ToArray());
+                foreach (IMTManagerTask task in new IMTManagerTask[] { Task<MTSoftwareForm>(form), Task<MTFirmwareForm>(form), Task<MTUserForm>(form) })
+                {
+                    Activate(form, task);
+                    Assert.True(((ToolStripButton)taskBar.Items[task.strTaskName]).Checked);
+                    Assert.True(((Form)task).Visible);
+                    // the Action menu holds the task's actions
+                    var names = Get<ToolStripMenuItem>(form, "actionToolStripMenuItem").DropDownItems.OfType<ToolStripMenuItem>().Select(i => i.Name);
+                    Assert.Equal(task.hstActionList.Values.Where(a => a.blnVisible && !a.isSeparate()).Select(a => a.strActionName), names);
+                }
+                Assert.False(((Form)Task<MTSoftwareForm>(form)).Visible);
+                foreach (var pair in new[] { Tuple.Create("toolBarToolStripMenuItem", "stpActionBar"), Tuple.Create("statusBarToolStripMenuItem", "stpStatus"), Tuple.Create("taskBarToolStripMenuItem", "stpTaskBar") })
+                {
+                    Get<ToolStripMenuItem>(form, pair.Item1).PerformClick();
+                    Assert.False(Get<Control>(form, pair.Item2).Visible);
+                    Get<ToolStripMenuItem>(form, pair.Item1).PerformClick();
+                    Assert.True(Get<Control>(form, pair.Item2).Visible);
+                }
+            });
+        }
+
+        [Fact]
+        public void TrayKeepsTheProgramAndExitEndsIt()
+        {
+            MTConfiguration.getInstance().clsOption.intBackgroundRun = MTOptionConfiguration.BackGround.On;
+            WithMainForm(form =>
+                {
+                    Assert.True(Get<NotifyIcon>(form, "ntfyTaskIcon").Visible, "tray icon");
+                    form.Close();                           // the window's close button: only hidden, into the tray
+                    Assert.False(form.Visible, "hidden");
+                    Assert.False(form.IsDisposed, "kept");
+                    Call(form, "ntfyTaskIcon_MouseDoubleClick", form, new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0));
+                    Assert.True(form.Visible, "shown again");
+                    Get<ToolStripMenuItem>(form, "titmExitToolStripMenuItem").PerformClick();
+                    Assert.True(WaitFor(() => form.IsDisposed), "ended");
+                    Assert.All(MTRepositoryManagers.GetAllRepositoryManager(), r => Assert.Null(r.clsRepoWatchThread));
+                    Assert.Empty(MTUpdateManager.getInstance().hstUpdateThreads.Keys.Where(k => k.StartsWith("Firmware") || k.StartsWith("Software")));
+                });
+        }
+
+        [Fact]
+        public void HelpSecurityAndCheckForUpdatesOpenTheirDialogs()
+        {
+            var texts = WithMainForm(form =>
+            {
+                Get<ToolStripMenuItem>(form, "SecuritytoolStripMenuItem2").PerformClick();
+                Get<ToolStripMenuItem>(form, "checkForUpdatesToolStripMenuItem").PerformClick();
+                Get<ToolStripMenuItem>(form, "contentsToolStripMenuItem").PerformClick();
+            }, Answer(DialogResult.Cancel), Answer(DialogResult.Cancel));
+            Assert.Equal(new[] { Gloss(1434), Gloss(1249) }, texts);
+        }
+
+        // ================= User task =================
+
+        [Theory]
+        [InlineData("Folder")]
+        [InlineData("Service")]
+        public void UserTaskMovesAndDeletesUsers(string repoName)
+        {
+            var repo = fx.Repo(repoName);
+            string run = Run(), group = "G" + run, login = "u" + run;
+            WithMainForm(form =>
+            {
+                var authors = repo.clsUserManagers[MTUserManagers.cAUTHORS_STR];
+                NewGroup(authors, group);
+                NewUser(authors, login);
+                MTUserForm users = Task<MTUserForm>(form);
+                Activate(form, users);
+                TreeView tree = Get<TreeView>(users, "treeUser");
+                ListView list = Get<ListView>(users, "listUser");
+                tree.SelectedNode = Node(tree, repoName, MTUserManagers.cAUTHORS_STR);
+                Row(list, login).Selected = true;
+                Application.DoEvents();
+                Action(form, 1020);                                   // Move to Group...
+                Assert.Equal(group, authors.getLoUserProfile(login).clsUserIdentifier.strGroup);
+
+                tree.SelectedNode = Node(tree, repoName, MTUserManagers.cAUTHORS_STR, group);
+                Row(list, login).Selected = true;
+                Application.DoEvents();
+                Action(form, 1021);                                   // Delete
+                Assert.Null(authors.getLoUserProfile(login));
+                Assert.DoesNotContain(list.Items.Cast<ListViewItem>(), i => i.SubItems.Count > 1 && i.SubItems[1].Text == login);
+                tree.SelectedNode = Node(tree, repoName, MTUserManagers.cAUTHORS_STR, group);
+                Application.DoEvents();
+                Action(form, 1021);                                   // Delete the group
+                Assert.Null(authors.getLoGroupProfile(group));
+            },
+            dlg =>
+            {
+                var move = dlg.Controls.OfType<TreeView>().Single();
+                move.SelectedNode = move.Nodes[0].Nodes[group];
+                dlg.Controls.OfType<Button>().First().PerformClick();
+            }, Answer(DialogResult.Yes), Answer(DialogResult.Yes));
+        }
+
+        [Fact]
+        public void UserTaskDropCopiesAUserToTheOtherRepository()
+        {
+            string login = "d" + Run();
+            var texts = WithMainForm(form =>
+            {
+                NewUser(fx.Repo("Folder").clsUserManagers[MTUserManagers.cAUTHORS_STR], login);
+                MTUserForm users = Task<MTUserForm>(form);
+                Activate(form, users);
+                TreeView tree = Get<TreeView>(users, "treeUser");
+                ListView list = Get<ListView>(users, "listUser");
+                tree.SelectedNode = Node(tree, "Folder", MTUserManagers.cAUTHORS_STR);
+                ListViewItem item = Row(list, login);
+                var drag = Drag(item, tree.SelectedNode, (MTUserProfile)item.Tag);
+                Assert.True((bool)Call(users, "dropItem", drag, Node(tree, "Service", MTUserManagers.cAUTHORS_STR), true));
+                Assert.NotNull(fx.Repo("Service").clsUserManagers[MTUserManagers.cAUTHORS_STR].getLoUserProfile(login));
+            }, Answer(DialogResult.Yes));
+            Assert.Equal(string.Format(Gloss(1402), "F" + login, Gloss(1040)), texts.Single());
+        }
+
+        [Fact]
+        public void UserTaskDropTargetsAndActionsFollowTheSelection()
+        {
+            string run = Run(), group = "T" + run, login = "t" + run, transcriptionist = "s" + run;
+            WithMainForm(form =>
+            {
+                var authors = fx.Repo("Folder").clsUserManagers[MTUserManagers.cAUTHORS_STR];
+                NewGroup(authors, group);
+                NewUser(authors, login);
+                MTUserForm users = Task<MTUserForm>(form);
+                Activate(form, users);
+                TreeView tree = Get<TreeView>(users, "treeUser");
+                ListView list = Get<ListView>(users, "listUser");
+
+                tree.SelectedNode = Node(tree, "Folder");
+                Assert.False(Enabled(users, 1018));                   // no user on a repository node
+                tree.SelectedNode = Node(tree, "Folder", MTUserManagers.cAUTHORS_STR);
+                Assert.True(Enabled(users, 1018) && Enabled(users, 1019));
+                Assert.False(Enabled(users, 1020) || Enabled(users, 1021) || Enabled(users, 1022));
+                ListViewItem item = Row(list, login);
+                item.Selected = true;
+                Application.DoEvents();
+                Assert.True(Enabled(users, 1020) && Enabled(users, 1021) && Enabled(users, 1022) && Enabled(users, 1352));
+                list.Items.Cast<ListViewItem>().Single(i => i.Text == group).Selected = true;
+                Application.DoEvents();
+                Assert.False(Enabled(users, 1020) || Enabled(users, 1022));   // a group among the selection: no move, no profile
+                tree.SelectedNode = Node(tree, "Folder", MTUserManagers.cAUTHORS_STR, group);
+                Assert.False(Enabled(users, 1019));                   // no group inside a group
+
+                tree.SelectedNode = Node(tree, "Folder", MTUserManagers.cAUTHORS_STR);
+                item = Row(list, login);
+                var drag = Drag(item, tree.SelectedNode, (MTUserProfile)item.Tag);
+                Func<TreeNode, DragDropEffects> effect = n => Effect(drag, n);
+                Assert.Equal(DragDropEffects.Move, effect(Node(tree, "Folder", MTUserManagers.cAUTHORS_STR, group)));
+                Assert.Equal(DragDropEffects.Move, effect(Node(tree, "Service", MTUserManagers.cAUTHORS_STR)));
+                Assert.Equal(DragDropEffects.None, effect(Node(tree, "Folder", MTUserManagers.cTRANSRS_STR)));   // other role
+                Assert.Equal(DragDropEffects.None, effect(Node(tree, "Folder")));                                  // already ungrouped there
+                Assert.Equal(DragDropEffects.None, effect(Node(tree, "Service")));                                 // a service repository node
+                var groupDrag = Drag(Node(tree, "Folder", MTUserManagers.cAUTHORS_STR, group));
+                Assert.Equal(DragDropEffects.None, Effect(groupDrag, Node(tree, "Folder", MTUserManagers.cAUTHORS_STR)));   // a group stays in its repository
+                Assert.Equal(DragDropEffects.Move, Effect(groupDrag, Node(tree, "Service", MTUserManagers.cAUTHORS_STR)));
+                authors.deleteProfile(authors.getLoUserProfile(login));
+                authors.deleteProfile(authors.getLoGroupProfile(group));
+            });
+        }
+
+        // ================= Options =================
+
+        [Fact]
+        public void OptionsAreCheckedAndSaved()
+        {
+            var conf = MTConfiguration.getInstance();
+            var texts = WithMainForm(form =>
+            {
+                Get<ToolStripMenuItem>(form, "optionsToolStripMenuItem").PerformClick();
+                Assert.Equal(new TimeSpan(4, 30, 0), conf.clsOption.timPackageUpdateStartTime.tmsValue);
+                Assert.Equal(MTOptionConfiguration.NetworkProxy.UserSetting, conf.clsOption.intNetProxyType);
+                Assert.Equal(8080, conf.clsOption.intNetPortNum);
+            },
+            dlg =>
+            {
+                Get<RadioButton>(dlg, "rdoProxyManual").Checked = true;
+                Get<TextBox>(dlg, "txtProxyAddress").Text = "127.0.0.1";
+                Get<TextBox>(dlg, "txtProxyPort").Text = "70000";
+                Get<TextBox>(dlg, "txtDownloadStart").Text = "25:99";
+                Button ok = Get<Button>(dlg, "btnOK");
+                ok.PerformClick();                                                      // port refused
+                Get<TextBox>(dlg, "txtProxyPort").Text = "8080";
+                ok.PerformClick();                                                      // start time refused
+                Get<TextBox>(dlg, "txtDownloadStart").Text = "4:30";
+                ok.PerformClick();
+            }, Answer(DialogResult.OK), Answer(DialogResult.OK));
+            Assert.Equal(new[] { Gloss(1095), Gloss(1165), Gloss(1238) }, texts);
+        }
+
+        // ================= Firmware and Software tasks =================
+    }
+}
