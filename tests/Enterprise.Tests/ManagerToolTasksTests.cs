@@ -414,9 +414,15 @@ namespace Enterprise.Tests
                 Assert.Equal(DragDropEffects.None, effect(Node(tree, "Folder", MTUserManagers.cTRANSRS_STR)));   // other role
                 Assert.Equal(DragDropEffects.None, effect(Node(tree, "Folder")));                                  // already ungrouped there
                 Assert.Equal(DragDropEffects.None, effect(Node(tree, "Service")));                                 // a service repository node
-                var groupDrag = Drag(Node(tree, "Folder", MTUserManagers.cAUTHORS_STR, group));
-                Assert.Equal(DragDropEffects.None, Effect(groupDrag, Node(tree, "Folder", MTUserManagers.cAUTHORS_STR)));   // a group stays in its repository
-                Assert.Equal(DragDropEffects.Move, Effect(groupDrag, Node(tree, "Service", MTUserManagers.cAUTHORS_STR)));
+                // groups: only a Repository Service's group is taken to another repository, never within its own
+                var serviceAuthors = fx.Repo("Service").clsUserManagers[MTUserManagers.cAUTHORS_STR];
+                NewGroup(serviceAuthors, group);
+                Call(users, "refreshAll");
+                var serviceGroup = Drag(Node(tree, "Service", MTUserManagers.cAUTHORS_STR, group));
+                Assert.Equal(DragDropEffects.Move, Effect(serviceGroup, Node(tree, "Folder", MTUserManagers.cAUTHORS_STR)));
+                Assert.Equal(DragDropEffects.None, Effect(serviceGroup, Node(tree, "Service", MTUserManagers.cAUTHORS_STR)));
+                Assert.Equal(DragDropEffects.None, Effect(Drag(Node(tree, "Folder", MTUserManagers.cAUTHORS_STR, group)), Node(tree, "Service", MTUserManagers.cAUTHORS_STR)));
+                serviceAuthors.deleteProfile(serviceAuthors.getLoGroupProfile(group));
                 authors.deleteProfile(authors.getLoUserProfile(login));
                 authors.deleteProfile(authors.getLoGroupProfile(group));
             });
