@@ -159,6 +159,8 @@ namespace Enterprise.Tests
                 {
                     timer.Start();
                     MTMainForm form = BehindTheLicenceCheck();
+                    // the repository watch would race the test's own changes (and say so in a dialog): held off here
+                    foreach (MTRepositoryManager repo in MTRepositoryManagers.GetAllRepositoryManager()) repo.clsRepoWatchThread.stopAutoUpdate();
                     try { body(form); }
                     finally { Exit(form); }
                 }
@@ -354,6 +356,58 @@ namespace Enterprise.Tests
                 move.SelectedNode = move.Nodes[0].Nodes[group];
                 dlg.Controls.OfType<Button>().First().PerformClick();
             }, Answer(DialogResult.Yes), Answer(DialogResult.Yes));
+        }
+
+        /// <summary>Fills the profile dialog (the OptionDialog stand-in) and presses its OK.</summary>
+        static Action<Form> Profile(params string[] fields)
+        {
+            return dlg =>
+            {
+                var profile = (OptionDialog.OptionBaseForm)dlg;
+                for (int i = 0; i < fields.Length; i++) if (fields[i] != null) profile.Fields[i].Text = fields[i];
+                Get<Button>(dlg, "_btnOK").PerformClick();
+            };
+        }
+
+        [Theory]
+        [InlineData("Folder")]
+        [InlineData("Service")]
+        public void UserTaskCreatesEditsAndCopiesProfilesThroughTheProfileDialog(string repoName)
+        {
+            string run = Run(), group = "P" + run, login = "p" + run, copy = "c" + run, multi = "m" + run;
+            var authors = fx.Repo(repoName).clsUserManagers;
+            var texts = WithMainForm(form =>
+            {
+                MTUserForm users = Task<MTUserForm>(form);
+                Activate(form, users);
+                TreeView tree = Get<TreeView>(users, "treeUser");
+                ListView list = Get<ListView>(users, "listUser");
+                var mgr = fx.Repo(repoName).clsUserManagers[MTUserManagers.cAUTHORS_STR];
+                tree.SelectedNode = Node(tree, repoName, MTUserManagers.cAUTHORS_STR);
+                Action(form, 1019);                                   // New Group
+                Assert.NotNull(mgr.getLoGroupProfile(group));
+                tree.SelectedNode = Node(tree, repoName, MTUserManagers.cAUTHORS_STR, group);
+                Action(form, 1018);                                   // New User, in the group
+                Assert.Equal(group, mgr.getLoUserProfile(login).clsUserIdentifier.strGroup);
+                Action(form, 1018);                                   // the same logon ID again: refused, cancelled
+                Row(list, login).Selected = true;
+                Application.DoEvents();
+                Action(form, 1022);                                   // Profile
+                Assert.Equal("Changed", mgr.getLoUserProfile(login).clsUserIdentifier.strFirstName);
+                Row(list, login).Selected = true;
+                Application.DoEvents();
+                Action(form, 1352);                                   // Copy
+                Assert.Equal(group, mgr.getLoUserProfile(copy).clsUserIdentifier.strGroup);
+                Action(form, 1428);                                   // Add Multiple Users
+                Assert.Equal(group, mgr.getLoUserProfile(multi).clsUserIdentifier.strGroup);
+                foreach (string u in new[] { login, copy, multi }) mgr.deleteProfile(mgr.getLoUserProfile(u));
+                mgr.deleteProfile(mgr.getLoGroupProfile(group));
+            },
+            Profile(group, "notes"), Profile(login, "First"),
+            dlg => { Profile(login)(dlg); dlg.DialogResult = DialogResult.Cancel; }, Answer(DialogResult.OK),
+            Profile(null, "Changed"), Profile(copy),
+            dlg => { ((OptionDialog.OptionBaseForm)dlg).UserGrid.Rows.Add(multi, "Multi"); Get<Button>(dlg, "_btnOK").PerformClick(); });
+            Assert.Equal("\"" + login + "\" is already used.", texts[3]);
         }
 
         [Fact]

@@ -814,6 +814,15 @@ namespace ManagerTool.ManagerToolGUI
                 {
                     string strProfile;
                     OptionManager userOp = mgr.getDefaultProfile(strGroup, MTProfileClass.Type.User, out strProfile);
+                    // the identifier is read first: SetUserProperty writes the user's fields into it
+                    if (emType == ProfileType.Author)
+                    {
+                        userOp.GetCfgIdAuthorIdentifier();
+                    }
+                    else
+                    {
+                        userOp.GetCfgIdTranscriptionistIdentifier();
+                    }
                     userOp.SetUserProperty(prop, emType);
                     if (mgr.clsRepository.clsUserManagers.CheckUserExist(mgr.strTopGroupName, prop.UserName) != MTUserManagers.StateSameUser.NoExist)
                     {
@@ -1127,23 +1136,20 @@ namespace ManagerTool.ManagerToolGUI
         }
 
         /// <summary>
-        /// ダイアログで入力されたIDが使えるか(同じリポジトリの両方の役割で未使用か、元のIDのまま)
+        /// ダイアログで入力されたIDが使用済みか(同じリポジトリのどちらかの役割にある。元のIDのままなら未使用)
         /// </summary>
         internal static bool checkPropertyID(MTUserManagers managers, string strTopGroup, string strID, string strOldID, OptionBaseForm.ProfileType type)
         {
-            if (string.IsNullOrEmpty(strID))
+            if (string.IsNullOrEmpty(strID) ||
+                (!string.IsNullOrEmpty(strOldID) && string.Compare(strID, strOldID, true) == 0))
             {
                 return false;
-            }
-            if (!string.IsNullOrEmpty(strOldID) && string.Compare(strID, strOldID, true) == 0)
-            {
-                return true;
             }
             bool blnGroup = type == OptionBaseForm.ProfileType.AuthorGroup || type == OptionBaseForm.ProfileType.TranscriptionistGroup;
             MTUserManagers.StateSameUser state = blnGroup
                 ? managers.CheckGroupExist(strTopGroup, strID)
                 : managers.CheckUserExist(strTopGroup, strID);
-            return state == MTUserManagers.StateSameUser.NoExist;
+            return state != MTUserManagers.StateSameUser.NoExist;
         }
 
         private DialogResult showProfileDialog(MTUserManager mgr, OptionManager op, bool blnGroup, OptionBaseForm.ProfileState state)
