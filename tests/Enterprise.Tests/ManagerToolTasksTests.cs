@@ -162,7 +162,9 @@ namespace Enterprise.Tests
                     // the repository watch would race the test's own changes (and say so in a dialog): held off here
                     foreach (MTRepositoryManager repo in MTRepositoryManagers.GetAllRepositoryManager()) repo.clsRepoWatchThread.stopAutoUpdate();
                     try { body(form); }
-                    finally { Exit(form); }
+                    catch (Exception e) { error = e; }
+                    try { Exit(form); }
+                    catch (Exception e) { if (error == null) error = e; }
                 }
                 catch (Exception e) { error = e; }
                 finally { timer.Dispose(); }
@@ -512,5 +514,109 @@ namespace Enterprise.Tests
         }
 
         // ================= Firmware and Software tasks =================
+
+        /// <summary>
+        /// The update server stand-in (stubs/UpdateServer) served on a free port, and the olservice.dat that points the
+        /// program at it in the UpdateService folder beside the program (its path taken for a folder of this test).
+        /// </summary>
+        sealed class UpdateSite : IDisposable
+        {
+            readonly HttpListener http = new HttpListener();
+            readonly string dir = Path.Combine(Path.GetTempPath(), "mt-site-" + Guid.NewGuid().ToString("N"));
+            readonly FieldInfo exePath = typeof(MTConfiguration).GetField("_strCurExeFullPath", Any);
+            readonly object oldExePath;
+            public readonly List<string> Requests = new List<string>();
+
+            public UpdateSite()
+            {
+                string root = AppDomain.CurrentDomain.BaseDirectory;
+                while (!File.Exists(Path.Combine(root, "stubs/UpdateServer/make-update-site.sh"))) root = Path.GetDirectoryName(root.TrimEnd('/'));
+                int port = ManagerToolFixture.FreePort();
+                var make = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("bash",
+                    "\"" + Path.Combine(root, "stubs/UpdateServer/make-update-site.sh") + "\" \"" + dir + "/site\" " + port + " \"" + dir + "/program\"")
+                    { UseShellExecute = false, RedirectStandardOutput = true });
+                make.StandardOutput.ReadToEnd();
+                make.WaitForExit();
+                Assert.Equal(0, make.ExitCode);
+                oldExePath = exePath.GetValue(null);
+                exePath.SetValue(null, Path.Combine(dir, "program", "ManagerTool.exe"));
+                http.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                http.Start();
+                new Thread(() =>
+                {
+                    while (http.IsListening)
+                    {
+                        try
+                        {
+                            HttpListenerContext ctx = http.GetContext(); lock (Requests) Requests.Add(ctx.Request.Url.AbsolutePath);
+                            string file = Path.Combine(dir, "site", Uri.UnescapeDataString(ctx.Request.Url.AbsolutePath).TrimStart('/'));
+                            if (File.Exists(file))
+                            {
+                                byte[] b = File.ReadAllBytes(file);
+                                ctx.Response.ContentLength64 = b.Length;
+                                if (ctx.Request.HttpMethod != "HEAD") ctx.Response.OutputStream.Write(b, 0, b.Length);
+                            }
+                            else ctx.Response.StatusCode = 404;
+                            ctx.Response.Close();
+                        }
+                        catch (Exception) { }   // a client gone, or stopped
+                    }
+                }) { IsBackground = true }.Start();
+            }
+
+            public void Dispose()
+            {
+                http.Stop();
+                exePath.SetValue(null, oldExePath);
+                try { Directory.Delete(dir, true); } catch (IOException) { }
+            }
+        }
+
+        [Fact]
+        public void FirmwareTaskChecksTheUpdateServer()
+        {
+            using (new UpdateSite())
+            {
+                WithMainForm(form =>
+                {
+                    MTFirmwareForm firmware = Task<MTFirmwareForm>(form);
+                    Activate(form, firmware);
+                    TreeView tree = Get<TreeView>(firmware, "treePackage");
+                    ListView list = Get<ListView>(firmware, "listModule");
+                    tree.SelectedNode = Node(tree, "Folder", "DS-7000");
+                    Action(form, 1030);                               // Refresh: the update server's list comes in
+                    tree.SelectedNode = Node(tree, "Folder", "DS-7000");
+                    ListViewItem row = list.Items.Cast<ListViewItem>().Single(i => i.SubItems[2].Text == "2.1.0");
+                    row.Selected = true;
+                    Application.DoEvents();
+                    MTModule module = (MTModule)row.Tag;
+                    Assert.Equal((int)MTModule.State.stateNonDownload, module.intState);
+                    Assert.True(Enabled(firmware, 1031));             // published, not downloaded: Download offered,
+                    Assert.False(Enabled(firmware, 1029));            // nothing to remove
+                });
+            }
+        }
+
+        [Fact]
+        public void SoftwareTaskChecksTheUpdateServer()
+        {
+            using (new UpdateSite())
+            {
+                WithMainForm(form =>
+                {
+                    MTSoftwareForm software = Task<MTSoftwareForm>(form);
+                    Activate(form, software);
+                    TreeView tree = Get<TreeView>(software, "treePackage");
+                    ListView list = Get<ListView>(software, "listModule");
+                    Action(form, 1025);                               // Refresh
+                    tree.SelectedNode = Node(tree, "Folder", "ODMS R6 DM/TM");
+                    ListViewItem row = list.Items.Cast<ListViewItem>().Single(i => i.SubItems[2].Text == "6.9.0");
+                    row.Selected = true;
+                    Application.DoEvents();
+                    Assert.True(Enabled(software, 1026));             // Download offered
+                    Assert.False(Enabled(software, 1024) || Enabled(software, 1027));   // nothing to remove or customise yet
+                });
+            }
+        }
     }
 }
