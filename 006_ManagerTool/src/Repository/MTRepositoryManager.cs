@@ -21,8 +21,8 @@ namespace ManagerTool.Repository
     ///
     /// Folder repository layout (ODMS; R5 has R5 in place of R6):
     ///   &lt;path&gt;\R6\UserProfiles\User\&lt;login ID&gt;.xml, ...\Group\&lt;group name&gt;.xml   profiles
-    ///   &lt;path&gt;\Softwares\&lt;package&gt;\...                                        software files
-    ///   &lt;path&gt;\Firmwares\&lt;package&gt;\...                                        firmware files
+    ///   &lt;path&gt;\Softwares\&lt;module file&gt; (a cabinet also unpacked beside)       software files
+    ///   &lt;path&gt;\Firmwares\&lt;module file&gt;                                          firmware files
     ///   &lt;path&gt;\{Softwares|Firmwares}\UpdateInfo\...                             update XMLs
     ///   &lt;path&gt;\Redirect.xml                                                   left where data moved away
     /// A Repository Service repository keeps its profiles in the service; they are copied to a local
@@ -451,7 +451,7 @@ namespace ManagerTool.Repository
         /// <summary>The path, relative to the repository folder, of a package's files for the custom installation wizard.</summary>
         public string GetWizardPaht(string strGroupName, MTPackage clsPackage)
         {
-            return "\\" + getPackageFolderName(strGroupName) + "\\" + clsPackage.strName + "\\";
+            return "\\" + getPackageFolderName(strGroupName) + "\\";
         }
 
         /// <summary>The profile root folder of a folder repository at strPath.</summary>
@@ -670,10 +670,7 @@ namespace ManagerTool.Repository
         public static MTProfileClass convertRepoProfileToLoProfile(OptionManager clsOptionManager, Type type)
         {
             loadIdentifiers(clsOptionManager);
-            UserType enumUserType = (clsOptionManager.GetclsIdAuthorIdentifier_Enable() == 1
-                || clsOptionManager.GetclsIdTranscIdentifier_Enable() != 1)
-                ? UserType.Author : UserType.Transcriptionist;
-            return convertProfile(clsOptionManager, type, enumUserType);
+            return convertProfile(clsOptionManager, type, mainHalf(clsOptionManager));
         }
 
         /// <summary>
@@ -1068,36 +1065,23 @@ namespace ManagerTool.Repository
         private void writeProfileToRS(MTProfileClass.Type enumType, string strKey)
         {
             string strPath = getProfilePath(enumType, strKey);
-            List<KeyValuePair<string, string>> lstParams = MTRepositoryServiceClient.Params(
-                "target", strKey, "profile", Convert.ToBase64String(File.ReadAllBytes(strPath)));
-            string strLockKey = enumType + "/" + strKey;
-            lock (_hstLockID)
-            {
-                string strLockID;
-                if (_hstLockID.TryGetValue(strLockKey, out strLockID))
-                {
-                    lstParams.Add(new KeyValuePair<string, string>("lockid", strLockID));
-                    _hstLockID.Remove(strLockKey);
-                }
-            }
-            int iResult;
-            try
-            {
-                getRSClient().Request("write_" + rsKind(enumType) + "_profile", 1, lstParams, out iResult);
-            }
-            catch (Exception ex)
-            {
-                throw new MTRepositoryServiceException(ex, Name);
-            }
-            if (iResult != MTRepositoryServiceClient.cRESULT_SUCCESS)
-            {
-                throw new MTRepositoryServiceException(Name);
-            }
+            sendLockedProfileCommand("write_" + rsKind(enumType) + "_profile", enumType, strKey,
+                MTRepositoryServiceClient.Params("target", strKey, "profile", Convert.ToBase64String(File.ReadAllBytes(strPath))));
         }
 
         private void deleteProfileInRS(MTProfileClass.Type enumType, string strKey)
         {
-            List<KeyValuePair<string, string>> lstParams = MTRepositoryServiceClient.Params("target", strKey);
+            sendLockedProfileCommand("delete_" + rsKind(enumType) + "_profile", enumType, strKey,
+                MTRepositoryServiceClient.Params("target", strKey));
+        }
+
+        /// <summary>
+        /// Sends a write or delete of a profile, with the lock ID of its locked read if one is held (used up
+        /// by it). A profile the service no longer has counts as done for a delete.
+        /// </summary>
+        private void sendLockedProfileCommand(string strCommand, MTProfileClass.Type enumType, string strKey,
+            List<KeyValuePair<string, string>> lstParams)
+        {
             string strLockKey = enumType + "/" + strKey;
             lock (_hstLockID)
             {
@@ -1111,7 +1095,7 @@ namespace ManagerTool.Repository
             int iResult;
             try
             {
-                getRSClient().Request("delete_" + rsKind(enumType) + "_profile", 1, lstParams, out iResult);
+                getRSClient().Request(strCommand, 1, lstParams, out iResult);
             }
             catch (Exception ex)
             {
@@ -1202,97 +1186,83 @@ namespace ManagerTool.Repository
             return clsProfile;
         }
 
-        /// <summary>Fills a pool entry from the loaded identifier of one half; false when it is not loaded.</summary>
+        /// <summary>
+        /// Fills a pool entry from the loaded identifier of one half (R6 or R5 library); false when it is
+        /// not loaded. The two libraries' identifier classes have the same fields.
+        /// </summary>
         private static bool fillFromIdentifier(OptionManager clsOptMan, UserType enumUserType, MTProfileClass clsProfile)
         {
+            object clsId;
             if (clsOptMan.clsR6._clsOptionManager != null)
             {
-                if (enumUserType == UserType.Author)
-                {
-                    OptionManagement.CfgIdAuthorIdentifier clsId = clsOptMan.clsR6._clsCfgIdAuthorIdentifier;
-                    return clsId != null && fill(clsProfile, clsId.strLoginID, clsId.strFirstName, clsId.strLastName, clsId.strFullName,
-                        clsId.strEmailAddress, clsId.strPhoneNumber, clsId.strDepartment, clsId.strNetworkEnvironment, clsId.strGroup,
-                        clsId.strUserNotes, clsId.strGroupName, clsId.strGroupNotes);
-                }
-                OptionManagement.CfgIdTranscriptionistIdentifier clsIdT = clsOptMan.clsR6._clsCfgIdTranscriptionistIdentifier;
-                return clsIdT != null && fill(clsProfile, clsIdT.strLoginID, clsIdT.strFirstName, clsIdT.strLastName, clsIdT.strFullName,
-                    clsIdT.strEmailAddress, clsIdT.strPhoneNumber, clsIdT.strDepartment, clsIdT.strNetworkEnvironment, clsIdT.strGroup,
-                    clsIdT.strUserNotes, clsIdT.strGroupName, clsIdT.strGroupNotes);
+                clsId = enumUserType == UserType.Author
+                    ? (object)clsOptMan.clsR6._clsCfgIdAuthorIdentifier : clsOptMan.clsR6._clsCfgIdTranscriptionistIdentifier;
             }
-            if (clsOptMan.clsR5._clsOptionManager != null)
+            else if (clsOptMan.clsR5._clsOptionManager != null)
             {
-                if (enumUserType == UserType.Author)
-                {
-                    OptionManagementR5.CfgIdAuthorIdentifier clsId = clsOptMan.clsR5._clsCfgIdAuthorIdentifier;
-                    return clsId != null && fill(clsProfile, clsId.strLoginID, clsId.strFirstName, clsId.strLastName, clsId.strFullName,
-                        clsId.strEmailAddress, clsId.strPhoneNumber, clsId.strDepartment, clsId.strNetworkEnvironment, clsId.strGroup,
-                        clsId.strUserNotes, clsId.strGroupName, clsId.strGroupNotes);
-                }
-                OptionManagementR5.CfgIdTranscriptionistIdentifier clsIdT = clsOptMan.clsR5._clsCfgIdTranscriptionistIdentifier;
-                return clsIdT != null && fill(clsProfile, clsIdT.strLoginID, clsIdT.strFirstName, clsIdT.strLastName, clsIdT.strFullName,
-                    clsIdT.strEmailAddress, clsIdT.strPhoneNumber, clsIdT.strDepartment, clsIdT.strNetworkEnvironment, clsIdT.strGroup,
-                    clsIdT.strUserNotes, clsIdT.strGroupName, clsIdT.strGroupNotes);
+                clsId = enumUserType == UserType.Author
+                    ? (object)clsOptMan.clsR5._clsCfgIdAuthorIdentifier : clsOptMan.clsR5._clsCfgIdTranscriptionistIdentifier;
             }
-            return false;
+            else
+            {
+                return false;
+            }
+            if (clsId == null)
+            {
+                return false;
+            }
+            Func<string, string> field = delegate(string strName)
+            {
+                return (string)clsId.GetType().GetField(strName).GetValue(clsId) ?? string.Empty;
+            };
+            UserIdentifier clsUser = clsProfile.clsUserIdentifier;
+            clsUser.strLoginID = field("strLoginID");
+            clsUser.strFirstName = field("strFirstName");
+            clsUser.strLastName = field("strLastName");
+            clsUser.strFullName = field("strFullName");
+            clsUser.strEmailAddress = field("strEmailAddress");
+            clsUser.strPhoneNumber = field("strPhoneNumber");
+            clsUser.strDepartment = field("strDepartment");
+            clsUser.strNetworkEnv = field("strNetworkEnvironment");
+            clsUser.strGroup = field("strGroup");
+            clsUser.strNotes = field("strUserNotes");
+            clsProfile.clsGroupIdentifier.strName = field("strGroupName");
+            clsProfile.clsGroupIdentifier.strNotes = field("strGroupNotes");
+            return true;
         }
 
-        private static bool fill(MTProfileClass clsProfile, string strLoginID, string strFirstName, string strLastName, string strFullName,
-            string strEmailAddress, string strPhoneNumber, string strDepartment, string strNetworkEnv, string strGroup, string strNotes,
-            string strGroupName, string strGroupNotes)
+        /// <summary>The half a profile is known by: the author half if enabled, else the transcriptionist half.</summary>
+        private static UserType mainHalf(OptionManager clsOptMan)
         {
-            UserIdentifier clsId = clsProfile.clsUserIdentifier;
-            clsId.strLoginID = strLoginID;
-            clsId.strFirstName = strFirstName;
-            clsId.strLastName = strLastName;
-            clsId.strFullName = strFullName;
-            clsId.strEmailAddress = strEmailAddress;
-            clsId.strPhoneNumber = strPhoneNumber;
-            clsId.strDepartment = strDepartment;
-            clsId.strNetworkEnv = strNetworkEnv;
-            clsId.strGroup = strGroup;
-            clsId.strNotes = strNotes;
-            clsProfile.clsGroupIdentifier.strName = strGroupName;
-            clsProfile.clsGroupIdentifier.strNotes = strGroupNotes;
-            return true;
+            return clsOptMan.GetclsIdAuthorIdentifier_Enable() == 1 || clsOptMan.GetclsIdTranscIdentifier_Enable() != 1
+                ? UserType.Author : UserType.Transcriptionist;
+        }
+
+        /// <summary>The identification of a profile's main half; a profile with no name of its kind is refused.</summary>
+        private static MTProfileClass mainIdentity(OptionManager clsOptMan, bool blnGroup)
+        {
+            MTProfileClass clsProfile = blnGroup ? (MTProfileClass)new MTGroupProfile() : new MTUserProfile();
+            if (!fillFromIdentifier(clsOptMan, mainHalf(clsOptMan), clsProfile) || string.IsNullOrEmpty(clsProfile.getKeyStr()))
+            {
+                throw new MTRepositoryFileFormatException(clsOptMan.GetProfileName());
+            }
+            return clsProfile;
         }
 
         private static string getLoginID(OptionManager clsOptMan)
         {
-            string strLoginID = clsOptMan.GetclsIdAuthorIdentifier_Enable() == 1 || clsOptMan.GetclsIdTranscIdentifier_Enable() != 1
-                ? clsOptMan.GetclsIdAuthorIdentifier_LoginID() : clsOptMan.GetclsIdTranscIdentifier_LoginID();
-            if (string.IsNullOrEmpty(strLoginID))
-            {
-                strLoginID = clsOptMan.GetclsIdTranscIdentifier_LoginID();
-            }
-            if (string.IsNullOrEmpty(strLoginID))
-            {
-                throw new MTRepositoryFileFormatException(clsOptMan.GetProfileName());
-            }
-            return strLoginID;
+            return mainIdentity(clsOptMan, false).getKeyStr();
         }
 
-        /// <summary>A group profile's name (GroupIdentifier/Name of its enabled half).</summary>
+        /// <summary>A group profile's name (GroupIdentifier/Name of its main half).</summary>
         private static string getGroupName(OptionManager clsOptMan)
         {
-            string strName = clsOptMan.GetclsIdAuthorIdentifier_Enable() == 1 || clsOptMan.GetclsIdTranscIdentifier_Enable() != 1
-                ? clsOptMan.GetclsIdAuthorIdentifier_GroupName() : clsOptMan.GetclsIdTranscriptionistIdentifier_GroupName();
-            if (string.IsNullOrEmpty(strName))
-            {
-                strName = clsOptMan.GetclsIdTranscriptionistIdentifier_GroupName();
-            }
-            if (string.IsNullOrEmpty(strName))
-            {
-                throw new MTRepositoryFileFormatException(clsOptMan.GetProfileName());
-            }
-            return strName;
+            return mainIdentity(clsOptMan, true).getKeyStr();
         }
 
         private static string getGroupNotes(OptionManager clsOptMan)
         {
-            XmlNode clsNode = clsOptMan.GetclsIdAuthorIdentifier_Enable() == 1 || clsOptMan.GetclsIdTranscIdentifier_Enable() != 1
-                ? clsOptMan.GetclsIdAuthorIdentifier_XML_FirstChild() : clsOptMan.GetclsIdTranscIdentifier_XML_FirstChild();
-            XmlNode clsNotes = clsNode == null ? null : clsNode.SelectSingleNode(MTProfileClass.cXML_GRP_ELEM_IDENTIFIER + "/" + MTProfileClass.cXML_USR_GRP_ELEM_NOTES);
-            return clsNotes == null ? string.Empty : clsNotes.InnerText;
+            return mainIdentity(clsOptMan, true).clsGroupIdentifier.strNotes;
         }
 
         /// <summary>Sets the group a user profile belongs to, in each half it holds.</summary>
@@ -1363,9 +1333,10 @@ namespace ManagerTool.Repository
             return strGroupName == MTFirmwareManager.cGROUP_NAME ? cFOLDER_FIRMWARES : cFOLDER_SOFTWARES;
         }
 
+        /// <summary>The folder of a group's module files (their names carry the version, so one folder holds all packages).</summary>
         private string getPackageFolder(string strGroupName, MTPackage clsPackage)
         {
-            return Path.Combine(Path.Combine(strRepositoryPath, getPackageFolderName(strGroupName)), clsPackage.strName);
+            return Path.Combine(strRepositoryPath, getPackageFolderName(strGroupName));
         }
 
         /// <summary>
