@@ -583,9 +583,10 @@ namespace Enterprise.Tests
                     Activate(form, firmware);
                     TreeView tree = Get<TreeView>(firmware, "treePackage");
                     ListView list = Get<ListView>(firmware, "listModule");
-                    tree.SelectedNode = Node(tree, "Folder", "DS-7000");
+                    // on the Repository Service (the core tests check the folder repository's first download)
+                    tree.SelectedNode = Node(tree, "Service", "DS-7000");
                     Action(form, 1030);                               // Refresh: the update server's list comes in
-                    tree.SelectedNode = Node(tree, "Folder", "DS-7000");
+                    tree.SelectedNode = Node(tree, "Service", "DS-7000");
                     ListViewItem row = list.Items.Cast<ListViewItem>().Single(i => i.SubItems[2].Text == "2.1.0");
                     row.Selected = true;
                     Application.DoEvents();
@@ -608,8 +609,9 @@ namespace Enterprise.Tests
                     Activate(form, software);
                     TreeView tree = Get<TreeView>(software, "treePackage");
                     ListView list = Get<ListView>(software, "listModule");
+                    tree.SelectedNode = Node(tree, "Service", "ODMS R6 DM/TM");
                     Action(form, 1025);                               // Refresh
-                    tree.SelectedNode = Node(tree, "Folder", "ODMS R6 DM/TM");
+                    tree.SelectedNode = Node(tree, "Service", "ODMS R6 DM/TM");
                     ListViewItem row = list.Items.Cast<ListViewItem>().Single(i => i.SubItems[2].Text == "6.9.0");
                     row.Selected = true;
                     Application.DoEvents();
