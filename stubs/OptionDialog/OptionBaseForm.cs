@@ -59,9 +59,9 @@ namespace OptionDialog
 
         private readonly OptionManager _clsOptionManager;
         private readonly List<TextBox> _txtFields = new List<TextBox>();
-        private readonly DataGridView _grdUsers = new DataGridView();
-        private readonly Button _btnOK = new Button();
-        private readonly Button _btnCancel = new Button();
+        private readonly DataGridView _grdUsers = new DataGridView { Name = "grdUsers" };
+        private readonly Button _btnOK = new Button { Name = "btnOK" };
+        private readonly Button _btnCancel = new Button { Name = "btnCancel" };
         private readonly Hashtable _hstGroupApply = new Hashtable();
         private List<UserProperty> _lstUsers = new List<UserProperty>();
         private CfgIdIdentifier _clsIdentifier;

@@ -76,7 +76,7 @@ namespace ManagerTool.ManagerToolGUI
           foreach ( string str in names )
           {
             // valiableの取得
-            if ( str.Substring( 0, 4 ) == AppUserList.dataRegKeyFormat.Substring( 0, 4 ) )
+            if ( String.Equals( str.Substring( 0, 4 ), AppUserList.dataRegKeyFormat.Substring( 0, 4 ), StringComparison.OrdinalIgnoreCase ) )
             {
               string strId = (str.Substring( 4 ));
               if ( UInt32.TryParse( strId, out id ) )

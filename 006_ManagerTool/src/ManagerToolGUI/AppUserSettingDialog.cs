@@ -21,11 +21,11 @@ namespace ManagerTool.ManagerToolGUI
         private readonly AppUserList _appUserList;
         private string _strLoginUser;
 
-        private readonly ListBox lstUsers = new ListBox();
-        private readonly Button btnAdd = new Button();
-        private readonly Button btnModify = new Button();
-        private readonly Button btnRemove = new Button();
-        private readonly Button btnClose = new Button();
+        private readonly ListBox lstUsers = new ListBox { Name = "lstUsers" };
+        private readonly Button btnAdd = new Button { Name = "btnAdd" };
+        private readonly Button btnModify = new Button { Name = "btnModify" };
+        private readonly Button btnRemove = new Button { Name = "btnRemove" };
+        private readonly Button btnClose = new Button { Name = "btnClose" };
 
         private string _msgNotAdmin;
         private string _msgSetupPassword;

@@ -11,10 +11,10 @@ namespace ManagerTool.ManagerToolGUI
     /// </summary>
     public class MTRepositorySelectForm : Form
     {
-        private readonly Label lblInfo = new Label();
-        private readonly CheckedListBox chkRepositories = new CheckedListBox();
-        private readonly Button btnOK = new Button();
-        private readonly Button btnCancel = new Button();
+        private readonly Label lblInfo = new Label { Name = "lblInfo" };
+        private readonly CheckedListBox chkRepositories = new CheckedListBox { Name = "chkRepositories" };
+        private readonly Button btnOK = new Button { Name = "btnOK" };
+        private readonly Button btnCancel = new Button { Name = "btnCancel" };
 
         public MTRepositorySelectForm()
         {

@@ -9,9 +9,9 @@ namespace ManagerTool.ManagerToolGUI.UpdateService
     /// </summary>
     public class MTDownloadProgressUC : UserControl, IUpdateServiceUserControl
     {
-        private readonly Label lblMessage = new Label();
-        private readonly ProgressBar prgProgress = new ProgressBar();
-        private readonly Button btnCancel = new Button();
+        private readonly Label lblMessage = new Label { Name = "lblMessage" };
+        private readonly ProgressBar prgProgress = new ProgressBar { Name = "prgProgress" };
+        private readonly Button btnCancel = new Button { Name = "btnCancel" };
 
         public event EventHandler CancelButtonClicked;
 

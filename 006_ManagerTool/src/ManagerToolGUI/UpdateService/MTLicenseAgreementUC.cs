@@ -10,11 +10,11 @@ namespace ManagerTool.ManagerToolGUI.UpdateService
     /// <remarks>「今すぐダウンロード」は「同意する」を選んだときだけ押せる。</remarks>
     public class MTLicenseAgreementUC : UserControl, IUpdateServiceUserControl
     {
-        private readonly Label lblMessage = new Label();
-        private readonly RadioButton rdoAgree = new RadioButton();
-        private readonly RadioButton rdoNotAgree = new RadioButton();
-        private readonly Button btnYes = new Button();
-        private readonly Button btnCancel = new Button();
+        private readonly Label lblMessage = new Label { Name = "lblMessage" };
+        private readonly RadioButton rdoAgree = new RadioButton { Name = "rdoAgree" };
+        private readonly RadioButton rdoNotAgree = new RadioButton { Name = "rdoNotAgree" };
+        private readonly Button btnYes = new Button { Name = "btnYes" };
+        private readonly Button btnCancel = new Button { Name = "btnCancel" };
 
         public event EventHandler YesButtonCliked;
         public event EventHandler CancelButtonCliked;

@@ -11,11 +11,11 @@ namespace ManagerTool.ManagerToolGUI.UpdateService
     public class MTUpdateConfirmUC : UserControl, IUpdateServiceUserControl
     {
         private readonly PictureBox picIcon = new PictureBox();
-        private readonly Label lblMessage = new Label();
+        private readonly Label lblMessage = new Label { Name = "lblMessage" };
         private readonly MTXmlViewerUC ucInfo = new MTXmlViewerUC();
-        private readonly Label lblFileSize = new Label();
-        private readonly Button btnYes = new Button();
-        private readonly Button btnCancel = new Button();
+        private readonly Label lblFileSize = new Label { Name = "lblFileSize" };
+        private readonly Button btnYes = new Button { Name = "btnYes" };
+        private readonly Button btnCancel = new Button { Name = "btnCancel" };
         private MessageBoxIcon _emIcon = MessageBoxIcon.None;
 
         public event EventHandler YesButtonClicked;

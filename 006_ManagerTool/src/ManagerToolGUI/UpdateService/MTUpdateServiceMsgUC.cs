@@ -18,9 +18,9 @@ namespace ManagerTool.ManagerToolGUI.UpdateService
         }
 
         private readonly PictureBox picIcon = new PictureBox();
-        private readonly Label lblMessage = new Label();
-        private readonly Button btnOK = new Button();
-        private readonly Button btnClose = new Button();
+        private readonly Label lblMessage = new Label { Name = "lblMessage" };
+        private readonly Button btnOK = new Button { Name = "btnOK" };
+        private readonly Button btnClose = new Button { Name = "btnClose" };
         private MessageBoxIcon _emIcon = MessageBoxIcon.None;
         private UpdtSvcMsgFormButtons _emButtons = UpdtSvcMsgFormButtons.None;
 

@@ -19,7 +19,7 @@ namespace ManagerTool.ManagerToolGUI.UpdateService
         private const string cXPATH_RSS_DESCRIPTION = "channel/item/title/p";
         private const string cNODE_ATTRIBUTE_LANG = "lang";
 
-        private readonly TextBox txtView = new TextBox();
+        private readonly TextBox txtView = new TextBox { Name = "txtView" };
 
         /// <summary>表示するXML</summary>
         public XmlDocument xdocData { get; set; }
