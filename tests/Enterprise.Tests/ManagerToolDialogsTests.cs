@@ -36,9 +36,10 @@ namespace Enterprise.Tests
         public UiRun Then(Action act) { return When(() => true, act); }
         public UiRun Answer(params DialogResult[] results) { foreach (var r in results) answers.Enqueue(r); return this; }
 
+        /// <summary>A visible window of the type on this (the test's UI) thread.</summary>
         public static T Open<T>() where T : Form
         {
-            return Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+            return Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && !f.InvokeRequired);
         }
 
         public static T Find<T>(Control root, string name) where T : Control
@@ -48,23 +49,40 @@ namespace Enterprise.Tests
 
         public void Run(Action body, int timeoutMs = 60000)
         {
-            Exception error = null;
             var thread = new Thread(() =>
             {
                 pump = new Control();
                 pump.CreateControl();
                 var timer = new System.Windows.Forms.Timer { Interval = 40 };
                 timer.Tick += (s, e) => Tick();
+                Application.ThreadException += (s, e) => Fail(e.Exception);
                 timer.Start();
                 try { body(); }
-                catch (Exception e) { error = e; }
+                catch (Exception e) { error = error ?? e; }
                 finally { timer.Dispose(); pump.Dispose(); }
             }) { IsBackground = true };
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
-            Assert.True(thread.Join(timeoutMs), "the dialog hung; steps left: " + steps.Count + "; boxes: " + string.Join(" | ", Boxes));
+            if (!thread.Join(timeoutMs))
+            {
+                thread.Abort();
+                Assert.True(false, "the dialog hung; steps left: " + steps.Count + "; boxes: " + string.Join(" | ", Boxes));
+            }
             if (error != null) throw new Exception("UI thread failed", error);
             Assert.Empty(steps);
+        }
+
+        Exception error;
+
+        /// <summary>A step failed: keep its exception and close this thread's windows, so that the run ends.</summary>
+        void Fail(Exception e)
+        {
+            error = error ?? e;
+            steps.Clear();
+            foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired).ToList())
+            {
+                if (f.Modal) f.DialogResult = DialogResult.Abort; else f.Hide();
+            }
         }
 
         /// <summary>Lets non-modal windows live until every step has run.</summary>
@@ -75,7 +93,7 @@ namespace Enterprise.Tests
 
         void Tick()
         {
-            List<Form> boxes = Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm" && f.Visible).ToList();
+            List<Form> boxes = Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm" && f.Visible && !f.InvokeRequired).ToList();
             foreach (Form box in boxes)
             {
                 if (!answered.ContainsKey(box))
@@ -95,7 +113,12 @@ namespace Enterprise.Tests
                 Action act = steps[0].Value;
                 steps.RemoveAt(0);
                 pending = true;
-                pump.BeginInvoke((MethodInvoker)delegate { pending = false; act(); });
+                pump.BeginInvoke((MethodInvoker)delegate
+                {
+                    pending = false;
+                    try { act(); }
+                    catch (Exception e) { Fail(e); }
+                });
             }
         }
     }
@@ -257,6 +280,395 @@ namespace Enterprise.Tests
             ui.Run(() => result = CustomMessageBox.Show("Delete the user?", "alice", "Users"));
             Assert.Equal(new[] { "Users", "Delete the user?", "alice", "Yes", "No" }, texts);
             Assert.Equal(DialogResult.No, result);
+        }
+            /// <summary>Calls the handler a button of the form calls.</summary>
+        static void Handler(object form, string method)
+        {
+            form.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { form, EventArgs.Empty });
+        }
+
+        static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+        }
+
+        static T Shown<T>(Control root) where T : Control
+        {
+            return root == null ? null : All(root).OfType<T>().FirstOrDefault(c => c.Visible);
+        }
+
+        static IEnumerable<Control> All(Control root)
+        {
+            foreach (Control c in root.Controls)
+            {
+                yield return c;
+                foreach (Control d in All(c)) yield return d;
+            }
+        }
+
+        // ---- serial number (Help > Input serial): the main form's check stands behind OK ----
+
+        [Fact]
+        public void SerialNumber_IsRefused()
+        {
+            const string InstallKey = @"SOFTWARE\Minoza\ODMSR6\System Configuration Program\Install";
+            using (var k = Registry.LocalMachine.CreateSubKey(InstallKey)) k.DeleteValue("LicenseKey", false);
+            string typed = null;
+            bool okEnabled = false;
+            DialogResult result = DialogResult.None;
+            var ui = new UiRun()
+                .When(() => UiRun.Open<MTLKeyInputForm>() != null, () =>
+                {
+                    var f = UiRun.Open<MTLKeyInputForm>();
+                    okEnabled = UiRun.Find<Button>(f, "btnOK").Enabled;
+                    Click(f, "btnOK");
+                })
+                .Then(() =>
+                {
+                    var f = UiRun.Open<MTLKeyInputForm>();
+                    Type(f, "txtInputLicense", "RS2ABCDEFGH12345678X");
+                    typed = UiRun.Find<TextBox>(f, "txtInputLicense").Text;
+                    Click(f, "btnOK");
+                })
+                .Then(() => Click(UiRun.Open<MTLKeyInputForm>(), "btnCancel"));
+            ui.Run(() =>
+            {
+                using (var f = new MTLKeyInputForm("ENU"))
+                {
+                    f.CheckLicense += MTMainForm.CheckLicenseKey;
+                    result = f.ShowDialog();
+                }
+            });
+            Assert.True(okEnabled);
+            Assert.Equal("RS2A-BCDE-FGH1-2345-678X", typed);
+            Assert.Equal(new[] { "Please enter the serial number.", "The serial number is not valid." }, ui.Boxes);
+            Assert.NotEqual(DialogResult.OK, result);
+            Assert.Equal(string.Empty, MTLKeyInputForm.GetLicenseKey());
+        }
+
+        // ---- Help > Check for updates, against the update server stand-in ----
+
+        sealed class UpdateSite : IDisposable
+        {
+            public readonly string Dir = Path.Combine(Path.GetTempPath(), "mt-site-" + Guid.NewGuid().ToString("N"));
+            readonly string serviceDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UpdateService");
+            readonly System.Net.HttpListener http = new System.Net.HttpListener();
+
+            public UpdateSite()
+            {
+                int port = ManagerToolFixture.FreePort();
+                string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../stubs/UpdateServer/make-update-site.sh");
+                var run = Process.Start(new ProcessStartInfo("bash", "\"" + script + "\" \"" + Dir + "\" " + port + " \"" + AppDomain.CurrentDomain.BaseDirectory + "\"") { UseShellExecute = false });
+                run.WaitForExit();
+                Assert.Equal(0, run.ExitCode);
+                http.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                http.Start();
+                new Thread(() =>
+                {
+                    try
+                    {
+                        while (true)
+                        {
+                            var ctx = http.GetContext();
+                            string file = Path.Combine(Dir, ctx.Request.Url.AbsolutePath.TrimStart('/'));
+                            if (File.Exists(file))
+                            {
+                                byte[] b = File.ReadAllBytes(file);
+                                ctx.Response.ContentLength64 = b.Length;
+                                ctx.Response.OutputStream.Write(b, 0, b.Length);
+                            }
+                            else ctx.Response.StatusCode = 404;
+                            ctx.Response.Close();
+                        }
+                    }
+                    catch (Exception) { }
+                }) { IsBackground = true }.Start();
+            }
+
+            public void Dispose()
+            {
+                http.Stop();
+                Directory.Delete(Dir, true);
+                Directory.Delete(serviceDir, true);
+            }
+        }
+
+        [Fact]
+        public void UpdateCheck_NewVersion_LicenceAgreed_Confirmed_Downloaded_CabinetExtracted()
+        {
+            string extracted = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(MTConfiguration.getCurrentPath()), "setup.exe");
+            if (File.Exists(extracted)) File.Delete(extracted);
+            var thread = new MTManagerToolUpdateThread("MTUpdateServiceDialogTest");
+            string info = null, size = null;
+            using (new UpdateSite())
+            {
+                MTUpdateServiceDialog dlg = null;
+                var ui = new UiRun()
+                    .When(() => Shown<MTUpdateConfirmUC>(dlg) != null, () =>
+                    {
+                        var uc = Shown<MTUpdateConfirmUC>(dlg);
+                        info = UiRun.Find<TextBox>(uc, "txtView").Text;
+                        size = uc.FileSize;
+                        Click(uc, "btnYes");
+                    })
+                    .When(() => Shown<MTLicenseAgreementUC>(dlg) != null, () =>
+                    {
+                        var uc = Shown<MTLicenseAgreementUC>(dlg);
+                        UiRun.Find<RadioButton>(uc, "rdoAgree").Checked = true;
+                        Click(uc, "btnYes");
+                    })
+                    // the stand-in's installer is no program of this machine: its start ends in an error message
+                    .When(() => !dlg.Visible || Shown<MTUpdateServiceMsgUC>(dlg) != null, () =>
+                    {
+                        if (dlg.Visible) Click(Shown<MTUpdateServiceMsgUC>(dlg), "btnClose");
+                    });
+                ui.Run(() =>
+                {
+                    using (dlg = new MTUpdateServiceDialog(thread)) dlg.ShowDialog(null);
+                });
+            }
+            thread.stopAutoUpdate();
+            Assert.Equal("Update server stand-in: release notes of ManagerTool_99.0.0.", info);
+            Assert.Equal("Do you want to download the update (1 MB)?", size);
+            Assert.Equal("#!/bin/sh\necho \"ManagerTool_99.0.0 installer (update server stand-in)\"\n", File.ReadAllText(extracted));
+        }
+
+        [Fact]
+        public void UpdateCheck_NoNewVersion()
+        {
+            var thread = new MTManagerToolUpdateThread("MTUpdateServiceDialogTest");
+            DialogResult result = DialogResult.Abort;
+            string message = null;
+            using (var site = new UpdateSite())
+            {
+                string list = Path.Combine(site.Dir, "software_update.xml");
+                // the server's Manager Tool is the running one's version
+                string running = string.Join(".", Application.ProductVersion.Split('.').Take(3));
+                File.WriteAllText(list, File.ReadAllText(list).Replace("version=\"99.0.0\"", "version=\"" + running + "\""));
+                MTUpdateServiceDialog dlg = null;
+                var ui = new UiRun().When(() => Shown<MTUpdateServiceMsgUC>(dlg) != null && Shown<MTUpdateServiceMsgUC>(dlg).Buttons != MTUpdateServiceMsgUC.UpdtSvcMsgFormButtons.None, () =>
+                {
+                    var uc = Shown<MTUpdateServiceMsgUC>(dlg);
+                    message = uc.DlgMessage;
+                    Click(uc, uc.Buttons == MTUpdateServiceMsgUC.UpdtSvcMsgFormButtons.OK ? "btnOK" : "btnClose");
+                });
+                ui.Run(() =>
+                {
+                    using (dlg = new MTUpdateServiceDialog(thread)) result = dlg.ShowDialog(null);
+                });
+            }
+            thread.stopAutoUpdate();
+            Assert.Equal("You have the latest version.\nThere is no newer version to update to.", message);
+            Assert.Equal(DialogResult.None, result);
+        }
+
+        // ---- a module's Properties: its description (the update server stand-in's XML) ----
+
+        [Fact]
+        public void ModuleProperties_ShowTheModulesDescription()
+        {
+            var doc = new XmlDocument();
+            doc.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../stubs/UpdateServer/site/software/ODMS_R6_DMTM_6.9.0.txt"));
+            string[] texts = null;
+            var ui = new UiRun().When(() => UiRun.Open<MTModulePropertyDialogForm>() != null, () =>
+            {
+                var d = UiRun.Open<MTModulePropertyDialogForm>();
+                texts = new[] { d.Text, UiRun.Find<Label>(d, "lblTxtName").Text, UiRun.Find<Label>(d, "lblTxtVersion").Text,
+                    UiRun.Find<Label>(d, "lblTxtSize").Text, UiRun.Find<TextBox>(d, "txtView").Text };
+                Click(d, "btnOK");
+            });
+            ui.Run(() =>
+            {
+                using (var dlg = new MTModulePropertyDialogForm(doc, "ENU"))
+                {
+                    dlg.strName = "ODMS R6 DM/TM";
+                    dlg.strVersion = "6.9.0";
+                    dlg.strSize = "12345";
+                    dlg.ShowDialog();
+                }
+            });
+            Assert.Equal(new[] { "Properties", "ODMS R6 DM/TM", "6.9.0", "12345", "Update server stand-in: release notes of ODMS_R6_DMTM_6.9.0." }, texts);
+        }
+
+        // ---- Options > repositories > Add: MTRepositoryConfigForm ----
+
+        /// <summary>The option dialog's Add with the given entries; the repositories it then lists and the messages shown.</summary>
+        List<MTRepositorySetting> AddRepository(UiRun ui, int type, string name, string address, string port)
+        {
+            List<MTRepositorySetting> listed = null;
+            MTOptionForm options = null;
+            ui.When(() => (options = UiRun.Open<MTOptionForm>()) != null, () => Handler(options, "btnRepoAdd_Click"))
+              .When(() => UiRun.Open<MTRepositoryConfigForm>() != null, () =>
+              {
+                  var f = UiRun.Open<MTRepositoryConfigForm>();
+                  UiRun.Find<ComboBox>(f, "cboType").SelectedIndex = type;
+                  Type(f, "txtName", name);
+                  Type(f, "txtAddress", address);
+                  Type(f, "txtPort", port);
+                  Click(f, "btnOK");
+                  if (!f.IsClickedOK) Click(f, "btnCancel");
+              })
+              .When(() => UiRun.Open<MTRepositoryConfigForm>() == null, () =>
+              {
+                  listed = options.aryRepositories.Select(r => r.clsRepoSetting).ToList();
+                  options.DialogResult = DialogResult.Cancel;
+              });
+            ui.Run(() =>
+            {
+                using (var form = new MTOptionForm(null)) form.show(null, MTConfiguration.getInstance().clsOption, false);
+            });
+            return listed;
+        }
+            [Fact]
+        public void RepositoryConfig_AddsAFolderAndAServiceRepository()
+        {
+            string folder = Path.Combine(fx.Root, "added-folder");
+            Directory.CreateDirectory(folder);
+            var ui = new UiRun();
+            var listed = AddRepository(ui, 1, "Added folder", folder, "");
+            Assert.Empty(ui.Boxes);
+            var added = listed.Single(r => r.strName == "Added folder");
+            Assert.Equal(RepositoryType.ODMS, added.Type);
+            Assert.Equal(folder, added.strFolder);
+            Assert.Equal(600, added.Interval);
+
+            ui = new UiRun();
+            listed = AddRepository(ui, 0, "Added service", "127.0.0.1", fx.RsPort.ToString());
+            Assert.Empty(ui.Boxes);
+            added = listed.Single(r => r.strName == "Added service");
+            Assert.Equal(RepositoryType.ODMS_Service, added.Type);
+            Assert.Equal("127.0.0.1", added.strAddress);
+            Assert.Equal(fx.RsPort, added.PortNumber);
+            Assert.Equal(new[] { "Folder", "Service", "Added service" }, listed.Select(r => r.strName));
+        }
+
+        // What OK refuses, each with its message; the list stays as it was.
+        [Theory]
+        [InlineData(0, "", "127.0.0.1", "port", "Please enter a repository name.")]
+        [InlineData(0, "folder", "127.0.0.1", "port", "Repository name already exists.")]
+        [InlineData(0, "New", "127.0.0.1", "80a", "Invalid port number.")]
+        [InlineData(0, "New", "127.0.0.1", "", "Please enter a port number.")]
+        [InlineData(0, "New", "127.0.0.1", "free", "Server does not respond.")]
+        [InlineData(1, "New", "repo", "", "Repository path already exists.")]
+        [InlineData(1, "New", "relative/path", "", "Cannot use a relative path.\nPlease enter a full path.")]
+        [InlineData(1, "New", "missing", "", "Folder does not exist.")]
+        public void RepositoryConfig_Checks(int type, string name, string address, string port, string message)
+        {
+            if (port == "port") port = fx.RsPort.ToString();
+            if (port == "free") port = ManagerToolFixture.FreePort().ToString();
+            if (address == "repo") address = fx.FolderRepo;
+            if (address == "missing") address = Path.Combine(fx.Root, "missing");
+            var ui = new UiRun();
+            var listed = AddRepository(ui, type, name, address, port);
+            Assert.Equal(new[] { message }, ui.Boxes.Select(b => b.Replace("\n", "\\n")).Select(b => b.Replace("\\n", "\n")));
+            Assert.Equal(new[] { "Folder", "Service" }, listed.Select(r => r.strName));
+        }
+
+        // ---- a user's Properties (User task): the profile dialog through OptionDialogWrap.OptionBaseForm ----
+
+        [Fact]
+        public void ProfileDialog_EditsAUsersProperties()
+        {
+            var repo = fx.Repo("Folder");
+            var authors = repo.clsUserManagers[ManagerTool.Management.MTUserManagers.cAUTHORS_STR];
+            string login = "pd" + Guid.NewGuid().ToString("N").Substring(0, 6), taken = login + "x";
+            string profileName;
+            var other = authors.getDefaultProfile(string.Empty, ManagerTool.User.MTProfileClass.Type.User, out profileName);
+            other.GetCfgIdAuthorIdentifier();
+            other.SetUserProperty(new OptionDialog.UserProperty { UserName = taken }, ManagerTool.Common.Wrap.ProfileType.Author);
+            authors.addUserProfile(other);
+
+            Func<ManagerTool.Common.Wrap.OptionDialogWrap.OptionBaseForm.ProfileState, ManagerTool.Common.Wrap.OptionDialogWrap.OptionBaseForm> wrap = state =>
+            {
+                // as the User task sets it up: an ID is usable when no user of the repository has it
+                var w = new ManagerTool.Common.Wrap.OptionDialogWrap.OptionBaseForm();
+                w.Set_Profile(ManagerTool.Common.Wrap.OptionDialogWrap.OptionBaseForm.ProfileType.Author);
+                w.Set_ProfileState(state);
+                w.SetEvent_CheckPropertyID((id, old, t, st) => string.Equals(id, old, StringComparison.OrdinalIgnoreCase)
+                    || repo.clsUserManagers.CheckUserExist(authors.strTopGroupName, id) == ManagerTool.Management.MTUserManagers.StateSameUser.NoExist);
+                w.SetEvent_CheckRepositoryAccess(() => repo.CheckRepositoryAccess(repo.strRepositoryPath) == 0);
+                return w;
+            };
+            Action<string, string> enter = (id, first) =>
+            {
+                var f = UiRun.Open<OptionDialog.OptionBaseForm>();
+                f.Fields[0].Text = id;
+                f.Fields[1].Text = first;
+                Click(f, "btnOK");
+            };
+            // New user: a login ID another user has is refused
+            var op = authors.getDefaultProfile(string.Empty, ManagerTool.User.MTProfileClass.Type.User, out profileName);
+            var ui = new UiRun()
+                .When(() => UiRun.Open<OptionDialog.OptionBaseForm>() != null, () => enter(taken, "Dora"))
+                .Then(() => enter(login, "Dora"));
+            DialogResult result = DialogResult.None;
+            ui.Run(() => result = wrap(ManagerTool.Common.Wrap.OptionDialogWrap.OptionBaseForm.ProfileState.NewUser).ShowDialog(op, "ENU"));
+            Assert.Equal(DialogResult.OK, result);
+            Assert.Equal(new[] { "\"" + taken + "\" is already used." }, ui.Boxes);
+            var user = authors.addUserProfile(op);
+
+            // Properties of that user: the first name changes
+            op = authors.getProfile(user, true);
+            string shownId = null;
+            ui = new UiRun().When(() => UiRun.Open<OptionDialog.OptionBaseForm>() != null, () =>
+            {
+                shownId = UiRun.Open<OptionDialog.OptionBaseForm>().Fields[0].Text;
+                enter(login, "Dorothy");
+            });
+            ui.Run(() => result = wrap(ManagerTool.Common.Wrap.OptionDialogWrap.OptionBaseForm.ProfileState.Profile).ShowDialog(op, "ENU"));
+            Assert.Equal(login, shownId);
+            authors.updateProfile(user, op);
+            var stored = repo.getProfileList(typeof(ManagerTool.User.MTUserProfile), ManagerTool.Management.MTUserManager.ManagerType.Authors,
+                new List<ManagerTool.User.MTProfileClass>()).Single(p => p.getKeyStr() == login);
+            Assert.Equal("Dorothy", ((ManagerTool.User.MTUserProfile)stored).clsUserIdentifier.strFirstName);
+            authors.deleteProfile(authors.getLoUserProfile(login));
+            authors.deleteProfile(authors.getLoUserProfile(taken));
+        }
+
+        // ---- the progress dialog while a repository's folder is copied (Options: repository moved with its data) ----
+
+        [Fact]
+        public void ProgressDialog_CopiesARepository()
+        {
+            string from = Path.Combine(fx.Root, "copy-from"), to = Path.Combine(fx.Root, "copy-to");
+            var repo = new MTRepositoryManager(new MTRepositorySetting { Type = RepositoryType.ODMS, strName = "Copy", strFolder = from });
+            repo.createFolderTree2(from);
+            File.WriteAllText(Path.Combine(from, "a.xml"), "<a/>");
+            File.WriteAllText(Path.Combine(from, "Softwares", "b.cab"), "b");
+            int files = MTDirectory.GetFilesMostDeep(from).Length;
+            int copied = 0;
+            var shown = new List<string>();
+            DialogResult result = DialogResult.None;
+            var ui = new UiRun();
+            ui.Run(() =>
+            {
+                using (var frmProgress = new MTProgressDialog())
+                {
+                    frmProgress.TitleText = "System Configuration Program";
+                    frmProgress.MaxValue = files;
+                    EventHandler copyEvt = delegate
+                    {
+                        if (frmProgress.BackGroundThread == Thread.CurrentThread)
+                        {
+                            frmProgress.NowValue = ++copied;
+                            frmProgress.DlgMessage = string.Format("Copying... {0} / {1}", copied, frmProgress.MaxValue);
+                            shown.Add(frmProgress.DlgMessage);
+                        }
+                    };
+                    MTRepositoryManager.FileCopyEvent += copyEvt;
+                    try
+                    {
+                        frmProgress.BackGroundAction = delegate { repo.changeRepositoryPath(from, to, true); };
+                        result = frmProgress.ShowDialog();
+                    }
+                    finally { MTRepositoryManager.FileCopyEvent -= copyEvt; }
+                }
+            });
+            Assert.Equal(DialogResult.Yes, result);
+            Assert.Equal(files, copied);
+            Assert.Equal("Copying... " + files + " / " + files, shown.Last());
+            Assert.Equal("<a/>", File.ReadAllText(Path.Combine(to, "a.xml")));
+            Assert.Equal("b", File.ReadAllText(Path.Combine(to, "Softwares", "b.cab")));
         }
     }
 }
