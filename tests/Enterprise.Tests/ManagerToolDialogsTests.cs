@@ -69,7 +69,7 @@ namespace Enterprise.Tests
                 Assert.True(false, "the dialog hung; steps left: " + steps.Count + "; boxes: " + string.Join(" | ", Boxes));
             }
             if (error != null) throw new Exception("UI thread failed", error);
-            Assert.Empty(steps);
+            Assert.True(steps.Count == 0, "steps left: " + steps.Count + "; boxes: " + string.Join(" | ", Boxes));
         }
 
         Exception error;
@@ -669,6 +669,121 @@ namespace Enterprise.Tests
             Assert.Equal("Copying... " + files + " / " + files, shown.Last());
             Assert.Equal("<a/>", File.ReadAllText(Path.Combine(to, "a.xml")));
             Assert.Equal("b", File.ReadAllText(Path.Combine(to, "Softwares", "b.cab")));
+        }
+            // ---- Software task > Custom: the MST customization wizard on a small MSI of an R6 folder repository ----
+
+        static MTWizardBaseForm Page()
+        {
+            return UiRun.Open<MTWizardBaseForm>();
+        }
+
+        [Fact]
+        public void Wizard_RunsFromStartToEnd_PagesInOrder_HandingOnTheirValues()
+        {
+            var repo = fx.Repo("Folder");
+            // the module's folder as the wizard names it; without MONO_IOMAP its backslashes are part of the names:
+            // the wizard lists the folder "repo\Softwares\ODMS_R6_WIZ\" and opens the file "repo\Softwares\ODMS_R6_WIZ\p.msi" beside it
+            string dir = repo.strRepositoryPath + repo.GetWizardPaht("Software", null) + "ODMS_R6_WIZ" + "\\";
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(fx.Root, "a.txt"), "a");
+            File.WriteAllText(Path.Combine(fx.Root, "p.wxs"),
+                "<?xml version='1.0' encoding='utf-8'?><Wix xmlns='http://schemas.microsoft.com/wix/2006/wi'>" +
+                "<Product Id='B1DF7A1C-B1D5-48C5-9380-966B2D5B82AA' Name='ODMS' Language='1033' Version='6.9.0' Manufacturer='M' UpgradeCode='12345678-1234-1234-1234-123456789012'>" +
+                "<Package InstallerVersion='200' Compressed='yes'/><Media Id='1' Cabinet='a.cab' EmbedCab='yes'/>" +
+                "<Property Id='DEFAULTINSTALLPATH' Value='C:\\ODMS'/><Property Id='DM' Value='INST'/>" +
+                "<Directory Id='TARGETDIR' Name='SourceDir'><Directory Id='D' Name='T'>" +
+                "<Component Id='C' Guid='12345678-1234-1234-1234-123456789013'><File Id='F' Source='a.txt'/></Component>" +
+                "</Directory></Directory>" +
+                "<Feature Id='DictationManagementSystem' Title='Dictation Management System' Level='1' Display='1'>" +
+                "<Feature Id='DictationModule' Title='Dictation Module' Level='1' Display='2'><ComponentRef Id='C'/></Feature>" +
+                "<Feature Id='TranscriptionModule' Title='Transcription Module' Level='1' Display='3'/></Feature></Product></Wix>");
+            var wixl = Process.Start(new ProcessStartInfo("wixl", "-o \"" + dir + "p.msi\" p.wxs") { WorkingDirectory = fx.Root, UseShellExecute = false });
+            wixl.WaitForExit();
+            Assert.Equal(0, wixl.ExitCode);
+            if (!File.Exists(Path.Combine(dir, "p.msi"))) File.Copy(dir + "p.msi", Path.Combine(dir, "p.msi"));
+            using (var k = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion"))
+            {
+                k.SetValue("RegisteredOwner", "Owner");
+                k.SetValue("RegisteredOrganization", "Org");
+            }
+
+            var order = new List<string>();
+            var values = new Dictionary<string, object>();
+            Func<string, Func<bool>> at = name => () => Page() != null && Page().Name == name;
+            Action next = () => { order.Add(Page().Name); Page().btnNex.PerformClick(); };
+            var ui = new UiRun()
+                .When(at("MTWizardStart"), next)
+                .When(at("MTWizard1"), next)
+                .When(at("MTWizard2"), () => { values["mst"] = ((MTWizard2)Page()).MstFilePath; next(); })
+                .When(at("MTWizard3"), () =>
+                {
+                    var w = (MTWizard3)Page();
+                    values["defaults"] = new[] { w.UserName, w.Organization, w.Port };
+                    Type(w, "txtInp1", "Ann");
+                    Type(w, "txtInp2", "Acme");
+                    Type(w, "txtInp3", "lm.example");
+                    Type(w, "txtInp4", "7000");
+                    next();
+                })
+                .When(at("MTWizard4"), () =>
+                {
+                    var w = (MTWizard4)Page();
+                    values["features"] = w.NodeCol.Keys.Cast<string>().OrderBy(k => k).Select(k => k + "=" + ((TreeNode)w.NodeCol[k]).ImageIndex).ToArray();
+                    next();
+                })
+                .When(at("MTWizard5"), () => { values["path"] = ((MTWizard5)Page()).Path; next(); })
+                // local profiles: the repository page is passed over, and Back from the last page comes back here
+                .When(at("MTWizard6"), () => { UiRun.Find<RadioButton>(Page(), "rdoLocal").Checked = true; next(); })
+                .When(at("MTWizard7"), () => { order.Add(Page().Name); Page().btnBak.PerformClick(); })
+                .When(at("MTWizard6"), () => { UiRun.Find<RadioButton>(Page(), "rdoNet").Checked = true; next(); })
+                .When(at("MTWizardRepository"), () =>
+                {
+                    var w = (MTWizardRepository)Page();
+                    values["repository"] = new[] { w.IsUseFolder.ToString(), w.RepositoryPath };
+                    // the clients are to use the Repository Service
+                    UiRun.Find<RadioButton>(w, "rdoUseService").Checked = true;
+                    Type(w, "txtAddress", "127.0.0.1");
+                    Type(w, "txtPort", fx.RsPort.ToString());
+                    next();
+                })
+                .When(at("MTWizard7"), next)
+                .When(at("MTWizardEnd"), () =>
+                {
+                    order.Add(Page().Name);
+                    values["end"] = UiRun.Find<Label>(Page(), "lblExp2").Text;
+                    var w3 = Application.OpenForms.OfType<MTWizard3>().Single();
+                    values["handed"] = new[] { w3.UserName, w3.Organization, w3.LMAdress, w3.Port };
+                    values["local"] = Application.OpenForms.OfType<MTWizard6>().Single().LocalNet;
+                    var wr = Application.OpenForms.OfType<MTWizardRepository>().Single();
+                    values["service"] = new[] { wr.IsUseFolder.ToString(), wr.RepositoryPath, wr.PortNumber };
+                });
+            var pages = new List<Form>();
+            ui.Run(() =>
+            {
+                var wizard = new MTCustomControl(repo);
+                wizard.Package = null;
+                wizard.Module = new ManagerTool.Module.MTMSIPackage { strFilename = "ODMS_R6_WIZ.cab" };
+                wizard.RepositoryPath = repo.strRepositoryPath;
+                wizard.Language = "ENU";
+                wizard.StartWizard();
+                ui.Pump();
+                pages.AddRange(Application.OpenForms.OfType<MTWizardBaseForm>().Where(f => !f.InvokeRequired));
+                foreach (Form f in pages) f.Dispose();
+            });
+            Assert.Equal(new[] { "MTWizardStart", "MTWizard1", "MTWizard2", "MTWizard3", "MTWizard4", "MTWizard5", "MTWizard6", "MTWizard7",
+                "MTWizard6", "MTWizardRepository", "MTWizard7", "MTWizardEnd" }, order);
+            Assert.Equal(10, pages.Count);
+            Assert.Equal(dir + "p.mst", values["mst"]);
+            Assert.Equal(new[] { "Owner", "Org", "6000" }, values["defaults"]);
+            Assert.Equal(new[] { "DictationManagementSystem=0", "DictationModule=0", "TranscriptionModule=1" }, values["features"]);
+            Assert.Equal("C:\\ODMS", values["path"]);
+            Assert.Equal(new[] { "True", repo.strRepositoryPath }, values["repository"]);
+            Assert.Equal(new[] { "Ann", "Acme", "lm.example", "7000" }, values["handed"]);
+            Assert.Equal(false, values["local"]);
+            Assert.Equal(new[] { "False", "127.0.0.1", fx.RsPort.ToString() }, values["service"]);
+            // Finish saves the transform: here the stand-in's objects are no COM objects, and Mono's
+            // Marshal.ReleaseComObject refuses them, so the end page reports the settings as not saved.
+            Assert.Equal("The custom settings could not be saved.", values["end"]);
         }
     }
 }

@@ -254,7 +254,7 @@ namespace ManagerTool.ManagerToolGUI
             }
             for (int intLoop = 0; intLoop < arrFileinfo.Length; intLoop++) {
                 //ファイル名を取得。途中で使うので保管しておく
-                string strFulepath = strFilePath  + arrFileinfo[intLoop].ToString();
+                string strFulepath = strFilePath  + arrFileinfo[intLoop].Name;
                 
                 if (System.IO.File.Exists(strFulepath)) {
                     
@@ -321,7 +321,7 @@ namespace ManagerTool.ManagerToolGUI
                     }
 
                     //パスファイルの保管
-                    _strMsiFilename = arrFileinfo[intLoop].ToString().Substring(0, arrFileinfo[intLoop].ToString().Length - 4);  
+                    _strMsiFilename = arrFileinfo[intLoop].Name.Substring(0, arrFileinfo[intLoop].Name.Length - 4);  
 
                     if (dtbWork != null)
                     {
