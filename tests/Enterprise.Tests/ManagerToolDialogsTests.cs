@@ -497,10 +497,11 @@ namespace Enterprise.Tests
         {
             List<MTRepositorySetting> listed = null;
             MTOptionForm options = null;
+            MTRepositoryConfigForm config = null;
             ui.When(() => (options = UiRun.Open<MTOptionForm>()) != null, () => Handler(options, "btnRepoAdd_Click"))
-              .When(() => UiRun.Open<MTRepositoryConfigForm>() != null, () =>
+              .When(() => (config = UiRun.Open<MTRepositoryConfigForm>()) != null, () =>
               {
-                  var f = UiRun.Open<MTRepositoryConfigForm>();
+                  var f = config;
                   UiRun.Find<ComboBox>(f, "cboType").SelectedIndex = type;
                   Type(f, "txtName", name);
                   Type(f, "txtAddress", address);
@@ -508,7 +509,8 @@ namespace Enterprise.Tests
                   Click(f, "btnOK");
                   if (!f.IsClickedOK) Click(f, "btnCancel");
               })
-              .When(() => UiRun.Open<MTRepositoryConfigForm>() == null, () =>
+              // the Add handler has gone on past the form it disposes
+              .When(() => config.IsDisposed, () =>
               {
                   listed = options.aryRepositories.Select(r => r.clsRepoSetting).ToList();
                   options.DialogResult = DialogResult.Cancel;
