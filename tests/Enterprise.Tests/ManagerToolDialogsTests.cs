@@ -446,7 +446,8 @@ namespace Enterprise.Tests
                 string running = string.Join(".", Application.ProductVersion.Split('.').Take(3));
                 File.WriteAllText(list, File.ReadAllText(list).Replace("version=\"99.0.0\"", "version=\"" + running + "\""));
                 MTUpdateServiceDialog dlg = null;
-                var ui = new UiRun().When(() => Shown<MTUpdateServiceMsgUC>(dlg) != null && Shown<MTUpdateServiceMsgUC>(dlg).Buttons != MTUpdateServiceMsgUC.UpdtSvcMsgFormButtons.None, () =>
+                // the answer is shown (the dialog's Esc button set) once the check has ended
+                var ui = new UiRun().When(() => dlg != null && dlg.CancelButton != null, () =>
                 {
                     var uc = Shown<MTUpdateServiceMsgUC>(dlg);
                     message = uc.DlgMessage;
