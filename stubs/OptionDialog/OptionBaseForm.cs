@@ -4,7 +4,7 @@
 // names, phone, e-mail, department, network environment and notes, or a group's name and notes) through
 // the profile library, and in the multiple-users states collects a list of new users.
 // OK checks the entry (an ID is required; CheckRepositoryAccess must allow; CheckPropertyID /
-// CheckPropertyIDForNewUser must answer true, the ID can be used), then writes the profile.
+// CheckPropertyIDForNewUser answering true means the ID is already used), then writes the profile.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -22,10 +22,10 @@ namespace OptionDialogR5
 namespace OptionDialog
 #endif
 {
-    /// <summary>Asks whether an ID can be used (true), i.e. no other profile has it.</summary>
+    /// <summary>Asks whether an ID is already used by another profile (true: used).</summary>
     public delegate bool CheckPropertyIDEventHandler(string strID, string strOldID, OptionBaseForm.ProfileType enumProfileType, OptionBaseForm.ProfileState enumProfileState);
 
-    /// <summary>Asks whether the ID of a new user of a list can be used (true).</summary>
+    /// <summary>Asks whether the ID of a new user of a list is already used (true: used).</summary>
     public delegate bool CheckPropertyIDForNewUserEventHandler(string strID, OptionBaseForm.ProfileType enumProfileType);
 
     /// <summary>Asks whether the repository can be written now (true: it can).</summary>
@@ -210,7 +210,7 @@ namespace OptionDialog
                 MessageBox.Show(this, (IsGroup ? "Enter the group name." : "Enter the login ID."), Text, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 return false;
             }
-            if (CheckPropertyID != null && !CheckPropertyID(strID, _strOldID, Profile, ProfState))
+            if (CheckPropertyID != null && CheckPropertyID(strID, _strOldID, Profile, ProfState))
             {
                 MessageBox.Show(this, "\"" + strID + "\" is already used.", Text, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 return false;
@@ -263,7 +263,7 @@ namespace OptionDialog
                     continue;
                 }
                 if (lstIDs.Contains(cells[0].ToUpperInvariant())
-                    || (CheckPropertyIDForNewUser != null && !CheckPropertyIDForNewUser(cells[0], Profile)))
+                    || (CheckPropertyIDForNewUser != null && CheckPropertyIDForNewUser(cells[0], Profile)))
                 {
                     MessageBox.Show(this, "\"" + cells[0] + "\" is already used.", Text, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     return false;

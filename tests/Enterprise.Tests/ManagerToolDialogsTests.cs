@@ -55,11 +55,12 @@ namespace Enterprise.Tests
                 pump.CreateControl();
                 var timer = new System.Windows.Forms.Timer { Interval = 40 };
                 timer.Tick += (s, e) => Tick();
-                Application.ThreadException += (s, e) => Fail(e.Exception);
+                ThreadExceptionEventHandler failed = (s, e) => { if (!pump.InvokeRequired) Fail(e.Exception); };
+                Application.ThreadException += failed;
                 timer.Start();
                 try { body(); }
                 catch (Exception e) { error = error ?? e; }
-                finally { timer.Dispose(); pump.Dispose(); }
+                finally { timer.Dispose(); pump.Dispose(); Application.ThreadException -= failed; }
             }) { IsBackground = true };
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
@@ -88,7 +89,7 @@ namespace Enterprise.Tests
         /// <summary>Lets non-modal windows live until every step has run.</summary>
         public void Pump()
         {
-            for (int i = 0; i < 1500 && steps.Count > 0; i++) { Application.DoEvents(); Thread.Sleep(20); }
+            for (int i = 0; i < 1500 && (steps.Count > 0 || pending); i++) { Application.DoEvents(); Thread.Sleep(20); }
         }
 
         void Tick()
@@ -124,11 +125,24 @@ namespace Enterprise.Tests
     }
 
     [Collection("ManagerTool")]
-    public class ManagerToolDialogsTests
+    public class ManagerToolDialogsTests : IDisposable
     {
         const string UsersKey = @"CLSID\{4762527D-52FB-4078-8D1C-F6F2951A61C1}";
         readonly ManagerToolFixture fx;
         public ManagerToolDialogsTests(ManagerToolFixture fixture) { fx = fixture; }
+
+        /// <summary>The application users and the serial a test set up go again: the program starts without them.</summary>
+        public void Dispose()
+        {
+            // through the list itself (Mono's registry keeps what it cached of a deleted key): Admin alone, no password
+            var users = new AppUserList(UsersKey + @"\ProgID");
+            foreach (string user in users.QueryAllUsers() ?? new HashSet<string>())
+                if (!AppUserList.IsAdmin(user)) users.Delete(user);
+            var admin = new AppUserInfo();
+            admin.Set("Admin", "");
+            users.Update("Admin", admin);
+            using (var k = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Minoza\ODMSR6\System Configuration Program\Install")) k.DeleteValue("LicenseKey", false);
+        }
 
         static void Type(Control root, string name, string text) { UiRun.Find<Control>(root, name).Text = text; }
         static void Click(Control root, string name) { UiRun.Find<Button>(root, name).PerformClick(); }
@@ -583,12 +597,11 @@ namespace Enterprise.Tests
 
             Func<ManagerTool.Common.Wrap.OptionDialogWrap.OptionBaseForm.ProfileState, ManagerTool.Common.Wrap.OptionDialogWrap.OptionBaseForm> wrap = state =>
             {
-                // as the User task sets it up: an ID is usable when no user of the repository has it
+                // as the User task sets it up
                 var w = new ManagerTool.Common.Wrap.OptionDialogWrap.OptionBaseForm();
                 w.Set_Profile(ManagerTool.Common.Wrap.OptionDialogWrap.OptionBaseForm.ProfileType.Author);
                 w.Set_ProfileState(state);
-                w.SetEvent_CheckPropertyID((id, old, t, st) => string.Equals(id, old, StringComparison.OrdinalIgnoreCase)
-                    || repo.clsUserManagers.CheckUserExist(authors.strTopGroupName, id) == ManagerTool.Management.MTUserManagers.StateSameUser.NoExist);
+                w.SetEvent_CheckPropertyID((id, old, t, st) => MTUserForm.checkPropertyID(repo.clsUserManagers, authors.strTopGroupName, id, old, t));
                 w.SetEvent_CheckRepositoryAccess(() => repo.CheckRepositoryAccess(repo.strRepositoryPath) == 0);
                 return w;
             };
