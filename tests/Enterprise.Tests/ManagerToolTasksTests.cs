@@ -79,6 +79,7 @@ namespace Enterprise.Tests
             foreach (var f in typeof(MTMainForm).GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.FieldType == typeof(string)))
                 f.SetValue(form, string.Empty);
             Call(form, "InitializeComponent");
+            Get<StatusStrip>(form, "stpStatus").ImageList = Get<ImageList>(form, "imlStatusAnime");
             Call(form, "initTextByGloss");
             // licenseCheck() stands here. After it: no application login is set up, which the constructor takes
             // as the administrator; the repositories were read by the fixture as the constructor reads them.
@@ -105,7 +106,8 @@ namespace Enterprise.Tests
             MTUpdateManager updates = MTUpdateManager.getInstance();
             foreach (var thread in updates.hstUpdateThreads.ToList())
             {
-                thread.Value.stopAutoUpdate();
+                try { thread.Value.stopAutoUpdate(); }
+                catch (ObjectDisposedException) { }     // disposed by an exit while a download ran
                 updates.RemoveUpdateThread(thread.Key);
             }
             foreach (MTRepositoryManager repo in MTRepositoryManagers.GetAllRepositoryManager())
@@ -234,6 +236,16 @@ namespace Enterprise.Tests
             foreach (string name in path) { node = nodes.Cast<TreeNode>().Single(n => n.Name == name); nodes = node.Nodes; }
             return node;
         }
+
+        /// <summary>Selects the module list's row of a version, as a click does.</summary>
+        static MTModule Select(ListView list, string version)
+        {
+            ListViewItem row = list.Items.Cast<ListViewItem>().Single(i => i.SubItems[2].Text == version);
+            row.Selected = true;
+            Application.DoEvents();
+            return (MTModule)row.Tag;
+        }
+        static bool Becomes(MTModule module, MTModule.State state) { return WaitFor(() => module.intState == (int)state); }
 
         string Run() { return Guid.NewGuid().ToString("N").Substring(0, 6); }
 
@@ -526,6 +538,8 @@ namespace Enterprise.Tests
             readonly FieldInfo exePath = typeof(MTConfiguration).GetField("_strCurExeFullPath", Any);
             readonly object oldExePath;
             public readonly List<string> Requests = new List<string>();
+            /// <summary>While set, module files are not answered (a download stays running).</summary>
+            public volatile bool Hold;
 
             public UpdateSite()
             {
@@ -552,6 +566,7 @@ namespace Enterprise.Tests
                             string file = Path.Combine(dir, "site", Uri.UnescapeDataString(ctx.Request.Url.AbsolutePath).TrimStart('/'));
                             if (File.Exists(file))
                             {
+                                while (Hold && !file.EndsWith(".xml")) Thread.Sleep(50);
                                 byte[] b = File.ReadAllBytes(file);
                                 ctx.Response.ContentLength64 = b.Length;
                                 if (ctx.Request.HttpMethod != "HEAD") ctx.Response.OutputStream.Write(b, 0, b.Length);
@@ -599,9 +614,9 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void SoftwareTaskChecksTheUpdateServer()
+        public void SoftwareTaskChecksTheUpdateServerAndCancelsADownload()
         {
-            using (new UpdateSite())
+            using (var site = new UpdateSite())
             {
                 WithMainForm(form =>
                 {
@@ -617,7 +632,56 @@ namespace Enterprise.Tests
                     Application.DoEvents();
                     Assert.True(Enabled(software, 1026));             // Download offered
                     Assert.False(Enabled(software, 1024) || Enabled(software, 1027));   // nothing to remove or customise yet
+                    MTModule module = (MTModule)row.Tag;
+                    site.Hold = true;
+                    Action(form, 1026);                               // Download: held by the server,
+                    Assert.True(Becomes(module, MTModule.State.stateDownloadNow));
+                    Select(list, "6.9.0");
+                    Action(form, 1234);                               // cancelled
+                    Assert.True(Becomes(module, MTModule.State.stateNonDownload));
+                    site.Hold = false;
                 });
+            }
+        }
+
+        [Fact]
+        public void FirmwareTaskDownloadsCancelsAndExitCancelsARunningDownload()
+        {
+            MTRepositoryManager repo = fx.Repo("Service");
+            using (var site = new UpdateSite())
+            {
+                var texts = WithMainForm(form =>
+                {
+                    MTFirmwareForm firmware = Task<MTFirmwareForm>(form);
+                    Activate(form, firmware);
+                    TreeView tree = Get<TreeView>(firmware, "treePackage");
+                    ListView list = Get<ListView>(firmware, "listModule");
+                    tree.SelectedNode = Node(tree, "Service", "DS-3500");
+                    Action(form, 1030);                               // Refresh
+                    tree.SelectedNode = Node(tree, "Service", "DS-3500");
+                    MTModule module = Select(list, "1.5.0");
+                    site.Hold = true;
+                    Action(form, 1031);                               // Download: held by the server,
+                    Assert.True(Becomes(module, MTModule.State.stateDownloadNow));
+                    Select(list, "1.5.0");
+                    Action(form, 1234);                               // cancelled
+                    Assert.True(Becomes(module, MTModule.State.stateNonDownload));
+                    site.Hold = false;
+                    Select(list, "1.5.0");
+                    Action(form, 1031);                               // downloaded to the end
+                    Assert.True(Becomes(module, MTModule.State.stateDownloadSuccessNonChoice));
+                    Assert.True(File.Exists(Path.Combine(repo.strRepositoryPath, "Firmwares", "DS3500_1.5.0.exe")));
+                    // still running when the program ends: Exit asks, then cancels it
+                    tree.SelectedNode = Node(tree, "Service", "DS-7000");
+                    module = Select(list, "2.1.0");
+                    site.Hold = true;
+                    Action(form, 1031);
+                    Assert.True(Becomes(module, MTModule.State.stateDownloadNow));
+                }, Answer(DialogResult.Yes));
+                site.Hold = false;
+                Assert.Equal(new[] { Gloss(1184) }, texts);
+                Assert.Equal((int)MTModule.State.stateNonDownload,
+                    ((MTPackage)repo.clsMTFirmwareManager.hstPackageList["DS-7000"]).getModule(m => m.strVersion == "2.1.0").intState);
             }
         }
     }

@@ -2137,6 +2137,10 @@ namespace ManagerTool.ManagerToolGUI
         {
             this.Visible = false;
 
+            foreach (IMTManagerTask objMgtManagerTsk in _hstManageTaskList.Values)
+            {
+                objMgtManagerTsk.dispose();
+            }
             // downloadスレッド終了
             if (this._intRunningUpdateCnt != 0)
             {
@@ -2196,10 +2200,6 @@ namespace ManagerTool.ManagerToolGUI
             }
             objWinConf.intSelectedTask = (MTWindowConfiguration.Task)Enum.Parse(
                 typeof(MTWindowConfiguration.Task), taskNum.ToString());
-            foreach (IMTManagerTask objMgtManagerTsk in _hstManageTaskList.Values)
-            {
-                objMgtManagerTsk.dispose();
-            }
 
             // コンフィグファイル保存
             MTOptionConfiguration objOpt = objConf.clsOption;
