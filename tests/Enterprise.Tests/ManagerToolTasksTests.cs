@@ -684,5 +684,45 @@ namespace Enterprise.Tests
                     ((MTPackage)repo.clsMTFirmwareManager.hstPackageList["DS-7000"]).getModule(m => m.strVersion == "2.1.0").intState);
             }
         }
+
+        [Fact]
+        public void SoftwareTaskAddsAnMsiPackage()
+        {
+            // a tiny package made with msitools' wixl, its AppPackageInfo as the software manager reads it
+            string dir = Path.Combine(Path.GetTempPath(), "mt-msi-" + Run()), msi = Path.Combine(dir, "LM_6.4.1.msi");
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "a.txt"), "a");
+            File.WriteAllText(Path.Combine(dir, "p.wxs"), "<Wix xmlns='http://schemas.microsoft.com/wix/2006/wi'>" +
+                "<Product Id='*' Name='LM' Language='1033' Version='6.4.1' Manufacturer='M' UpgradeCode='12345678-1234-1234-1234-123456789012'>" +
+                "<Package InstallerVersion='200' Compressed='yes'/><Media Id='1' Cabinet='a.cab' EmbedCab='yes'/>" +
+                "<Property Id='AppPackageInfo' Value='package=Dictation Management System R6,module=License Manager,filename=LM_6.4.1.msi,type=msi,pubuser=a'/>" +
+                "<Directory Id='TARGETDIR' Name='SourceDir'><Component Id='C' Guid='12345678-1234-1234-1234-123456789013'><File Id='F' Source='a.txt'/></Component></Directory>" +
+                "<Feature Id='Main' Level='1'><ComponentRef Id='C'/></Feature></Product></Wix>");
+            var wixl = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("wixl", "-o \"" + msi + "\" p.wxs") { WorkingDirectory = dir, UseShellExecute = false });
+            wixl.WaitForExit();
+            Assert.Equal(0, wixl.ExitCode);
+            MTRepositoryManager repo = fx.Repo("Folder");
+            try
+            {
+                WithMainForm(form =>
+                {
+                    MTSoftwareForm software = Task<MTSoftwareForm>(form);
+                    Activate(form, software);
+                    TreeView tree = Get<TreeView>(software, "treePackage");
+                    tree.SelectedNode = Node(tree, "Folder", "License Manager");
+                    Action(form, 1023);                               // Add...
+                    Assert.Equal((int)MTModule.State.stateDownloadSuccessNonChoice, Select(Get<ListView>(software, "listModule"), "6.4.1").intState);
+                    Assert.True(File.Exists(Path.Combine(repo.strRepositoryPath, "Softwares", "LM_6.4.1.msi")));
+                },
+                dlg =>                                                // the file dialog: the file's name, then Open
+                {
+                    Func<Control, IEnumerable<Control>> all = null;
+                    all = c => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(all(x)));
+                    all(dlg).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = msi;
+                    all(dlg).OfType<Button>().First(b => b.Text.Replace("&", "") == "Open").PerformClick();
+                });
+            }
+            finally { Directory.Delete(dir, true); }
+        }
     }
 }

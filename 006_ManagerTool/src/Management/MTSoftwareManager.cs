@@ -296,8 +296,8 @@ namespace ManagerTool.Management
 				if( null == upDateRecord ) {
 					osQLView.Close();
 					database.Commit();
-					Marshal.ReleaseComObject( osQLView );
-					Marshal.ReleaseComObject( database );
+					if( Marshal.IsComObject( osQLView ) ) Marshal.ReleaseComObject( osQLView );
+					if( Marshal.IsComObject( database ) ) Marshal.ReleaseComObject( database );
 					iErrorCode		= CheckAddRetrun.addUnmanaged;
 					return null;
 				}
@@ -319,8 +319,8 @@ namespace ManagerTool.Management
 						if( strPackageArray[1] != cPACKAGE_NAME ) {
 							osQLView.Close();
 							database.Commit();
-							Marshal.ReleaseComObject( osQLView );
-							Marshal.ReleaseComObject( database );
+							if( Marshal.IsComObject( osQLView ) ) Marshal.ReleaseComObject( osQLView );
+							if( Marshal.IsComObject( database ) ) Marshal.ReleaseComObject( database );
 							if( strPackageArray[1].CompareTo( cPACKAGE_NAME_R6 ) == 0 ) {
 								iErrorCode	= CheckAddRetrun.addNeedNewRepository;
 							}
@@ -377,7 +377,7 @@ namespace ManagerTool.Management
 					}
 					
 					clsView.Close();
-					Marshal.ReleaseComObject(clsView);
+					if( Marshal.IsComObject( clsView ) ) Marshal.ReleaseComObject( clsView );
 				}
 
 				foreach( string strDataItem in strDataArray ) {
@@ -407,9 +407,9 @@ namespace ManagerTool.Management
 
 				osQLView.Close();
 				database.Commit();
-				Marshal.ReleaseComObject( stView );
-				Marshal.ReleaseComObject( osQLView );
-				Marshal.ReleaseComObject( database );
+				if( Marshal.IsComObject( stView ) ) Marshal.ReleaseComObject( stView );
+				if( Marshal.IsComObject( osQLView ) ) Marshal.ReleaseComObject( osQLView );
+				if( Marshal.IsComObject( database ) ) Marshal.ReleaseComObject( database );
 
 				// A file with a matching package tag but no module tag gets no name. It is
 				// rejected here, after the COM objects have been released.
