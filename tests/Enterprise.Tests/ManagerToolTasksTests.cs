@@ -271,6 +271,24 @@ namespace Enterprise.Tests
         // ================= the start and the main window =================
 
         [Fact]
+        public void LicenceCheckRefusesTheTrialAndAWellFormedKey()
+        {
+            // the check itself, with the licence library stand-in (which always refuses): no stored key, so the trial
+            // functions are asked (trial over), then the serial number dialog refuses a key and Cancel leaves no licence
+            object mode = null;
+            var texts = WithMainForm(form => mode = Call(form, "licenseCheck"),
+                Answer(DialogResult.OK),
+                dlg =>
+                {
+                    Get<TextBox>(dlg, "txtInputLicense").Text = "RS2A-0001-2345-6789-ABCD";
+                    Get<Button>(dlg, "btnOK").PerformClick();
+                    dlg.DialogResult = DialogResult.Cancel;
+                }, Answer(DialogResult.OK));
+            Assert.Equal("InvalidLicense", mode.ToString());
+            Assert.Equal(new[] { Gloss(1415), Gloss(1407), Gloss(1411) }, texts);
+        }
+
+        [Fact]
         public void TasksAreJoinedSwitchedAndTheViewsToggle()
         {
             WithMainForm(form =>

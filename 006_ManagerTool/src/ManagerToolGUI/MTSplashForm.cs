@@ -19,12 +19,14 @@ namespace ManagerTool.ManagerToolGUI
         }
 
         /// <summary>
-        /// スプラッシュを作成する（表示は呼び出し側の Show）
+        /// スプラッシュを表示する（起動処理はメッセージを処理しないので、ここで描画まで済ませる）
         /// </summary>
         public static MTSplashForm ShowSplash()
         {
             CloseSplash();
             _frmSplash = new MTSplashForm();
+            _frmSplash.Show();
+            Application.DoEvents();
             return _frmSplash;
         }
 
