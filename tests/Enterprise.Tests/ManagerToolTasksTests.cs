@@ -347,6 +347,44 @@ namespace Enterprise.Tests
             Assert.Equal(new[] { Gloss(1434), Gloss(1249) }, texts);
         }
 
+        [Fact]
+        public void AboutShowsTheProgramsVersion()
+        {
+            // VersionForm reads the entry assembly, which only the program has: Help > About runs in an application
+            // domain whose entry assembly ManagerTool.exe became (its Main ends at once: another instance holds the mutex)
+            var held = new ManualResetEvent(false);
+            var done = new ManualResetEvent(false);
+            var owner = new Thread(() => { using (var m = new Mutex(true, MTMainForm.cAPP_NAME)) { held.Set(); done.WaitOne(); m.ReleaseMutex(); } });
+            owner.Start();
+            held.WaitOne();
+            AppDomain domain = AppDomain.CreateDomain("About", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.ExecuteAssembly(typeof(MTMainForm).Assembly.Location);
+                domain.DoCallBack(About);
+                Assert.Equal(new[] { Gloss(1000), "Version " + typeof(MTMainForm).Assembly.GetName().Version },
+                    (string[])domain.GetData("about"));
+            }
+            finally { AppDomain.Unload(domain); done.Set(); owner.Join(); }
+        }
+
+        static void About()
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += delegate
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToList())
+                {
+                    AppDomain.CurrentDomain.SetData("about", new[] { Get<Label>(f, "_plblModule").Text, Get<Label>(f, "_plblVersion").Text });
+                    f.Close();
+                }
+            };
+            timer.Start();
+            var form = (MTMainForm)FormatterServices.GetUninitializedObject(typeof(MTMainForm));
+            Call(form, "aboutManagerToolToolStripMenuItem_Click", form, EventArgs.Empty);
+            timer.Dispose();
+        }
+
         // ================= User task =================
 
         [Theory]
