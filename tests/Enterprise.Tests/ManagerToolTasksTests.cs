@@ -643,6 +643,19 @@ namespace Enterprise.Tests
             }
         }
 
+        /// <summary>Download (action downloadId) of a version the server holds back, then Cancel: the module is as before.</summary>
+        static void DownloadAndCancel(MTMainForm form, UpdateSite site, ListView list, string version, int downloadId)
+        {
+            MTModule module = Select(list, version);
+            site.Hold = true;
+            Action(form, downloadId);
+            Assert.True(Becomes(module, MTModule.State.stateDownloadNow));
+            Select(list, version);
+            Action(form, 1234);                                       // Cancel Download
+            Assert.True(Becomes(module, MTModule.State.stateNonDownload));
+            site.Hold = false;
+        }
+
         [Fact]
         public void FirmwareTaskChecksTheUpdateServer()
         {
@@ -688,14 +701,7 @@ namespace Enterprise.Tests
                     Application.DoEvents();
                     Assert.True(Enabled(software, 1026));             // Download offered
                     Assert.False(Enabled(software, 1024) || Enabled(software, 1027));   // nothing to remove or customise yet
-                    MTModule module = (MTModule)row.Tag;
-                    site.Hold = true;
-                    Action(form, 1026);                               // Download: held by the server,
-                    Assert.True(Becomes(module, MTModule.State.stateDownloadNow));
-                    Select(list, "6.9.0");
-                    Action(form, 1234);                               // cancelled
-                    Assert.True(Becomes(module, MTModule.State.stateNonDownload));
-                    site.Hold = false;
+                    DownloadAndCancel(form, site, list, "6.9.0", 1026);
                 });
             }
         }
@@ -715,15 +721,8 @@ namespace Enterprise.Tests
                     tree.SelectedNode = Node(tree, "Service", "DS-3500");
                     Action(form, 1030);                               // Refresh
                     tree.SelectedNode = Node(tree, "Service", "DS-3500");
+                    DownloadAndCancel(form, site, list, "1.5.0", 1031);
                     MTModule module = Select(list, "1.5.0");
-                    site.Hold = true;
-                    Action(form, 1031);                               // Download: held by the server,
-                    Assert.True(Becomes(module, MTModule.State.stateDownloadNow));
-                    Select(list, "1.5.0");
-                    Action(form, 1234);                               // cancelled
-                    Assert.True(Becomes(module, MTModule.State.stateNonDownload));
-                    site.Hold = false;
-                    Select(list, "1.5.0");
                     Action(form, 1031);                               // downloaded to the end
                     Assert.True(Becomes(module, MTModule.State.stateDownloadSuccessNonChoice));
                     Assert.True(File.Exists(Path.Combine(repo.strRepositoryPath, "Firmwares", "DS3500_1.5.0.exe")));
