@@ -79,6 +79,7 @@ namespace Enterprise.Tests
             foreach (var f in typeof(MTMainForm).GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.FieldType == typeof(string)))
                 f.SetValue(form, string.Empty);
             Call(form, "InitializeComponent");
+            Get<StatusStrip>(form, "stpStatus").ImageList = Get<ImageList>(form, "imlStatusAnime");
             Call(form, "initTextByGloss");
             // licenseCheck() stands here. After it: no application login is set up, which the constructor takes
             // as the administrator; the repositories were read by the fixture as the constructor reads them.
@@ -105,7 +106,8 @@ namespace Enterprise.Tests
             MTUpdateManager updates = MTUpdateManager.getInstance();
             foreach (var thread in updates.hstUpdateThreads.ToList())
             {
-                thread.Value.stopAutoUpdate();
+                try { thread.Value.stopAutoUpdate(); }
+                catch (ObjectDisposedException) { }     // disposed by an exit while a download ran
                 updates.RemoveUpdateThread(thread.Key);
             }
             foreach (MTRepositoryManager repo in MTRepositoryManagers.GetAllRepositoryManager())
@@ -235,6 +237,16 @@ namespace Enterprise.Tests
             return node;
         }
 
+        /// <summary>Selects the module list's row of a version, as a click does.</summary>
+        static MTModule Select(ListView list, string version)
+        {
+            ListViewItem row = list.Items.Cast<ListViewItem>().Single(i => i.SubItems[2].Text == version);
+            row.Selected = true;
+            Application.DoEvents();
+            return (MTModule)row.Tag;
+        }
+        static bool Becomes(MTModule module, MTModule.State state) { return WaitFor(() => module.intState == (int)state); }
+
         string Run() { return Guid.NewGuid().ToString("N").Substring(0, 6); }
 
         static MTGroupProfile NewGroup(MTUserManager mgr, string name)
@@ -257,6 +269,24 @@ namespace Enterprise.Tests
         }
 
         // ================= the start and the main window =================
+
+        [Fact]
+        public void LicenceCheckRefusesTheTrialAndAWellFormedKey()
+        {
+            // the check itself, with the licence library stand-in (which always refuses): no stored key, so the trial
+            // functions are asked (trial over), then the serial number dialog refuses a key and Cancel leaves no licence
+            object mode = null;
+            var texts = WithMainForm(form => mode = Call(form, "licenseCheck"),
+                Answer(DialogResult.OK),
+                dlg =>
+                {
+                    Get<TextBox>(dlg, "txtInputLicense").Text = "RS2A-0001-2345-6789-ABCD";
+                    Get<Button>(dlg, "btnOK").PerformClick();
+                    dlg.DialogResult = DialogResult.Cancel;
+                }, Answer(DialogResult.OK));
+            Assert.Equal("InvalidLicense", mode.ToString());
+            Assert.Equal(new[] { Gloss(1415), Gloss(1407), Gloss(1411) }, texts);
+        }
 
         [Fact]
         public void TasksAreJoinedSwitchedAndTheViewsToggle()
@@ -315,6 +345,44 @@ namespace Enterprise.Tests
                 Get<ToolStripMenuItem>(form, "contentsToolStripMenuItem").PerformClick();
             }, Answer(DialogResult.Cancel), Answer(DialogResult.Cancel));
             Assert.Equal(new[] { Gloss(1434), Gloss(1249) }, texts);
+        }
+
+        [Fact]
+        public void AboutShowsTheProgramsVersion()
+        {
+            // VersionForm reads the entry assembly, which only the program has: Help > About runs in an application
+            // domain whose entry assembly ManagerTool.exe became (its Main ends at once: another instance holds the mutex)
+            var held = new ManualResetEvent(false);
+            var done = new ManualResetEvent(false);
+            var owner = new Thread(() => { using (var m = new Mutex(true, MTMainForm.cAPP_NAME)) { held.Set(); done.WaitOne(); m.ReleaseMutex(); } });
+            owner.Start();
+            held.WaitOne();
+            AppDomain domain = AppDomain.CreateDomain("About", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.ExecuteAssembly(typeof(MTMainForm).Assembly.Location);
+                domain.DoCallBack(About);
+                Assert.Equal(new[] { Gloss(1000), "Version " + typeof(MTMainForm).Assembly.GetName().Version },
+                    (string[])domain.GetData("about"));
+            }
+            finally { AppDomain.Unload(domain); done.Set(); owner.Join(); }
+        }
+
+        static void About()
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += delegate
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToList())
+                {
+                    AppDomain.CurrentDomain.SetData("about", new[] { Get<Label>(f, "_plblModule").Text, Get<Label>(f, "_plblVersion").Text });
+                    f.Close();
+                }
+            };
+            timer.Start();
+            var form = (MTMainForm)FormatterServices.GetUninitializedObject(typeof(MTMainForm));
+            Call(form, "aboutManagerToolToolStripMenuItem_Click", form, EventArgs.Empty);
+            timer.Dispose();
         }
 
         // ================= User task =================
@@ -526,6 +594,8 @@ namespace Enterprise.Tests
             readonly FieldInfo exePath = typeof(MTConfiguration).GetField("_strCurExeFullPath", Any);
             readonly object oldExePath;
             public readonly List<string> Requests = new List<string>();
+            /// <summary>While set, module files are not answered (a download stays running).</summary>
+            public volatile bool Hold;
 
             public UpdateSite()
             {
@@ -552,6 +622,7 @@ namespace Enterprise.Tests
                             string file = Path.Combine(dir, "site", Uri.UnescapeDataString(ctx.Request.Url.AbsolutePath).TrimStart('/'));
                             if (File.Exists(file))
                             {
+                                while (Hold && !file.EndsWith(".xml")) Thread.Sleep(50);
                                 byte[] b = File.ReadAllBytes(file);
                                 ctx.Response.ContentLength64 = b.Length;
                                 if (ctx.Request.HttpMethod != "HEAD") ctx.Response.OutputStream.Write(b, 0, b.Length);
@@ -570,6 +641,19 @@ namespace Enterprise.Tests
                 exePath.SetValue(null, oldExePath);
                 try { Directory.Delete(dir, true); } catch (IOException) { }
             }
+        }
+
+        /// <summary>Download (action downloadId) of a version the server holds back, then Cancel: the module is as before.</summary>
+        static void DownloadAndCancel(MTMainForm form, UpdateSite site, ListView list, string version, int downloadId)
+        {
+            MTModule module = Select(list, version);
+            site.Hold = true;
+            Action(form, downloadId);
+            Assert.True(Becomes(module, MTModule.State.stateDownloadNow));
+            Select(list, version);
+            Action(form, 1234);                                       // Cancel Download
+            Assert.True(Becomes(module, MTModule.State.stateNonDownload));
+            site.Hold = false;
         }
 
         [Fact]
@@ -599,9 +683,9 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void SoftwareTaskChecksTheUpdateServer()
+        public void SoftwareTaskChecksTheUpdateServerAndCancelsADownload()
         {
-            using (new UpdateSite())
+            using (var site = new UpdateSite())
             {
                 WithMainForm(form =>
                 {
@@ -617,8 +701,83 @@ namespace Enterprise.Tests
                     Application.DoEvents();
                     Assert.True(Enabled(software, 1026));             // Download offered
                     Assert.False(Enabled(software, 1024) || Enabled(software, 1027));   // nothing to remove or customise yet
+                    DownloadAndCancel(form, site, list, "6.9.0", 1026);
                 });
             }
+        }
+
+        [Fact]
+        public void FirmwareTaskDownloadsCancelsAndExitCancelsARunningDownload()
+        {
+            MTRepositoryManager repo = fx.Repo("Service");
+            using (var site = new UpdateSite())
+            {
+                var texts = WithMainForm(form =>
+                {
+                    MTFirmwareForm firmware = Task<MTFirmwareForm>(form);
+                    Activate(form, firmware);
+                    TreeView tree = Get<TreeView>(firmware, "treePackage");
+                    ListView list = Get<ListView>(firmware, "listModule");
+                    tree.SelectedNode = Node(tree, "Service", "DS-3500");
+                    Action(form, 1030);                               // Refresh
+                    tree.SelectedNode = Node(tree, "Service", "DS-3500");
+                    DownloadAndCancel(form, site, list, "1.5.0", 1031);
+                    MTModule module = Select(list, "1.5.0");
+                    Action(form, 1031);                               // downloaded to the end
+                    Assert.True(Becomes(module, MTModule.State.stateDownloadSuccessNonChoice));
+                    Assert.True(File.Exists(Path.Combine(repo.strRepositoryPath, "Firmwares", "DS3500_1.5.0.exe")));
+                    // still running when the program ends: Exit asks, then cancels it
+                    tree.SelectedNode = Node(tree, "Service", "DS-7000");
+                    module = Select(list, "2.1.0");
+                    site.Hold = true;
+                    Action(form, 1031);
+                    Assert.True(Becomes(module, MTModule.State.stateDownloadNow));
+                }, Answer(DialogResult.Yes));
+                site.Hold = false;
+                Assert.Equal(new[] { Gloss(1184) }, texts);
+                Assert.Equal((int)MTModule.State.stateNonDownload,
+                    ((MTPackage)repo.clsMTFirmwareManager.hstPackageList["DS-7000"]).getModule(m => m.strVersion == "2.1.0").intState);
+            }
+        }
+
+        [Fact]
+        public void SoftwareTaskAddsAnMsiPackage()
+        {
+            // a tiny package made with msitools' wixl, its AppPackageInfo as the software manager reads it
+            string dir = Path.Combine(Path.GetTempPath(), "mt-msi-" + Run()), msi = Path.Combine(dir, "LM_6.4.1.msi");
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "a.txt"), "a");
+            File.WriteAllText(Path.Combine(dir, "p.wxs"), "<Wix xmlns='http://schemas.microsoft.com/wix/2006/wi'>" +
+                "<Product Id='*' Name='LM' Language='1033' Version='6.4.1' Manufacturer='M' UpgradeCode='12345678-1234-1234-1234-123456789012'>" +
+                "<Package InstallerVersion='200' Compressed='yes'/><Media Id='1' Cabinet='a.cab' EmbedCab='yes'/>" +
+                "<Property Id='AppPackageInfo' Value='package=Dictation Management System R6,module=License Manager,filename=LM_6.4.1.msi,type=msi,pubuser=a'/>" +
+                "<Directory Id='TARGETDIR' Name='SourceDir'><Component Id='C' Guid='12345678-1234-1234-1234-123456789013'><File Id='F' Source='a.txt'/></Component></Directory>" +
+                "<Feature Id='Main' Level='1'><ComponentRef Id='C'/></Feature></Product></Wix>");
+            var wixl = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("wixl", "-o \"" + msi + "\" p.wxs") { WorkingDirectory = dir, UseShellExecute = false });
+            wixl.WaitForExit();
+            Assert.Equal(0, wixl.ExitCode);
+            MTRepositoryManager repo = fx.Repo("Folder");
+            try
+            {
+                WithMainForm(form =>
+                {
+                    MTSoftwareForm software = Task<MTSoftwareForm>(form);
+                    Activate(form, software);
+                    TreeView tree = Get<TreeView>(software, "treePackage");
+                    tree.SelectedNode = Node(tree, "Folder", "License Manager");
+                    Action(form, 1023);                               // Add...
+                    Assert.Equal((int)MTModule.State.stateDownloadSuccessNonChoice, Select(Get<ListView>(software, "listModule"), "6.4.1").intState);
+                    Assert.True(File.Exists(Path.Combine(repo.strRepositoryPath, "Softwares", "LM_6.4.1.msi")));
+                },
+                dlg =>                                                // the file dialog: the file's name, then Open
+                {
+                    Func<Control, IEnumerable<Control>> all = null;
+                    all = c => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(all(x)));
+                    all(dlg).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = msi;
+                    all(dlg).OfType<Button>().First(b => b.Text.Replace("&", "") == "Open").PerformClick();
+                });
+            }
+            finally { Directory.Delete(dir, true); }
         }
     }
 }
