@@ -496,8 +496,7 @@ namespace Enterprise.Tests
             string pkgName;
             MTPackageManager.CheckAddRetrun why;
             MTPackage pkg;
-            // a patch .exe is told by its TITLE resource (an .msi is read by makeModuleInstFromFile, whose
-            // Marshal.ReleaseComObject calls Mono refuses for the stand-in's plain objects)
+            // a patch .exe is told by its TITLE resource (an .msi is added in ManagerToolTasksTests)
             string exe = Path.Combine(fx.Root, "patch.exe");
             WritePe(exe, "#10", "TITLE", System.Text.Encoding.ASCII.GetBytes("ODMS patch (ODMS-6.3.0-4)\0"));
             MTModule module = sw.makeModuleFromPatch(new FileInfo(exe), out pkgName, out why);

@@ -797,9 +797,9 @@ namespace Enterprise.Tests
             Assert.Equal(new[] { "Ann", "Acme", "lm.example", "7000" }, values["handed"]);
             Assert.Equal(false, values["local"]);
             Assert.Equal(new[] { "False", "127.0.0.1", fx.RsPort.ToString() }, values["service"]);
-            // Finish saves the transform: here the stand-in's objects are no COM objects, and Mono's
-            // Marshal.ReleaseComObject refuses them, so the end page reports the settings as not saved.
-            Assert.Equal("The custom settings could not be saved.", values["end"]);
+            // Finish on MTWizard7 saves the transform beside the package.
+            Assert.Equal("The settings file has been saved.", values["end"]);
+            Assert.True(File.Exists(dir + "p.mst"));
         }
     }
 }

@@ -482,7 +482,7 @@ namespace ManagerTool.ManagerToolGUI
 			this._intY = 0;
             // Only _db is released here; the forms are disposed and the form table is set to null,
             // so StartWizard cannot reuse this instance without rebuilding it.
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(this._db);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(this._db)) System.Runtime.InteropServices.Marshal.ReleaseComObject(this._db);
 
 		}
 
@@ -717,14 +717,14 @@ namespace ManagerTool.ManagerToolGUI
             {
                 if (vw != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(vw);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(vw)) System.Runtime.InteropServices.Marshal.ReleaseComObject(vw);
                 }
                 vw = null;
                 rec = null;
                 dtbWork = null;
 
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(db);
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(objInstaller);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(db)) System.Runtime.InteropServices.Marshal.ReleaseComObject(db);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(objInstaller)) System.Runtime.InteropServices.Marshal.ReleaseComObject(objInstaller);
 
                 // The working copy is deleted in finally, whether or not applying the transform or
                 // reading it succeeds.
@@ -1183,9 +1183,9 @@ namespace ManagerTool.ManagerToolGUI
                                                         MsiTransformError.msiTransformErrorNone, MsiTransformValidation.msiTransformValidationNone);
                 // These releases and the delete run only on the success path; an early return or a
                 // caught exception skips them.
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(_dbRefarence);
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(objInstaller);
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(_db);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(_dbRefarence)) System.Runtime.InteropServices.Marshal.ReleaseComObject(_dbRefarence);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(objInstaller)) System.Runtime.InteropServices.Marshal.ReleaseComObject(objInstaller);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(_db)) System.Runtime.InteropServices.Marshal.ReleaseComObject(_db);
                 File.Delete(this._strWorkMsiFilePath);
 
                 // 砂時計を元に戻す
@@ -1237,7 +1237,7 @@ namespace ManagerTool.ManagerToolGUI
 			vwSave.Execute(rec);
 			vwSave.Close();
 
-			System.Runtime.InteropServices.Marshal.ReleaseComObject(vwSave);
+			if (System.Runtime.InteropServices.Marshal.IsComObject(vwSave)) System.Runtime.InteropServices.Marshal.ReleaseComObject(vwSave);
 		}
 
         /// <summary>
