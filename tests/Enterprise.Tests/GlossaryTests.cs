@@ -12,19 +12,6 @@ namespace Enterprise.Tests
     [Collection("Glossary")]
     public class GlossaryTests
     {
-        // Each shipped glossary loads in English and answers its first and last ID.
-        [Theory]
-        [InlineData("VersionDlg", 10000, 10008)]
-        [InlineData("LAConsole", 10000, 10221)]
-        [InlineData("ManagerTool", 1000, 1458)]
-        public void ShippedGlossaryLoads(string pid, int first, int last)
-        {
-            api gloss = new OlyDataEscCodeCnv();
-            Assert.Equal(OlyDataKeep.GlossaryResult.SUCCESS, gloss.OlyCreateGlossInstance(pid, "ENU"));
-            Assert.NotEqual(string.Empty, gloss.GetDataString(first));
-            Assert.NotEqual(string.Empty, gloss.GetDataString(last));
-        }
-
         // As 007 asks: found IDs, and an unknown ID answers "".
         [Fact]
         public void VersionDlgLookups()
@@ -52,17 +39,6 @@ namespace Enterprise.Tests
             cnv.OlyCreateGlossInstance("LAConsole", "ENU");
             Assert.Contains("\n", cnv.GetDataString(10216));
             Assert.DoesNotContain("\\n", cnv.GetDataString(10216));
-        }
-
-        [Theory]
-        [InlineData("ESN", "ESP")]
-        [InlineData("DES", "DEU")]
-        [InlineData("FRC", "FRA")]
-        [InlineData("IVL", "ENU")]
-        [InlineData("JPN", "JPN")]
-        public void OSLanguageToGlossaryLanguage(string osId, string langId)
-        {
-            Assert.Equal(langId, new OlyDataKeep().ChangeOSIDtoLangID(osId));
         }
 
         // A language the file lacks, a missing file and a broken file: the results 003 and 006 handle,

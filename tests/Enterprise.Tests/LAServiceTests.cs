@@ -38,7 +38,6 @@ namespace Enterprise.Tests
         public LAServiceFixture()
         {
             Directory.CreateDirectory(Dir);
-            undo.Add(Env("MONO_REGISTRY_PATH", Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH") ?? Path.Combine(Dir, "registry")));
             undo.Add(Reg("", "ServerPort", Port));
             undo.Add(Reg(@"\License", "Path", LicenseFile));
             undo.Add(Reg(@"\Account", "Path", AccountFile));

@@ -32,7 +32,6 @@ namespace Enterprise.Tests
     {
         public const string RepoKey = @"SOFTWARE\Minoza\ODMSR6\System Configuration Program\Repository";
         const string RsKey = @"Software\Minoza\ODMSR6\Repository Service";
-        readonly string oldRegistry = Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH");
         readonly RepositoryServiceCore core = new RepositoryServiceCore();
         public readonly string Root = Path.Combine(Path.GetTempPath(), "mt-tests-" + Guid.NewGuid().ToString("N"));
         public readonly string FolderRepo, RsProfiles, RsUpdater, ConfDir;
@@ -45,7 +44,6 @@ namespace Enterprise.Tests
             RsProfiles = Path.Combine(Root, "rsprofiles");
             RsUpdater = Path.Combine(Root, "rsupdater");
             foreach (string d in new[] { FolderRepo, RsProfiles, RsUpdater }) Directory.CreateDirectory(d);
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Root, "registry"));
 
             RsPort = FreePort();
             using (var k = Registry.LocalMachine.CreateSubKey(RsKey)) k.SetValue("Port", RsPort);
@@ -130,7 +128,6 @@ namespace Enterprise.Tests
             core.StopService();
             Registry.LocalMachine.DeleteSubKeyTree(RsKey, false);
             Registry.LocalMachine.DeleteSubKeyTree(RepoKey, false);
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", oldRegistry);
             try { Directory.Delete(Root, true); } catch (IOException) { }
             if (!confDirExisted) try { Directory.Delete(ConfDir, true); } catch (IOException) { }
         }

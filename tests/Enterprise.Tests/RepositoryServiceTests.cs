@@ -13,12 +13,11 @@ using Xunit;
 
 namespace Enterprise.Tests
 {
-    /// <summary>Starts the service as 001 does (Initialize, StartService) on a free port from a private registry.</summary>
+    /// <summary>Starts the service as 001 does (Initialize, StartService) on a free port from the registry.</summary>
     public sealed class RepositoryServiceFixture : IDisposable
     {
         const string Key = @"Software\Minoza\ODMSR6\Repository Service";
         readonly RepositoryServiceCore core = new RepositoryServiceCore();
-        readonly string oldRegistry = Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH");
         // Redirect.xml's folder, which the service creates under CommonApplicationData (/usr/share on Mono).
         readonly string redirectFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"Minoza\ODMSR6\RepositoryService");
         readonly bool redirectFolderExisted;
@@ -29,7 +28,6 @@ namespace Enterprise.Tests
         {
             Directory.CreateDirectory(Root);
             redirectFolderExisted = Directory.Exists(redirectFolder);
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Root, "registry"));
             var l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();
             Port = ((IPEndPoint)l.LocalEndpoint).Port;
@@ -48,7 +46,6 @@ namespace Enterprise.Tests
         {
             core.StopService();
             Registry.LocalMachine.DeleteSubKeyTree(Key, false);
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", oldRegistry);
             try { Directory.Delete(Root, true); } catch (IOException) { }
             // RedirectMode lifts its redirect, which removes Redirect.xml; the empty folder goes too.
             if (!redirectFolderExisted)
