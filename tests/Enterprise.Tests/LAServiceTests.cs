@@ -155,7 +155,10 @@ namespace Enterprise.Tests
         static string[] Accounts(string file)
         {
             var doc = new XmlDocument();
-            doc.Load(file);
+            // Shared for writing: a reader that locks the file out makes the service's save fail (on Mono
+            // after the file was already emptied).
+            using (var stream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
+                doc.Load(stream);
             return doc.SelectNodes("/account_data/acc").Cast<XmlNode>()
                 .Select(n => n["name"].InnerText + ":" + n["port"].InnerText + ":" + n["status"].InnerText).ToArray();
         }
