@@ -757,6 +757,10 @@ namespace Enterprise.Tests
             wixl.WaitForExit();
             Assert.Equal(0, wixl.ExitCode);
             MTRepositoryManager repo = fx.Repo("Folder");
+            // Mono's file dialog opens in the folder it saved last (~/.mono/mwf_config) and hangs when that folder
+            // is gone: it opens in the package's folder here, and keeps no folder after.
+            Type config = typeof(Form).Assembly.GetType("System.Windows.Forms.MWFConfig");
+            config.GetMethod("SetValue").Invoke(null, new object[] { "FileDialog", "LastFolder", dir });
             try
             {
                 WithMainForm(form =>
@@ -777,7 +781,12 @@ namespace Enterprise.Tests
                     all(dlg).OfType<Button>().First(b => b.Text.Replace("&", "") == "Open").PerformClick();
                 });
             }
-            finally { Directory.Delete(dir, true); }
+            finally
+            {
+                config.GetMethod("RemoveClassValue").Invoke(null, new object[] { "FileDialog", "LastFolder" });
+                config.GetMethod("Flush").Invoke(null, null);
+                Directory.Delete(dir, true);
+            }
         }
     }
 }
