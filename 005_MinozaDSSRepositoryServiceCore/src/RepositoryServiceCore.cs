@@ -62,6 +62,7 @@ namespace Minoza.DSS.RepositoryService.Core
                 this.httpServer.StopServer();
             }
             this.repository.ReleaseLockedFiles();
+            this.repositoryDCM.ReleaseLockedFiles();
         }
     }
 }

@@ -32,14 +32,27 @@ namespace Enterprise.Tests
             l.Start();
             Port = ((IPEndPoint)l.LocalEndpoint).Port;
             l.Stop();
+            Start();
+            // The caches are built on their own threads; the lists answer 1008 until then.
+            for (int i = 0; i < 200 && (Result("RepositoryService", "list_users", 1, "type", "author") == 1008
+                || Result("DCMRepositoryService", "dcm_list_users", 1) == 1008); i++) Thread.Sleep(50);
+        }
+
+        /// <summary>Seeds the registry with the fixture's port and folder, then starts the service as 001 does.</summary>
+        void Start()
+        {
             using (var k = Registry.LocalMachine.CreateSubKey(Key)) k.SetValue("Port", Port);
             foreach (var sub in new[] { "Repository", "DCMRepository" })
                 using (var k = Registry.LocalMachine.CreateSubKey(Key + "\\" + sub)) k.SetValue("ProfileRepositoryPath", Root);
             core.Initialize();
             core.StartService();
-            // The caches are built on their own threads; the lists answer 1008 until then.
-            for (int i = 0; i < 200 && (Result("RepositoryService", "list_users", 1, "type", "author") == 1008
-                || Result("DCMRepositoryService", "dcm_list_users", 1) == 1008); i++) Thread.Sleep(50);
+        }
+
+        /// <summary>Stops the service as 001 does and starts it again; its cache is built anew from the profiles.</summary>
+        public void Restart()
+        {
+            core.StopService();
+            Start();
         }
 
         public void Dispose()
@@ -54,7 +67,7 @@ namespace Enterprise.Tests
 
         public string Send(string endpoint, string body)
         {
-            using (var client = new TcpClient("127.0.0.1", Port))
+            using (var client = new TcpClient("127.0.0.1", Port) { ReceiveTimeout = 20000 })
             {
                 var stream = client.GetStream();
                 byte[] b = Encoding.UTF8.GetBytes(body);
@@ -82,7 +95,9 @@ namespace Enterprise.Tests
         }
     }
 
-    [CollectionDefinition("RepositoryService")]
+    // The service's singletons and registry key are shared with ManagerToolFixture's service, so this collection
+    // never runs beside another (Restart seeds the registry again).
+    [CollectionDefinition("RepositoryService", DisableParallelization = true)]
     public class RepositoryServiceCollection : ICollectionFixture<RepositoryServiceFixture> { }
 
     [Collection("RepositoryService")]
@@ -97,7 +112,8 @@ namespace Enterprise.Tests
 
         static string UserProfile(string login, string group, string author = "type=\"1\" enable=\"1\"", string transcriptionist = "type=\"1\" enable=\"0\"")
         {
-            string id = "<UserIdentifier><LoginID>" + login + "</LoginID><FirstName>F" + login + "</FirstName><Group>" + group + "</Group></UserIdentifier>";
+            string id = "<UserIdentifier><LoginID>" + login + "</LoginID><FirstName>F" + login + "</FirstName>"
+                + (group == null ? "" : "<Group>" + group + "</Group>") + "</UserIdentifier>";
             return "<Profile><IdInformation><Property><Author " + author + ">" + id + "</Author><Transcriptionist " + transcriptionist + ">" + id
                 + "</Transcriptionist></Property></IdInformation><AuthorInformation><ApplicationStatus><ModuleVersion>6.1</ModuleVersion>"
                 + "<PatchVersion>p2</PatchVersion></ApplicationStatus></AuthorInformation></Profile>";
@@ -155,9 +171,10 @@ namespace Enterprise.Tests
         {
             rs.Result(Rs, "write_user_profile", 1, "target", "lu1", "profile", B64(UserProfile("lu1", "sales")));
             rs.Result(Rs, "write_user_profile", 1, "target", "lu2", "profile", B64(UserProfile("lu2", "other")));
+            rs.Result(Rs, "write_user_profile", 1, "target", "lu3", "profile", B64(UserProfile("lu3", null)));
             try
             {
-                Assert.Equal(new[] { "lu1", "lu2" }, Logins("author").Where(l => l.StartsWith("lu")));
+                Assert.Equal(new[] { "lu1", "lu2", "lu3" }, Logins("author").Where(l => l.StartsWith("lu")).OrderBy(l => l));
                 Assert.Equal(new[] { "lu1" }, Logins("Author", 2, "sales"));
                 Assert.DoesNotContain(Logins("transcriptionist"), l => l.StartsWith("lu"));
                 var v1 = rs.Post(Rs, "list_users", 1, "type", "author", "group", "sales");
@@ -172,6 +189,7 @@ namespace Enterprise.Tests
             {
                 rs.Result(Rs, "delete_user_profile", 1, "target", "lu1");
                 rs.Result(Rs, "delete_user_profile", 1, "target", "lu2");
+                rs.Result(Rs, "delete_user_profile", 1, "target", "lu3");
             }
         }
 
@@ -281,6 +299,9 @@ namespace Enterprise.Tests
         [Theory]
         [InlineData(Rs, "list_users", 1, new[] { "type", "robot" }, 1003)]
         [InlineData(Rs, "list_groups", 1, new[] { "type", "" }, 1003)]
+        [InlineData(Rs, "list_users", 2, new[] { "group", "g" }, 1003)]
+        [InlineData(Rs, "list_groups", 1, new string[0], 1003)]
+        [InlineData(Rs, "read_group_profile", 1, new[] { "target", "nobody" }, 1005)]
         [InlineData(Rs, "write_user_profile", 1, new[] { "target", "../outside", "profile", "PHgvPg==" }, 1003)]
         [InlineData(Rs, "read_user_profile", 0, new[] { "target", "x", "lock", "no" }, 1003)]
         [InlineData(Rs, "set_redirect_rs", 1, new[] { "address", "127.0.0.1", "port", "many" }, 1003)]
@@ -292,6 +313,40 @@ namespace Enterprise.Tests
             var reply = rs.Post(endpoint, command, version, data);
             Assert.Equal(expected, (int)reply.Element("result"));
             Assert.Equal(command, (string)reply.Element("response").Attribute("command"));
+        }
+
+        [Fact]
+        public void AtTheNextStartAGroupProfileThatIsNotXmlIsSkipped()
+        {
+            rs.Result(Rs, "write_group_profile", 1, "target", "notxml", "profile", B64("not xml"));
+            // a group only the next start's cache build can list
+            File.WriteAllText(Path.Combine(rs.Root, @"R6\UserProfiles\Group", "goodgroup.xml"), GroupProfile("goodgroup"));
+            object died = null;
+            UnhandledExceptionEventHandler onDeath = (sender, e) => died = e.ExceptionObject;
+            AppDomain.CurrentDomain.UnhandledException += onDeath;
+            try
+            {
+                rs.Restart();
+                SpinWait.SpinUntil(() => died != null || rs.Post(Rs, "list_groups", 1, "type", "author").Descendants("Name").Any(e => e.Value == "goodgroup"), 10000);
+                Assert.Null(died);
+                Assert.Contains("goodgroup", rs.Post(Rs, "list_groups", 1, "type", "author").Descendants("Name").Select(e => e.Value));
+            }
+            finally
+            {
+                AppDomain.CurrentDomain.UnhandledException -= onDeath;
+                rs.Result(Rs, "delete_group_profile", 1, "target", "notxml");
+                rs.Result(Rs, "delete_group_profile", 1, "target", "goodgroup");
+            }
+        }
+
+        [Fact]
+        public void ADcmLockEndsWithTheService()
+        {
+            var read = rs.Post(Dcm, "dcm_read_user_profile", 1, "target", "ghost", "lock", "yes");
+            Assert.False(string.IsNullOrEmpty((string)read.Element("data").Element("lockid")));
+            rs.Restart();
+            // the lock on the missing profile is gone with the empty file it made
+            Assert.Equal(1, rs.Result(Dcm, "dcm_read_user_profile", 1, "target", "ghost", "lock", "no"));
         }
 
         [Fact]

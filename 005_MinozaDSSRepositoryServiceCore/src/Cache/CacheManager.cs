@@ -128,8 +128,17 @@ namespace Minoza.DSS.RepositoryService.Core.Cache
 
             string groupName = Path.GetFileNameWithoutExtension(profile);
             ProfileStream newStream = new ProfileStream(ProfileType.Group, groupName, false);
-            XmlDocument doc = newStream.ReadXml();
-            newStream.Close();
+            XmlDocument doc = null;
+            try
+            {
+                doc = newStream.ReadXml();
+                newStream.Close();
+            }
+            catch (System.Xml.XmlException)
+            {
+                RSLog.Instance.Error.Write(RSInternalError.Error_InvalidProfileException, profile);
+                return;
+            }
 
             if (doc != null)
             {

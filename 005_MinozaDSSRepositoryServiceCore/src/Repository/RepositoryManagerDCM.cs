@@ -49,6 +49,7 @@ namespace Minoza.DSS.RepositoryService.Core.Repository
 
         internal void ReleaseLockedFiles()
         {
+            LockedFileManagerDCM.Instance.Clear();
         }
 
         internal string ProfileRepositoryRootPath

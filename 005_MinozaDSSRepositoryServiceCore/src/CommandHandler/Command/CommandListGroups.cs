@@ -19,6 +19,7 @@ namespace Minoza.DSS.RepositoryService.Core.CommandHandler.Command
         private CommandParameters commandParameters;
 
         private UserType type;
+        private string typeName;
 
         private CommandResult result = CommandResult.Error_Global;
         private StringBuilder groupListSB = new StringBuilder();
@@ -92,9 +93,7 @@ namespace Minoza.DSS.RepositoryService.Core.CommandHandler.Command
             bodyBuilder.AppendLine("<repo_service>");
             bodyBuilder.AppendLine("  <response command=\"list_groups\" version=\"" + XmlUtil.Esc(this.executeVersion.ToString())+ "\"/>");
             bodyBuilder.AppendLine("  <data>");
-            // GetValueString throws when "type" is missing, so building the response fails for
-            // such a request.
-            bodyBuilder.AppendLine("    <type>" + XmlUtil.Esc(this.commandParameters.GetValueString("type")) + "</type>");
+            bodyBuilder.AppendLine("    <type>" + XmlUtil.Esc(this.typeName) + "</type>");
             bodyBuilder.AppendLine("    <grouplist>");
             bodyBuilder.Append(this.groupListSB.ToString());
             bodyBuilder.AppendLine("    </grouplist>"); ;
@@ -111,7 +110,7 @@ namespace Minoza.DSS.RepositoryService.Core.CommandHandler.Command
             {
                 try
                 {
-                    string type = this.commandParameters.GetValueString("type");
+                    string type = this.typeName = this.commandParameters.GetValueString("type");
                     // The type match ignores case, so "Author" and "AUTHOR" are accepted.
                     if (string.Compare(type, "author", true) == 0)
                     {

@@ -20,6 +20,7 @@ namespace Minoza.DSS.RepositoryService.Core.CommandHandler.Command
 
         private UserType type;
         private string groupName;
+        private string strType;
 
         /// <summary>
         /// Remains Error_Global until Execute sets a real outcome.
@@ -52,7 +53,7 @@ namespace Minoza.DSS.RepositoryService.Core.CommandHandler.Command
                     {
                         // The group match is exact and case-sensitive, unlike the lower-cased
                         // cache keys.
-                        var query = userList.Where(kvp => kvp.Value.GroupName.Equals(this.groupName));
+                        var query = userList.Where(kvp => this.groupName.Equals(kvp.Value.GroupName));
 
                         foreach (var kvp in query)
                         {
@@ -113,7 +114,7 @@ namespace Minoza.DSS.RepositoryService.Core.CommandHandler.Command
             sbMsgBody.AppendLine("  <response command=\"list_users\" version=\"" + XmlUtil.Esc(this.executeVersion.ToString()) + "\"/>");
             sbMsgBody.AppendLine("  <data>");
             // Echoes the type exactly as the client sent it, not the normalized enum value.
-            sbMsgBody.AppendLine("    <type>" + XmlUtil.Esc(this.commandParameters.GetValueString("type")) + "</type>");
+            sbMsgBody.AppendLine("    <type>" + XmlUtil.Esc(this.strType) + "</type>");
             sbMsgBody.AppendLine("    <userlist>");
             sbMsgBody.Append(this.userListSB.ToString());
             sbMsgBody.AppendLine("    </userlist>");
@@ -131,7 +132,6 @@ namespace Minoza.DSS.RepositoryService.Core.CommandHandler.Command
         {
             if (this.executeVersion == 1 || this.executeVersion == 2)
             {
-                String strType = null;
                 try
                 {
                     strType = this.commandParameters.GetValueString("type");

@@ -16,6 +16,7 @@ namespace Minoza.DSS.RepositoryService.Core.CommandHandler.Command
         private const int supportedVersion = 1; // Currently supported version of read_profile command is 1
 
         private string b64Profile;
+        private string lockValue;
 
         public CommandReadProfile(ProfileType type, CommandParameters parameters, int version)
             : base(type, parameters, version, supportedVersion)
@@ -76,9 +77,8 @@ namespace Minoza.DSS.RepositoryService.Core.CommandHandler.Command
             bodyBuilder.AppendLine("  <response command=\"" + XmlUtil.Esc(GetCommandString()) + "\" version=\"" + XmlUtil.Esc(this.executeVersion.ToString()) + "\"/>");
             bodyBuilder.AppendLine("  <data>");
             bodyBuilder.AppendLine("    <target>" + XmlUtil.Esc(this.targetName) + "</target>");
-            // GetValueString throws when "lock" was not sent, so building the response fails for
-            // requests without it.
-            bodyBuilder.AppendLine("    <lock>" + XmlUtil.Esc(this.commandParameters.GetValueString("lock")) + "</lock>");
+            // A request without "lock" gets an empty lock element.
+            bodyBuilder.AppendLine("    <lock>" + XmlUtil.Esc(this.lockValue) + "</lock>");
             if (needLock)
             {
                 bodyBuilder.AppendLine("    <lockid>" + XmlUtil.Esc(this.lockID) + "</lockid>");
@@ -114,6 +114,7 @@ namespace Minoza.DSS.RepositoryService.Core.CommandHandler.Command
                 try
                 {
                     // Any value other than yes, true or 1, in any case, means no lock.
+                    this.lockValue = this.commandParameters.GetValueString("lock");
                     this.needLock = this.commandParameters.GetValueBoolean("lock");
                 }
                 catch
