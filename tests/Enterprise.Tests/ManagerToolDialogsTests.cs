@@ -735,6 +735,7 @@ namespace Enterprise.Tests
                 {
                     var w = (MTWizard3)Page();
                     values["defaults"] = new[] { w.UserName, w.Organization, w.Port };
+                    values["labels"] = new[] { "lblTopname", "lblExp2", "lblExp3", "lblExp5", "lblExp6" }.Select(n => UiRun.Find<Label>(w, n).Text.Trim()).ToArray();
                     Type(w, "txtInp1", "Ann");
                     Type(w, "txtInp2", "Acme");
                     Type(w, "txtInp3", "lm.example");
@@ -747,7 +748,16 @@ namespace Enterprise.Tests
                     values["features"] = w.NodeCol.Keys.Cast<string>().OrderBy(k => k).Select(k => k + "=" + ((TreeNode)w.NodeCol[k]).ImageIndex).ToArray();
                     next();
                 })
-                .When(at("MTWizard5"), () => { values["path"] = ((MTWizard5)Page()).Path; next(); })
+                .When(at("MTWizard5"), () =>
+                {
+                    // an empty installation folder is refused with the folder message, and the page stays
+                    var w = (MTWizard5)Page();
+                    values["path"] = w.Path;
+                    Type(w, "txtInp1", "");
+                    w.btnNex.PerformClick();
+                    Type(w, "txtInp1", (string)values["path"]);
+                    next();
+                })
                 // local profiles: the repository page is passed over, and Back from the last page comes back here
                 .When(at("MTWizard6"), () => { UiRun.Find<RadioButton>(Page(), "rdoLocal").Checked = true; next(); })
                 .When(at("MTWizard7"), () => { order.Add(Page().Name); Page().btnBak.PerformClick(); })
@@ -793,6 +803,8 @@ namespace Enterprise.Tests
             Assert.Equal(new[] { "Owner", "Org", "6000" }, values["defaults"]);
             Assert.Equal(new[] { "DictationManagementSystem=0", "DictationModule=0", "TranscriptionModule=1" }, values["features"]);
             Assert.Equal("C:\\ODMS", values["path"]);
+            Assert.Equal(new[] { "User Information", "User name:", "Organization:", "Address:", "Port:" }, values["labels"]);
+            Assert.Equal(new[] { "Please enter an installation folder." }, ui.Boxes);
             Assert.Equal(new[] { "True", repo.strRepositoryPath }, values["repository"]);
             Assert.Equal(new[] { "Ann", "Acme", "lm.example", "7000" }, values["handed"]);
             Assert.Equal(false, values["local"]);
