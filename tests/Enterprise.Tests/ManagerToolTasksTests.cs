@@ -481,6 +481,29 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void UserTaskNewUserOnTheFolderRepositoryIsFoundOnceAtRefresh()
+        {
+            string login = "r" + Run(), scp = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "SCPProfile")).FullName;
+            string[] copies = Directory.GetFiles(scp);
+            var repo = fx.Repo("Folder");
+            WithMainForm(form =>
+            {
+                MTUserForm users = Task<MTUserForm>(form);
+                Activate(form, users);
+                TreeView tree = Get<TreeView>(users, "treeUser");
+                ListView list = Get<ListView>(users, "listUser");
+                tree.SelectedNode = Node(tree, "Folder", MTUserManagers.cAUTHORS_STR);
+                Action(form, 1018);                                   // New User
+                Assert.Equal(copies, Directory.GetFiles(scp));        // no working copy left behind
+                Action(form, 1406);                                   // Refresh: no "found twice"
+                File.Delete(((MTUserProfile)Row(list, login).Tag).strFileName);   // one entry, naming the repository's file
+                Action(form, 1406);                                   // still re-read: the deleted file's user goes
+                Assert.True(repo.blnAvailable);
+                Assert.DoesNotContain(list.Items.Cast<ListViewItem>(), i => i.SubItems.Count > 1 && i.SubItems[1].Text == login);
+            }, Profile(login, "First"));
+        }
+
+        [Fact]
         public void UserTaskDropCopiesAUserToTheOtherRepository()
         {
             string login = "d" + Run();

@@ -180,8 +180,17 @@ namespace ManagerTool.Management
             }
 
             // リポジトリに情報を登録
+            string strWorkFile = clsProfile.GetProfileName();
             clsRepository.createUserProfile(ref clsProfile);
 
+            if (clsRepository.emRepositoryType != RepositoryType.ODMS_Service)
+            {
+                //VersionUp情報取得用にファイル情報を引き継ぎ
+                clsUser.strFileName = clsProfile.GetProfileName();
+                clsUser.dtFileDateTime = new System.IO.FileInfo(clsProfile.GetProfileName()).LastWriteTime;
+                // the working copy it was made from (SCPProfile temp folder) is no longer needed
+                OptionManager.DeleteFile(clsRepository.emRepositoryVer, clsRepository.RepositoryOrder, strWorkFile);
+            }
             // ユーザー情報をプールに登録    
             clsUser.intEnable = MTProfileClass.Enable.On;
             // ユーザー情報に、グループ情報を格納
