@@ -362,7 +362,7 @@ namespace Enterprise.Tests
             {
                 domain.ExecuteAssembly(typeof(MTMainForm).Assembly.Location);
                 domain.DoCallBack(About);
-                Assert.Equal(new[] { Gloss(1000), "Version " + typeof(MTMainForm).Assembly.GetName().Version },
+                Assert.Equal(new[] { Gloss(1000), "Version 1.0.0.0" },
                     (string[])domain.GetData("about"));
             }
             finally { AppDomain.Unload(domain); done.Set(); owner.Join(); }
