@@ -3,6 +3,7 @@
 #   006_ManagerTool/start.sh <state dir>          (ends when the program ends; then the services are stopped)
 # In <state dir> it keeps a private Mono registry (registry/) seeded on first start with
 #   HKLM SOFTWARE\Minoza\ODMSR6\Install                         Language = ENU
+#   HKLM SOFTWARE\Minoza\ODMSR6\System Configuration Program\Install\UserInformation   UserName, CompanyName (About)
 #   HKLM SOFTWARE\Minoza\ODMSR6\System Configuration Program\Repository\1   a folder repository (<state dir>/repo)
 #   HKLM SOFTWARE\Minoza\ODMSR6\System Configuration Program\Repository\2   the Repository Service at 127.0.0.1:<port>
 #   HKLM Software\Minoza\ODMSR6\Repository Service               the service's port and folders (<state dir>/rs)
@@ -26,8 +27,11 @@ if [ ! -d "$reg" ]; then
     rsport=$(freeport)
     mkdir -p "$state/repo" "$state/rs/profiles" "$state/rs/updater" "$reg/install" \
         "$reg/repository service/repository" "$reg/repository service/dcmrepository" \
-        "$reg/system configuration program/repository/1" "$reg/system configuration program/repository/2"
+        "$reg/system configuration program/repository/1" "$reg/system configuration program/repository/2" \
+        "$reg/system configuration program/install/userinformation"
     { echo '<values>'; value Language string ENU; echo '</values>'; } > "$reg/install/values.xml"
+    { echo '<values>'; value UserName string 'Jane Doe'; value CompanyName string 'Example Ltd.'; echo '</values>'; } \
+        > "$reg/system configuration program/install/userinformation/values.xml"
     { echo '<values>'; value Port int "$rsport"; echo '</values>'; } > "$reg/repository service/values.xml"
     for k in repository dcmrepository; do
         { echo '<values>'; value ProfileRepositoryPath string "$state/rs/profiles"
