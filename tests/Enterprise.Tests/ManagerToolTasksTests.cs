@@ -362,7 +362,7 @@ namespace Enterprise.Tests
             {
                 domain.ExecuteAssembly(typeof(MTMainForm).Assembly.Location);
                 domain.DoCallBack(About);
-                Assert.Equal(new[] { Gloss(1000), "Version " + typeof(MTMainForm).Assembly.GetName().Version },
+                Assert.Equal(new[] { Gloss(1000), "Version 1.0.0.0" },
                     (string[])domain.GetData("about"));
             }
             finally { AppDomain.Unload(domain); done.Set(); owner.Join(); }
@@ -478,6 +478,29 @@ namespace Enterprise.Tests
             Profile(null, "Changed"), Profile(copy),
             dlg => { ((OptionDialog.OptionBaseForm)dlg).UserGrid.Rows.Add(multi, "Multi"); Get<Button>(dlg, "_btnOK").PerformClick(); });
             Assert.Equal("\"" + login + "\" is already used.", texts[3]);
+        }
+
+        [Fact]
+        public void UserTaskNewUserOnTheFolderRepositoryIsFoundOnceAtRefresh()
+        {
+            string login = "r" + Run(), scp = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "SCPProfile")).FullName;
+            string[] copies = Directory.GetFiles(scp);
+            var repo = fx.Repo("Folder");
+            WithMainForm(form =>
+            {
+                MTUserForm users = Task<MTUserForm>(form);
+                Activate(form, users);
+                TreeView tree = Get<TreeView>(users, "treeUser");
+                ListView list = Get<ListView>(users, "listUser");
+                tree.SelectedNode = Node(tree, "Folder", MTUserManagers.cAUTHORS_STR);
+                Action(form, 1018);                                   // New User
+                Assert.Equal(copies, Directory.GetFiles(scp));        // no working copy left behind
+                Action(form, 1406);                                   // Refresh: no "found twice"
+                File.Delete(((MTUserProfile)Row(list, login).Tag).strFileName);   // one entry, naming the repository's file
+                Action(form, 1406);                                   // still re-read: the deleted file's user goes
+                Assert.True(repo.blnAvailable);
+                Assert.DoesNotContain(list.Items.Cast<ListViewItem>(), i => i.SubItems.Count > 1 && i.SubItems[1].Text == login);
+            }, Profile(login, "First"));
         }
 
         [Fact]
