@@ -1,5 +1,6 @@
 // Stand-in for the Windows Installer automation library (COM, msi.dll; namespace WindowsInstaller): Database,
-// an .msi whose tables are read with `msiinfo export` and written back with `msibuild -i` (Debian's msitools).
+// an .msi whose tables are read with `msiinfo export` and written back with `msibuild -i` (Debian's msitools),
+// its path handed to them with '\' as '/'.
 // See Installer.cs.
 using System;
 using System.Collections.Generic;
@@ -20,7 +21,7 @@ namespace WindowsInstaller
 
         internal Database(string strPath, MsiOpenDatabaseMode emMode)
         {
-            _strPath = strPath;
+            _strPath = strPath.Replace('\\', '/');    // msitools take only '/'; Windows Installer either separator
             _emMode = emMode;
         }
 

@@ -697,8 +697,7 @@ namespace Enterprise.Tests
         public void Wizard_RunsFromStartToEnd_PagesInOrder_HandingOnTheirValues()
         {
             var repo = fx.Repo("Folder");
-            // the module's folder as the wizard names it; without MONO_IOMAP its backslashes are part of the names:
-            // the wizard lists the folder "repo\Softwares\ODMS_R6_WIZ\" and opens the file "repo\Softwares\ODMS_R6_WIZ\p.msi" beside it
+            // the module's folder as the wizard names it (MONO_IOMAP takes its backslashes; wixl is given slashes)
             string dir = repo.strRepositoryPath + repo.GetWizardPaht("Software", null) + "ODMS_R6_WIZ" + "\\";
             Directory.CreateDirectory(dir);
             File.WriteAllText(Path.Combine(fx.Root, "a.txt"), "a");
@@ -713,10 +712,9 @@ namespace Enterprise.Tests
                 "<Feature Id='DictationManagementSystem' Title='Dictation Management System' Level='1' Display='1'>" +
                 "<Feature Id='DictationModule' Title='Dictation Module' Level='1' Display='2'><ComponentRef Id='C'/></Feature>" +
                 "<Feature Id='TranscriptionModule' Title='Transcription Module' Level='1' Display='3'/></Feature></Product></Wix>");
-            var wixl = Process.Start(new ProcessStartInfo("wixl", "-o \"" + dir + "p.msi\" p.wxs") { WorkingDirectory = fx.Root, UseShellExecute = false });
+            var wixl = Process.Start(new ProcessStartInfo("wixl", "-o \"" + (dir + "p.msi").Replace('\\', '/') + "\" p.wxs") { WorkingDirectory = fx.Root, UseShellExecute = false });
             wixl.WaitForExit();
             Assert.Equal(0, wixl.ExitCode);
-            if (!File.Exists(Path.Combine(dir, "p.msi"))) File.Copy(dir + "p.msi", Path.Combine(dir, "p.msi"));
             using (var k = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion"))
             {
                 k.SetValue("RegisteredOwner", "Owner");

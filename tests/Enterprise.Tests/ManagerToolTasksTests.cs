@@ -740,46 +740,52 @@ namespace Enterprise.Tests
             }
         }
 
-        [Fact]
-        public void SoftwareTaskAddsAnMsiPackage()
+        /// <summary>
+        /// Runs body with a tiny package LM_&lt;version&gt;.msi made with msitools' wixl (its AppPackageInfo as the software
+        /// manager reads it; the ODMS product code, features and install folder as the custom installation wizard reads them),
+        /// added with the Software task's Add... on the folder repository's License Manager.
+        /// </summary>
+        List<string> WithAddedMsi(string version, Action<MTMainForm, MTSoftwareForm> body, params Action<Form>[] answers)
         {
-            // a tiny package made with msitools' wixl, its AppPackageInfo as the software manager reads it
-            string dir = Path.Combine(Path.GetTempPath(), "mt-msi-" + Run()), msi = Path.Combine(dir, "LM_6.4.1.msi");
+            string dir = Path.Combine(Path.GetTempPath(), "mt-msi-" + Run()), msi = Path.Combine(dir, "LM_" + version + ".msi");
             Directory.CreateDirectory(dir);
             File.WriteAllText(Path.Combine(dir, "a.txt"), "a");
             File.WriteAllText(Path.Combine(dir, "p.wxs"), "<Wix xmlns='http://schemas.microsoft.com/wix/2006/wi'>" +
-                "<Product Id='*' Name='LM' Language='1033' Version='6.4.1' Manufacturer='M' UpgradeCode='12345678-1234-1234-1234-123456789012'>" +
+                "<Product Id='B1DF7A1C-B1D5-48C5-9380-966B2D5B82AA' Name='LM' Language='1033' Version='" + version + "' Manufacturer='M' UpgradeCode='12345678-1234-1234-1234-123456789012'>" +
                 "<Package InstallerVersion='200' Compressed='yes'/><Media Id='1' Cabinet='a.cab' EmbedCab='yes'/>" +
-                "<Property Id='AppPackageInfo' Value='package=Dictation Management System R6,module=License Manager,filename=LM_6.4.1.msi,type=msi,pubuser=a'/>" +
+                "<Property Id='AppPackageInfo' Value='package=Dictation Management System R6,module=License Manager,filename=LM_" + version + ".msi,type=msi,pubuser=a'/>" +
+                "<Property Id='DEFAULTINSTALLPATH' Value='C:\\LM'/>" +
                 "<Directory Id='TARGETDIR' Name='SourceDir'><Component Id='C' Guid='12345678-1234-1234-1234-123456789013'><File Id='F' Source='a.txt'/></Component></Directory>" +
-                "<Feature Id='Main' Level='1'><ComponentRef Id='C'/></Feature></Product></Wix>");
+                "<Feature Id='DictationManagementSystem' Level='1'><Feature Id='DictationModule' Level='1'><ComponentRef Id='C'/></Feature>" +
+                "<Feature Id='TranscriptionModule' Level='1'/></Feature></Product></Wix>");
             var wixl = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("wixl", "-o \"" + msi + "\" p.wxs") { WorkingDirectory = dir, UseShellExecute = false });
             wixl.WaitForExit();
             Assert.Equal(0, wixl.ExitCode);
-            MTRepositoryManager repo = fx.Repo("Folder");
             // Mono's file dialog opens in the folder it saved last (~/.mono/mwf_config) and hangs when that folder
             // is gone: it opens in the package's folder here, and keeps no folder after.
             Type config = typeof(Form).Assembly.GetType("System.Windows.Forms.MWFConfig");
             config.GetMethod("SetValue").Invoke(null, new object[] { "FileDialog", "LastFolder", dir });
             try
             {
-                WithMainForm(form =>
+                return WithMainForm(form =>
                 {
                     MTSoftwareForm software = Task<MTSoftwareForm>(form);
                     Activate(form, software);
                     TreeView tree = Get<TreeView>(software, "treePackage");
                     tree.SelectedNode = Node(tree, "Folder", "License Manager");
                     Action(form, 1023);                               // Add...
-                    Assert.Equal((int)MTModule.State.stateDownloadSuccessNonChoice, Select(Get<ListView>(software, "listModule"), "6.4.1").intState);
-                    Assert.True(File.Exists(Path.Combine(repo.strRepositoryPath, "Softwares", "LM_6.4.1.msi")));
+                    body(form, software);
                 },
-                dlg =>                                                // the file dialog: the file's name, then Open
+                new Action<Form>[]
                 {
-                    Func<Control, IEnumerable<Control>> all = null;
-                    all = c => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(all(x)));
-                    all(dlg).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = msi;
-                    all(dlg).OfType<Button>().First(b => b.Text.Replace("&", "") == "Open").PerformClick();
-                });
+                    dlg =>                                            // the file dialog: the file's name, then Open
+                    {
+                        Func<Control, IEnumerable<Control>> all = null;
+                        all = c => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(all(x)));
+                        all(dlg).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = msi;
+                        all(dlg).OfType<Button>().First(b => b.Text.Replace("&", "") == "Open").PerformClick();
+                    }
+                }.Concat(answers).ToArray());
             }
             finally
             {
@@ -787,6 +793,58 @@ namespace Enterprise.Tests
                 config.GetMethod("Flush").Invoke(null, null);
                 Directory.Delete(dir, true);
             }
+        }
+
+        [Fact]
+        public void SoftwareTaskAddsAnMsiPackage()
+        {
+            MTRepositoryManager repo = fx.Repo("Folder");
+            WithAddedMsi("6.4.1", (form, software) =>
+            {
+                Assert.Equal((int)MTModule.State.stateDownloadSuccessNonChoice, Select(Get<ListView>(software, "listModule"), "6.4.1").intState);
+                Assert.True(File.Exists(Path.Combine(repo.strRepositoryPath, "Softwares", "LM_6.4.1.msi")));
+            });
+        }
+
+        /// <summary>
+        /// Custom Settings on the selected module: the custom installation wizard through every page (the clients on
+        /// the Repository Service), to the transform saved beside the package.
+        /// </summary>
+        void CustomSettings(MTMainForm form)
+        {
+            Action(form, 1027);                                       // Custom Settings...
+            Func<MTWizardBaseForm> page = () => UiRun.Open<MTWizardBaseForm>();
+            foreach (string name in new[] { "MTWizardStart", "MTWizard1", "MTWizard2", "MTWizard3", "MTWizard4", "MTWizard5", "MTWizard6", "MTWizardRepository", "MTWizard7" })
+            {
+                Assert.True(WaitFor(() => page() != null && page().Name == name), name + " is not shown");
+                if (name == "MTWizard6") UiRun.Find<RadioButton>(page(), "rdoNet").Checked = true;
+                if (name == "MTWizardRepository")
+                {
+                    UiRun.Find<RadioButton>(page(), "rdoUseService").Checked = true;
+                    UiRun.Find<TextBox>(page(), "txtAddress").Text = "127.0.0.1";
+                    UiRun.Find<TextBox>(page(), "txtPort").Text = fx.RsPort.ToString();
+                }
+                page().btnNex.PerformClick();
+            }
+            Assert.True(WaitFor(() => page() != null && page().Name == "MTWizardEnd"), "MTWizardEnd is not shown");
+            Assert.Equal(Gloss(1331), UiRun.Find<Label>(page(), "lblExp2").Text);      // The settings file has been saved.
+            page().btnNex.PerformClick();                             // Finish: the wizard ends
+            Assert.True(WaitFor(() => page() == null), "the wizard stays open");
+        }
+
+        [Fact]
+        public void SoftwareTaskCustomSettingsRunTwiceOnAnAddedMsi()
+        {
+            string mst = Path.Combine(fx.Repo("Folder").strRepositoryPath, "Softwares", "LM_6.4.2", "LM_6.4.2.mst");
+            WithAddedMsi("6.4.2", (form, software) =>
+            {
+                Select(Get<ListView>(software, "listModule"), "6.4.2");
+                CustomSettings(form);
+                Assert.True(File.Exists(mst));
+                File.Delete(mst);
+                CustomSettings(form);                                 // again in the same session
+                Assert.True(File.Exists(mst));
+            });
         }
     }
 }

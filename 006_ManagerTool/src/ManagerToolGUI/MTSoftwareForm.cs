@@ -411,7 +411,7 @@ namespace ManagerTool.ManagerToolGUI
         public override void dispose()
         {
             base.dispose();
-            if (_clsCustomControl != null)
+            if (_clsCustomControl != null && _clsCustomControl.IdleWizard)
             {
                 _clsCustomControl.EndWizard();
                 _clsCustomControl = null;
@@ -590,7 +590,7 @@ namespace ManagerTool.ManagerToolGUI
                 showDialog(rGLS_DLG_ERR_CUSTOM_NOT_SUPPORTED, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
-            if (_clsCustomControl != null && !_clsCustomControl.IdleWizard)
+            if (_clsCustomControl != null && _clsCustomControl.IdleWizard)
             {
                 return;
             }

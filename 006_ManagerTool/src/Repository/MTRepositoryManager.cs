@@ -21,7 +21,7 @@ namespace ManagerTool.Repository
     ///
     /// Folder repository layout (ODMS; R5 has R5 in place of R6):
     ///   &lt;path&gt;\R6\UserProfiles\User\&lt;login ID&gt;.xml, ...\Group\&lt;group name&gt;.xml   profiles
-    ///   &lt;path&gt;\Softwares\&lt;module file&gt; (a cabinet also unpacked beside)       software files
+    ///   &lt;path&gt;\Softwares\&lt;module file&gt; (a cabinet unpacked, an .msi copied beside)  software files
     ///   &lt;path&gt;\Firmwares\&lt;module file&gt;                                          firmware files
     ///   &lt;path&gt;\{Softwares|Firmwares}\UpdateInfo\...                             update XMLs
     ///   &lt;path&gt;\Redirect.xml                                                   left where data moved away
@@ -45,6 +45,7 @@ namespace ManagerTool.Repository
         private const string cSCP_TEMP_FOLDER_1 = "Minoza";
         private const string cSCP_TEMP_FOLDER_2 = "SCP";
         private const string cCAB_EXTENSION = ".cab";
+        private const string cMSI_EXTENSION = ".msi";
 
         private const string cRS_TYPE_AUTHOR = "author";
         private const string cRS_TYPE_TRANSCRIPTIONIST = "transcriptionist";
@@ -1341,7 +1342,8 @@ namespace ManagerTool.Repository
 
         /// <summary>
         /// Stores a module's file (downloaded or added) in the repository's package folder under the
-        /// module's file name; a software cabinet is also unpacked beside it (for the install wizard).
+        /// module's file name; a software cabinet is also unpacked, a software .msi also copied, into a
+        /// folder of the file's name beside it (for the install wizard).
         /// </summary>
         public void addPackageFile(string strGroupName, MTPackage clsPackage, MTModule clsModule, FileInfo clsFile)
         {
@@ -1362,6 +1364,11 @@ namespace ManagerTool.Repository
                 {
                     throw new MTRepositoryFileFormatException(ex, strDest);
                 }
+            }
+            else if (strGroupName == MTSoftwareManager.cGROUP_NAME
+                && string.Compare(Path.GetExtension(strFileName), cMSI_EXTENSION, true) == 0)
+            {
+                storePackageFile(clsFile, Path.Combine(Path.Combine(strFolder, Path.GetFileNameWithoutExtension(strFileName)), strFileName));
             }
         }
 
