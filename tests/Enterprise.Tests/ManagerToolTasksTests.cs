@@ -846,5 +846,27 @@ namespace Enterprise.Tests
                 Assert.True(File.Exists(mst));
             });
         }
+
+        [Fact]
+        public void SoftwareTaskPropertiesShowTheModulesDescription()
+        {
+            using (new UpdateSite())
+            {
+                string description = null;
+                WithMainForm(form =>
+                {
+                    MTSoftwareForm software = Task<MTSoftwareForm>(form);
+                    Activate(form, software);
+                    TreeView tree = Get<TreeView>(software, "treePackage");
+                    tree.SelectedNode = Node(tree, "Service", "ODMS R6 DM/TM");
+                    Action(form, 1025);                               // Refresh
+                    tree.SelectedNode = Node(tree, "Service", "ODMS R6 DM/TM");
+                    Select(Get<ListView>(software, "listModule"), "6.9.0");
+                    Action(form, 1202);                               // Properties...
+                },
+                dlg => { description = UiRun.Find<TextBox>(dlg, "txtView").Text; dlg.DialogResult = DialogResult.OK; });
+                Assert.Equal("Update server stand-in: release notes of ODMS_R6_DMTM_6.9.0.", description);
+            }
+        }
     }
 }

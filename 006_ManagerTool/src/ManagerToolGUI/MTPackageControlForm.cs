@@ -605,7 +605,7 @@ namespace ManagerTool.ManagerToolGUI
             }
             try
             {
-                string strPath = Path.Combine(clsRepository.strRepositoryPath, objMod.strDescription);
+                string strPath = Path.Combine(clsRepository.getPackageFolder(clsPackageManager.strPackageGroupName, package), objMod.strDescription);
                 if (!File.Exists(strPath))
                 {
                     clsAutoUpdateThread.startDescriptionDownloadAndWaitForEnd(package, objMod);

@@ -1335,7 +1335,7 @@ namespace ManagerTool.Repository
         }
 
         /// <summary>The folder of a group's module files (their names carry the version, so one folder holds all packages).</summary>
-        private string getPackageFolder(string strGroupName, MTPackage clsPackage)
+        public string getPackageFolder(string strGroupName, MTPackage clsPackage)
         {
             return Path.Combine(strRepositoryPath, getPackageFolderName(strGroupName));
         }
