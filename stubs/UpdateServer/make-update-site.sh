@@ -2,9 +2,10 @@
 # Update server stand-in (for 006_ManagerTool's net update): lays out the update lists and module files of
 # stubs/UpdateServer/site in SITE_DIR for http://127.0.0.1:PORT, and writes the olservice.dat that points
 # ManagerTool at them into MANAGERTOOL_DIR/UpdateService/ (the folder of ManagerTool.exe), if given.
-# Module files are made here: software modules are cabinets (gcab) holding setup.exe, firmware modules plain files.
+# Module files are made here: software modules are cabinets (gcab) holding setup.exe, the ODMS one also the .msi
+# that wixl builds from ODMS_R6_DMTM.wxs beside this script; firmware modules are plain files.
 # Serve it with: python3 -m http.server PORT --bind 127.0.0.1 --directory SITE_DIR
-# Needs: gcab (Debian package gcab).
+# Needs: gcab, wixl (Debian packages gcab, wixl).
 set -euo pipefail
 if [ $# -lt 2 ]; then
     echo "usage: $0 SITE_DIR PORT [MANAGERTOOL_DIR]" >&2
@@ -20,7 +21,14 @@ work="$(mktemp -d)"
 trap 'rm -rf "$work"' EXIT
 for name in ODMS_R6_DMTM_6.9.0 ManagerTool_99.0.0 DSSPlayerPro_5.9.0; do
     printf '#!/bin/sh\necho "%s installer (update server stand-in)"\n' "$name" > "$work/setup.exe"
-    (cd "$work" && gcab -c -n "$site/software/$name.cab" setup.exe)
+    files=setup.exe
+    if [ "$name" = ODMS_R6_DMTM_6.9.0 ]; then
+        echo "Dictation Module" > "$work/DictationModule.txt"
+        echo "Transcription Module" > "$work/TranscriptionModule.txt"
+        (cd "$work" && wixl -o ODMS_R6_DMTM.msi "$here/ODMS_R6_DMTM.wxs")
+        files="setup.exe ODMS_R6_DMTM.msi"
+    fi
+    (cd "$work" && gcab -c -n "$site/software/$name.cab" $files)
 done
 for name in DS7000_2.1.0 DS3500_1.5.0; do
     printf 'firmware image %s (update server stand-in)\n' "$name" > "$site/firmware/$name.exe"
