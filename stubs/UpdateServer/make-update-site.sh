@@ -20,7 +20,8 @@ cp -r "$here/site/." "$site/"
 work="$(mktemp -d)"
 trap 'rm -rf "$work"' EXIT
 for name in ODMS_R6_DMTM_6.9.0 ManagerTool_99.0.0 DSSPlayerPro_5.9.0; do
-    printf '#!/bin/sh\necho "%s installer (update server stand-in)"\n' "$name" > "$work/setup.exe"
+    # the installer: it notes its start, with its arguments, in setup.log beside itself
+    printf '#!/bin/sh\necho "%s installer (update server stand-in) $*" >> "$(dirname "$0")/setup.log"\n' "$name" > "$work/setup.exe"
     files=setup.exe
     if [ "$name" = ODMS_R6_DMTM_6.9.0 ]; then
         echo "Dictation Module" > "$work/DictationModule.txt"

@@ -1,12 +1,18 @@
 // Stand-in for the maker's update download library com.pelnotia.Update: Utility.DoUncompress unpacks a cabinet
-// (.cab) into a folder, handed on to Debian's cabextract. Only the members 006_ManagerTool calls.
+// (.cab) into a folder, handed on to Debian's cabextract; an unpacked .exe gets its execute bit, so that it can be
+// started as on Windows. Only the members 006_ManagerTool calls.
+using System;
 using System.Diagnostics;
 using System.IO;
+using System.Runtime.InteropServices;
 
 namespace com.pelnotia.Update
 {
     public static class Utility
     {
+        [DllImport("libc", SetLastError = true)]
+        private static extern int chmod(string strPath, uint intMode);
+
         /// <summary>Unpacks every file of the cabinet into strDir (made if missing); IOException when it cannot.</summary>
         public static void DoUncompress(string strCabFile, string strDir)
         {
@@ -16,18 +22,19 @@ namespace com.pelnotia.Update
             }
             Directory.CreateDirectory(strDir);
             ProcessStartInfo info = new ProcessStartInfo("cabextract");
-            info.Arguments = "-q -d \"" + strDir + "\" \"" + strCabFile + "\"";
+            info.Arguments = "-d \"" + strDir + "\" \"" + strCabFile + "\"";
             info.UseShellExecute = false;
             info.RedirectStandardError = true;
             info.RedirectStandardOutput = true;
             info.CreateNoWindow = true;
+            string strOutput;
             string strError;
             int intExit;
             try
             {
                 using (Process process = Process.Start(info))
                 {
-                    process.StandardOutput.ReadToEnd();
+                    strOutput = process.StandardOutput.ReadToEnd();
                     strError = process.StandardError.ReadToEnd();
                     process.WaitForExit();
                     intExit = process.ExitCode;
@@ -40,6 +47,16 @@ namespace com.pelnotia.Update
             if (intExit != 0)
             {
                 throw new IOException(string.Format("cabextract failed ({0}): {1}", intExit, strError.Trim()));
+            }
+            // cabextract names each file it writes ("  extracting <path>"); an .exe is made runnable (rwxr-xr-x)
+            foreach (string strLine in strOutput.Split('\n'))
+            {
+                string strFile = strLine.TrimEnd('\r');
+                if (strFile.StartsWith("  extracting ") && strFile.EndsWith(".exe", StringComparison.OrdinalIgnoreCase)
+                    && chmod(strFile.Substring("  extracting ".Length), 0x1ED) != 0)
+                {
+                    throw new IOException("The execute bit of " + strFile.Substring("  extracting ".Length) + " could not be set.");
+                }
             }
         }
     }

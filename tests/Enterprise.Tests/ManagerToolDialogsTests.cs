@@ -431,7 +431,7 @@ namespace Enterprise.Tests
                         UiRun.Find<RadioButton>(uc, "rdoAgree").Checked = true;
                         Click(uc, "btnYes");
                     })
-                    // the stand-in's installer is no program of this machine: its start ends in an error message
+                    // the installer started, the dialog closes (an error message, if one came, is closed)
                     .When(() => !dlg.Visible || Shown<MTUpdateServiceMsgUC>(dlg) != null, () =>
                     {
                         if (dlg.Visible) Click(Shown<MTUpdateServiceMsgUC>(dlg), "btnClose");
@@ -444,7 +444,7 @@ namespace Enterprise.Tests
             thread.stopAutoUpdate();
             Assert.Equal("Update server stand-in: release notes of ManagerTool_99.0.0.", info);
             Assert.Equal("Do you want to download the update (1 MB)?", size);
-            Assert.Equal("#!/bin/sh\necho \"ManagerTool_99.0.0 installer (update server stand-in)\"\n", File.ReadAllText(extracted));
+            Assert.StartsWith("#!/bin/sh\necho \"ManagerTool_99.0.0 installer (update server stand-in) $*\"", File.ReadAllText(extracted));
         }
 
         [Fact]

@@ -13,6 +13,7 @@ using ManagerTool.Configuration;
 using ManagerTool.Management;
 using ManagerTool.ManagerToolXML;
 using ManagerTool.ManagerToolGUI;
+using ManagerTool.ManagerToolGUI.UpdateService;
 using ManagerTool.Module;
 using ManagerTool.Repository;
 using ManagerTool.Update;
@@ -345,6 +346,43 @@ namespace Enterprise.Tests
                 Get<ToolStripMenuItem>(form, "contentsToolStripMenuItem").PerformClick();
             }, Answer(DialogResult.Cancel), Answer(DialogResult.Cancel));
             Assert.Equal(new[] { Gloss(1434), Gloss(1249) }, texts);
+        }
+
+        static T Shown<T>(Control root) where T : Control
+        {
+            return root.Controls.Cast<Control>().Select(c => c as T ?? Shown<T>(c)).FirstOrDefault(c => c != null && c.Visible);
+        }
+
+        [Fact]
+        public void CheckForUpdatesDownloadNowStartsTheNewerManagerToolsSetup()
+        {
+            // the cabinet is unpacked into <temp>/<program name>; its setup.exe (the stand-in's) notes its start there
+            string log = Path.Combine(Path.GetTempPath(), "ManagerTool", "setup.log");
+            File.Delete(log);
+            string error = null;
+            List<string> texts;
+            using (new UpdateSite())
+            {
+                texts = WithMainForm(form =>
+                {
+                    Get<ToolStripMenuItem>(form, "checkForUpdatesToolStripMenuItem").PerformClick();
+                    Assert.True(WaitFor(() => form.IsDisposed), "the program did not end for its update");
+                    Assert.True(WaitFor(() => File.Exists(log)), "the setup did not run");
+                },
+                dlg =>
+                {
+                    WaitFor(() => Shown<MTUpdateConfirmUC>(dlg) != null);                // a newer version: Download Now
+                    UiRun.Find<Button>(Shown<MTUpdateConfirmUC>(dlg), "btnYes").PerformClick();
+                    WaitFor(() => Shown<MTLicenseAgreementUC>(dlg) != null);
+                    UiRun.Find<RadioButton>(Shown<MTLicenseAgreementUC>(dlg), "rdoAgree").Checked = true;
+                    UiRun.Find<Button>(Shown<MTLicenseAgreementUC>(dlg), "btnYes").PerformClick();
+                    WaitFor(() => !dlg.Visible || Shown<MTUpdateServiceMsgUC>(dlg) != null);
+                    if (dlg.Visible) { error = Shown<MTUpdateServiceMsgUC>(dlg).DlgMessage; dlg.DialogResult = DialogResult.Cancel; }
+                });
+            }
+            Assert.Null(error);
+            Assert.Equal(new[] { Gloss(1249) }, texts);
+            Assert.Equal("ManagerTool_99.0.0 installer (update server stand-in) /vDSSRESTART=SCP\n", File.ReadAllText(log));
         }
 
         [Fact]
