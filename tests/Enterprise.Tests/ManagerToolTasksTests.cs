@@ -871,18 +871,30 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void SoftwareTaskCustomSettingsRunTwiceOnAnAddedMsi()
+        public void SoftwareTaskCustomSettingsRunOnAnAddedMsiThenOnADownloadedPackage()
         {
-            string mst = Path.Combine(fx.Repo("Folder").strRepositoryPath, "Softwares", "LM_6.4.2", "LM_6.4.2.mst");
-            WithAddedMsi("6.4.2", (form, software) =>
+            string added = Path.Combine(fx.Repo("Folder").strRepositoryPath, "Softwares", "LM_6.4.2", "LM_6.4.2.mst");
+            string downloaded = Path.Combine(fx.Repo("Service").strRepositoryPath, "Softwares", "ODMS_R6_DMTM_6.9.0", "ODMS_R6_DMTM.mst");
+            using (new UpdateSite())
             {
-                Select(Get<ListView>(software, "listModule"), "6.4.2");
-                CustomSettings(form);
-                Assert.True(File.Exists(mst));
-                File.Delete(mst);
-                CustomSettings(form);                                 // again in the same session
-                Assert.True(File.Exists(mst));
-            });
+                WithAddedMsi("6.4.2", (form, software) =>
+                {
+                    ListView list = Get<ListView>(software, "listModule");
+                    Select(list, "6.4.2");
+                    CustomSettings(form);
+                    Assert.True(File.Exists(added));
+                    TreeView tree = Get<TreeView>(software, "treePackage");
+                    tree.SelectedNode = Node(tree, "Service", "ODMS R6 DM/TM");
+                    Action(form, 1025);                               // Refresh
+                    tree.SelectedNode = Node(tree, "Service", "ODMS R6 DM/TM");
+                    MTModule module = Select(list, "6.9.0");
+                    Action(form, 1026);                               // Download
+                    Assert.True(Becomes(module, MTModule.State.stateDownloadSuccessNonChoice));
+                    Select(list, "6.9.0");
+                    CustomSettings(form);                             // again in the same session
+                    Assert.True(File.Exists(downloaded));
+                });
+            }
         }
 
         [Fact]
