@@ -783,7 +783,7 @@ namespace Enterprise.Tests
         /// manager reads it; the ODMS product code, features and install folder as the custom installation wizard reads them),
         /// added with the Software task's Add... on the folder repository's License Manager.
         /// </summary>
-        List<string> WithAddedMsi(string version, Action<MTMainForm, MTSoftwareForm> body, params Action<Form>[] answers)
+        void WithAddedMsi(string version, Action<MTMainForm, MTSoftwareForm> body)
         {
             string dir = Path.Combine(Path.GetTempPath(), "mt-msi-" + Run()), msi = Path.Combine(dir, "LM_" + version + ".msi");
             Directory.CreateDirectory(dir);
@@ -805,7 +805,7 @@ namespace Enterprise.Tests
             config.GetMethod("SetValue").Invoke(null, new object[] { "FileDialog", "LastFolder", dir });
             try
             {
-                return WithMainForm(form =>
+                WithMainForm(form =>
                 {
                     MTSoftwareForm software = Task<MTSoftwareForm>(form);
                     Activate(form, software);
@@ -814,16 +814,13 @@ namespace Enterprise.Tests
                     Action(form, 1023);                               // Add...
                     body(form, software);
                 },
-                new Action<Form>[]
+                dlg =>                                                // the file dialog: the file's name, then Open
                 {
-                    dlg =>                                            // the file dialog: the file's name, then Open
-                    {
-                        Func<Control, IEnumerable<Control>> all = null;
-                        all = c => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(all(x)));
-                        all(dlg).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = msi;
-                        all(dlg).OfType<Button>().First(b => b.Text.Replace("&", "") == "Open").PerformClick();
-                    }
-                }.Concat(answers).ToArray());
+                    Func<Control, IEnumerable<Control>> all = null;
+                    all = c => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(all(x)));
+                    all(dlg).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = msi;
+                    all(dlg).OfType<Button>().First(b => b.Text.Replace("&", "") == "Open").PerformClick();
+                });
             }
             finally
             {
@@ -875,24 +872,31 @@ namespace Enterprise.Tests
         {
             string added = Path.Combine(fx.Repo("Folder").strRepositoryPath, "Softwares", "LM_6.4.2", "LM_6.4.2.mst");
             string downloaded = Path.Combine(fx.Repo("Service").strRepositoryPath, "Softwares", "ODMS_R6_DMTM_6.9.0", "ODMS_R6_DMTM.mst");
+            // the Service's software list (read again when the program ends) is put back, so the other tests find 6.9.0 not downloaded
+            string list = Path.Combine(fx.Repo("Service").strRepositoryPath, "Softwares", "UpdateInfo", "SoftwareUpdate.xml");
+            byte[] kept = File.Exists(list) ? File.ReadAllBytes(list) : null;
             using (new UpdateSite())
             {
                 WithAddedMsi("6.4.2", (form, software) =>
                 {
-                    ListView list = Get<ListView>(software, "listModule");
-                    Select(list, "6.4.2");
+                    ListView modules = Get<ListView>(software, "listModule");
+                    Select(modules, "6.4.2");
                     CustomSettings(form);
                     Assert.True(File.Exists(added));
                     TreeView tree = Get<TreeView>(software, "treePackage");
                     tree.SelectedNode = Node(tree, "Service", "ODMS R6 DM/TM");
                     Action(form, 1025);                               // Refresh
                     tree.SelectedNode = Node(tree, "Service", "ODMS R6 DM/TM");
-                    MTModule module = Select(list, "6.9.0");
-                    Action(form, 1026);                               // Download
-                    Assert.True(Becomes(module, MTModule.State.stateDownloadSuccessNonChoice));
-                    Select(list, "6.9.0");
-                    CustomSettings(form);                             // again in the same session
-                    Assert.True(File.Exists(downloaded));
+                    MTModule module = Select(modules, "6.9.0");
+                    try
+                    {
+                        Action(form, 1026);                           // Download
+                        Assert.True(Becomes(module, MTModule.State.stateDownloadSuccessNonChoice));
+                        Select(modules, "6.9.0");
+                        CustomSettings(form);                         // again in the same session
+                        Assert.True(File.Exists(downloaded));
+                    }
+                    finally { if (kept != null) File.WriteAllBytes(list, kept); else File.Delete(list); }
                 });
             }
         }
