@@ -103,7 +103,8 @@ namespace Enterprise.Tests
             if (!form.IsDisposed) Get<ToolStripMenuItem>(form, "exitToolStripMenuItem").PerformClick();
             // while a repository check runs, the program waits for it and closes when it ends
             Assert.True(WaitFor(() => form.IsDisposed), "the program did not end");
-            // what a new process would start without: the update threads left registered
+            // what a new process would start without: the update threads left registered, the flag of an update started
+            MTMainForm.blnUpdate = false;
             MTUpdateManager updates = MTUpdateManager.getInstance();
             foreach (var thread in updates.hstUpdateThreads.ToList())
             {
@@ -160,6 +161,9 @@ namespace Enterprise.Tests
                 };
                 try
                 {
+                    // the thread's message queue first: Mono keeps a timer started without one until some window is
+                    // activated, on whatever thread that is
+                    Application.DoEvents();
                     timer.Start();
                     MTMainForm form = BehindTheLicenceCheck();
                     // the repository watch would race the test's own changes (and say so in a dialog): held off here
