@@ -877,7 +877,7 @@ namespace Enterprise.Tests
             string added = Path.Combine(fx.Repo("Folder").strRepositoryPath, "Softwares", "LM_6.4.2", "LM_6.4.2.mst");
             string downloaded = Path.Combine(fx.Repo("Service").strRepositoryPath, "Softwares", "ODMS_R6_DMTM_6.9.0", "ODMS_R6_DMTM.mst");
             // the Service's software list (read again when the program ends) is put back, so the other tests find 6.9.0 not downloaded
-            string list = Path.Combine(fx.Repo("Service").strRepositoryPath, "Softwares", "UpdateInfo", "SoftwareUpdate.xml");
+            string list = Path.Combine(fx.Repo("Service").strRepositoryPath, "Softwares", "SoftwareList.xml");
             byte[] kept = File.Exists(list) ? File.ReadAllBytes(list) : null;
             using (new UpdateSite())
             {
