@@ -922,7 +922,7 @@ namespace Enterprise.Tests
                     Select(Get<ListView>(software, "listModule"), "6.9.0");
                     Action(form, 1202);                               // Properties...
                 },
-                dlg => { description = UiRun.Find<TextBox>(dlg, "txtView").Text; dlg.DialogResult = DialogResult.OK; });
+                dlg => { description = string.Concat(dlg.Controls.Find("txtView", true).Select(c => c.Text)); dlg.DialogResult = DialogResult.OK; });
                 Assert.Equal("Update server stand-in: release notes of ODMS_R6_DMTM_6.9.0.", description);
             }
         }
