@@ -13,6 +13,7 @@ using ManagerTool.Configuration;
 using ManagerTool.Management;
 using ManagerTool.ManagerToolXML;
 using ManagerTool.ManagerToolGUI;
+using ManagerTool.ManagerToolGUI.UpdateService;
 using ManagerTool.Module;
 using ManagerTool.Repository;
 using ManagerTool.Update;
@@ -102,7 +103,8 @@ namespace Enterprise.Tests
             if (!form.IsDisposed) Get<ToolStripMenuItem>(form, "exitToolStripMenuItem").PerformClick();
             // while a repository check runs, the program waits for it and closes when it ends
             Assert.True(WaitFor(() => form.IsDisposed), "the program did not end");
-            // what a new process would start without: the update threads left registered
+            // what a new process would start without: the update threads left registered, the flag of an update started
+            MTMainForm.blnUpdate = false;
             MTUpdateManager updates = MTUpdateManager.getInstance();
             foreach (var thread in updates.hstUpdateThreads.ToList())
             {
@@ -159,6 +161,9 @@ namespace Enterprise.Tests
                 };
                 try
                 {
+                    // the thread's message queue first: Mono keeps a timer started without one until some window is
+                    // activated, on whatever thread that is
+                    Application.DoEvents();
                     timer.Start();
                     MTMainForm form = BehindTheLicenceCheck();
                     // the repository watch would race the test's own changes (and say so in a dialog): held off here
@@ -345,6 +350,43 @@ namespace Enterprise.Tests
                 Get<ToolStripMenuItem>(form, "contentsToolStripMenuItem").PerformClick();
             }, Answer(DialogResult.Cancel), Answer(DialogResult.Cancel));
             Assert.Equal(new[] { Gloss(1434), Gloss(1249) }, texts);
+        }
+
+        static T Shown<T>(Control root) where T : Control
+        {
+            return root.Controls.Cast<Control>().Select(c => c as T ?? Shown<T>(c)).FirstOrDefault(c => c != null && c.Visible);
+        }
+
+        [Fact]
+        public void CheckForUpdatesDownloadNowStartsTheNewerManagerToolsSetup()
+        {
+            // the cabinet is unpacked into <temp>/<program name>; its setup.exe (the stand-in's) notes its start there
+            string log = Path.Combine(Path.GetTempPath(), "ManagerTool", "setup.log");
+            File.Delete(log);
+            string error = null;
+            List<string> texts;
+            using (new UpdateSite())
+            {
+                texts = WithMainForm(form =>
+                {
+                    Get<ToolStripMenuItem>(form, "checkForUpdatesToolStripMenuItem").PerformClick();
+                    Assert.True(WaitFor(() => form.IsDisposed), "the program did not end for its update");
+                    Assert.True(WaitFor(() => File.Exists(log)), "the setup did not run");
+                },
+                dlg =>
+                {
+                    WaitFor(() => Shown<MTUpdateConfirmUC>(dlg) != null);                // a newer version: Download Now
+                    UiRun.Find<Button>(Shown<MTUpdateConfirmUC>(dlg), "btnYes").PerformClick();
+                    WaitFor(() => Shown<MTLicenseAgreementUC>(dlg) != null);
+                    UiRun.Find<RadioButton>(Shown<MTLicenseAgreementUC>(dlg), "rdoAgree").Checked = true;
+                    UiRun.Find<Button>(Shown<MTLicenseAgreementUC>(dlg), "btnYes").PerformClick();
+                    WaitFor(() => !dlg.Visible || Shown<MTUpdateServiceMsgUC>(dlg) != null);
+                    if (dlg.Visible) { error = Shown<MTUpdateServiceMsgUC>(dlg).DlgMessage; dlg.DialogResult = DialogResult.Cancel; }
+                });
+            }
+            Assert.Null(error);
+            Assert.Equal(new[] { Gloss(1249) }, texts);
+            Assert.Equal("ManagerTool_99.0.0 installer (update server stand-in) /vDSSRESTART=SCP\n", File.ReadAllText(log));
         }
 
         [Fact]
@@ -763,23 +805,27 @@ namespace Enterprise.Tests
             }
         }
 
-        [Fact]
-        public void SoftwareTaskAddsAnMsiPackage()
+        /// <summary>
+        /// Runs body with a tiny package LM_&lt;version&gt;.msi made with msitools' wixl (its AppPackageInfo as the software
+        /// manager reads it; the ODMS product code, features and install folder as the custom installation wizard reads them),
+        /// added with the Software task's Add... on the folder repository's License Manager.
+        /// </summary>
+        void WithAddedMsi(string version, Action<MTMainForm, MTSoftwareForm> body)
         {
-            // a tiny package made with msitools' wixl, its AppPackageInfo as the software manager reads it
-            string dir = Path.Combine(Path.GetTempPath(), "mt-msi-" + Run()), msi = Path.Combine(dir, "LM_6.4.1.msi");
+            string dir = Path.Combine(Path.GetTempPath(), "mt-msi-" + Run()), msi = Path.Combine(dir, "LM_" + version + ".msi");
             Directory.CreateDirectory(dir);
             File.WriteAllText(Path.Combine(dir, "a.txt"), "a");
             File.WriteAllText(Path.Combine(dir, "p.wxs"), "<Wix xmlns='http://schemas.microsoft.com/wix/2006/wi'>" +
-                "<Product Id='*' Name='LM' Language='1033' Version='6.4.1' Manufacturer='M' UpgradeCode='12345678-1234-1234-1234-123456789012'>" +
+                "<Product Id='B1DF7A1C-B1D5-48C5-9380-966B2D5B82AA' Name='LM' Language='1033' Version='" + version + "' Manufacturer='M' UpgradeCode='12345678-1234-1234-1234-123456789012'>" +
                 "<Package InstallerVersion='200' Compressed='yes'/><Media Id='1' Cabinet='a.cab' EmbedCab='yes'/>" +
-                "<Property Id='AppPackageInfo' Value='package=Dictation Management System R6,module=License Manager,filename=LM_6.4.1.msi,type=msi,pubuser=a'/>" +
+                "<Property Id='AppPackageInfo' Value='package=Dictation Management System R6,module=License Manager,filename=LM_" + version + ".msi,type=msi,pubuser=a'/>" +
+                "<Property Id='DEFAULTINSTALLPATH' Value='C:\\LM'/>" +
                 "<Directory Id='TARGETDIR' Name='SourceDir'><Component Id='C' Guid='12345678-1234-1234-1234-123456789013'><File Id='F' Source='a.txt'/></Component></Directory>" +
-                "<Feature Id='Main' Level='1'><ComponentRef Id='C'/></Feature></Product></Wix>");
+                "<Feature Id='DictationManagementSystem' Level='1'><Feature Id='DictationModule' Level='1'><ComponentRef Id='C'/></Feature>" +
+                "<Feature Id='TranscriptionModule' Level='1'/></Feature></Product></Wix>");
             var wixl = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("wixl", "-o \"" + msi + "\" p.wxs") { WorkingDirectory = dir, UseShellExecute = false });
             wixl.WaitForExit();
             Assert.Equal(0, wixl.ExitCode);
-            MTRepositoryManager repo = fx.Repo("Folder");
             // Mono's file dialog opens in the folder it saved last (~/.mono/mwf_config) and hangs when that folder
             // is gone: it opens in the package's folder here, and keeps no folder after.
             Type config = typeof(Form).Assembly.GetType("System.Windows.Forms.MWFConfig");
@@ -793,8 +839,7 @@ namespace Enterprise.Tests
                     TreeView tree = Get<TreeView>(software, "treePackage");
                     tree.SelectedNode = Node(tree, "Folder", "License Manager");
                     Action(form, 1023);                               // Add...
-                    Assert.Equal((int)MTModule.State.stateDownloadSuccessNonChoice, Select(Get<ListView>(software, "listModule"), "6.4.1").intState);
-                    Assert.True(File.Exists(Path.Combine(repo.strRepositoryPath, "Softwares", "LM_6.4.1.msi")));
+                    body(form, software);
                 },
                 dlg =>                                                // the file dialog: the file's name, then Open
                 {
@@ -809,6 +854,99 @@ namespace Enterprise.Tests
                 config.GetMethod("RemoveClassValue").Invoke(null, new object[] { "FileDialog", "LastFolder" });
                 config.GetMethod("Flush").Invoke(null, null);
                 Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void SoftwareTaskAddsAnMsiPackage()
+        {
+            MTRepositoryManager repo = fx.Repo("Folder");
+            WithAddedMsi("6.4.1", (form, software) =>
+            {
+                Assert.Equal((int)MTModule.State.stateDownloadSuccessNonChoice, Select(Get<ListView>(software, "listModule"), "6.4.1").intState);
+                Assert.True(File.Exists(Path.Combine(repo.strRepositoryPath, "Softwares", "LM_6.4.1.msi")));
+            });
+        }
+
+        /// <summary>
+        /// Custom Settings on the selected module: the custom installation wizard through every page (the clients on
+        /// the Repository Service), to the transform saved beside the package.
+        /// </summary>
+        void CustomSettings(MTMainForm form)
+        {
+            Action(form, 1027);                                       // Custom Settings...
+            Func<MTWizardBaseForm> page = () => UiRun.Open<MTWizardBaseForm>();
+            foreach (string name in new[] { "MTWizardStart", "MTWizard1", "MTWizard2", "MTWizard3", "MTWizard4", "MTWizard5", "MTWizard6", "MTWizardRepository", "MTWizard7" })
+            {
+                Assert.True(WaitFor(() => page() != null && page().Name == name), name + " is not shown");
+                if (name == "MTWizard6") UiRun.Find<RadioButton>(page(), "rdoNet").Checked = true;
+                if (name == "MTWizardRepository")
+                {
+                    UiRun.Find<RadioButton>(page(), "rdoUseService").Checked = true;
+                    UiRun.Find<TextBox>(page(), "txtAddress").Text = "127.0.0.1";
+                    UiRun.Find<TextBox>(page(), "txtPort").Text = fx.RsPort.ToString();
+                }
+                page().btnNex.PerformClick();
+            }
+            Assert.True(WaitFor(() => page() != null && page().Name == "MTWizardEnd"), "MTWizardEnd is not shown");
+            Assert.Equal(Gloss(1331), UiRun.Find<Label>(page(), "lblExp2").Text);      // The settings file has been saved.
+            page().btnNex.PerformClick();                             // Finish: the wizard ends
+            Assert.True(WaitFor(() => page() == null), "the wizard stays open");
+        }
+
+        [Fact]
+        public void SoftwareTaskCustomSettingsRunOnAnAddedMsiThenOnADownloadedPackage()
+        {
+            string added = Path.Combine(fx.Repo("Folder").strRepositoryPath, "Softwares", "LM_6.4.2", "LM_6.4.2.mst");
+            string downloaded = Path.Combine(fx.Repo("Service").strRepositoryPath, "Softwares", "ODMS_R6_DMTM_6.9.0", "ODMS_R6_DMTM.mst");
+            // the Service's software list (read again when the program ends) is put back, so the other tests find 6.9.0 not downloaded
+            string list = Path.Combine(fx.Repo("Service").strRepositoryPath, "Softwares", "SoftwareList.xml");
+            byte[] kept = File.Exists(list) ? File.ReadAllBytes(list) : null;
+            using (new UpdateSite())
+            {
+                WithAddedMsi("6.4.2", (form, software) =>
+                {
+                    ListView modules = Get<ListView>(software, "listModule");
+                    Select(modules, "6.4.2");
+                    CustomSettings(form);
+                    Assert.True(File.Exists(added));
+                    TreeView tree = Get<TreeView>(software, "treePackage");
+                    tree.SelectedNode = Node(tree, "Service", "ODMS R6 DM/TM");
+                    Action(form, 1025);                               // Refresh
+                    tree.SelectedNode = Node(tree, "Service", "ODMS R6 DM/TM");
+                    MTModule module = Select(modules, "6.9.0");
+                    try
+                    {
+                        Action(form, 1026);                           // Download
+                        Assert.True(Becomes(module, MTModule.State.stateDownloadSuccessNonChoice));
+                        Select(modules, "6.9.0");
+                        CustomSettings(form);                         // again in the same session
+                        Assert.True(File.Exists(downloaded));
+                    }
+                    finally { if (kept != null) File.WriteAllBytes(list, kept); else File.Delete(list); }
+                });
+            }
+        }
+
+        [Fact]
+        public void SoftwareTaskPropertiesShowTheModulesDescription()
+        {
+            using (new UpdateSite())
+            {
+                string description = null;
+                WithMainForm(form =>
+                {
+                    MTSoftwareForm software = Task<MTSoftwareForm>(form);
+                    Activate(form, software);
+                    TreeView tree = Get<TreeView>(software, "treePackage");
+                    tree.SelectedNode = Node(tree, "Service", "ODMS R6 DM/TM");
+                    Action(form, 1025);                               // Refresh
+                    tree.SelectedNode = Node(tree, "Service", "ODMS R6 DM/TM");
+                    Select(Get<ListView>(software, "listModule"), "6.9.0");
+                    Action(form, 1202);                               // Properties...
+                },
+                dlg => { description = string.Concat(dlg.Controls.Find("txtView", true).Select(c => c.Text)); dlg.DialogResult = DialogResult.OK; });
+                Assert.Equal("Update server stand-in: release notes of ODMS_R6_DMTM_6.9.0.", description);
             }
         }
     }
