@@ -1716,8 +1716,9 @@ namespace LAService
 					}
 					
 					XmlNodeList clsAccNodes = clsXDoc.SelectNodes( cFILE_ACCOUNT_ELEM_TAG );
-					foreach ( XmlNode node in clsAccNodes )
+					for ( int i = clsAccNodes.Count - 1; i >= 0; i-- )
 					{
+						XmlNode node = clsAccNodes[ i ];
 						String strAccModule	= node.SelectSingleNode( cXML_ACCOUNT_MODULE ).InnerText;
 				
 						// モジュール名がR6であったら、削除
