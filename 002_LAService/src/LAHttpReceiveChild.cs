@@ -50,12 +50,14 @@ namespace LAService
             try
             {
                 cEnc = Encoding.UTF8;
+                Decoder cDec = cEnc.GetDecoder();
                 NetworkStream cNetStream = _clsRecvTC.GetStream();
 
                 // 受信データ格納用MemoryStreamを作成する
                 MemoryStream clsMS = new MemoryStream();
-                // The first Read blocks until data arrives; the loop then drains only what is
-                // already buffered, so part of the body may still be in flight.
+                // The first Read blocks until data arrives; the loop then drains what is already
+                // buffered and keeps reading until the header's blank line has arrived, so part
+                // of the body may still be in flight.
                 do
                 {
                     // ソケットからデータを受信し、受信データストリームに書き込む
@@ -70,17 +72,18 @@ namespace LAService
                     // バイトデータをメッセージストリームに代入
                     clsMS.Write(bytRecvBox, 0, intReadSize);
                 }
-                while (cNetStream.DataAvailable);
+                while (cNetStream.DataAvailable || cEnc.GetString(clsMS.ToArray()).IndexOf(cHeaderDelimiter + cHeaderDelimiter) < 0);
 
                 // 受け取ったバイトデータを文字列へ変換
-                String str = cEnc.GetString(clsMS.ToArray());
+                String str = DecodeChunk(cDec, clsMS.ToArray(), (int)clsMS.Length);
                 // ストリームを閉じる
                 clsMS.Close();
 
                 // 受信したデータからHTTPヘッダ部を除外してHTTPメッセージボディ部のみ取得する
                 //     \r\n\r\nの４文字を検索
                 int index1 = str.IndexOf(cHeaderDelimiter + cHeaderDelimiter);
-                // Without a blank line no body is taken and an empty request is queued.
+                // Without a blank line (the client closed first) no body is taken and an empty
+                // request is queued.
                 if (index1 >= 0)
                 {
                     //     該当文字が存在した場合、HTTP ヘッダ部とXML データ部に分離
@@ -129,7 +132,7 @@ namespace LAService
                                 break;
                             }
 
-                            string strReceiveResidue = Encoding.GetEncoding(_cEncodeUTF8).GetString(bytRecvBox, 0, intReadSize);
+                            string strReceiveResidue = DecodeChunk(cDec, bytRecvBox, intReadSize);
                             strBuf = strBuf + strReceiveResidue;
                         }
 
@@ -201,6 +204,16 @@ namespace LAService
                 _clsRecvTC.Close();
             }
             return;
+        }
+
+        /// <summary>
+        /// Decodes a chunk, keeping a trailing partial character for the next chunk.
+        /// </summary>
+        private static string DecodeChunk(Decoder cDec, byte[] bytes, int count)
+        {
+            char[] chars = new char[cDec.GetCharCount(bytes, 0, count)];
+            cDec.GetChars(bytes, 0, count, chars, 0);
+            return new string(chars);
         }
 
         /// <summary>

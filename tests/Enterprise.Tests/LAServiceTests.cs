@@ -92,24 +92,42 @@ namespace Enterprise.Tests
             public void Dispose() { action(); }
         }
 
-        /// <summary>One HTTP POST on localhost; returns the whole raw response.</summary>
-        public string Post(string body)
+        /// <summary>
+        /// One HTTP POST on localhost, sent in pieces cut at the given byte offsets of the whole request, with a
+        /// pause after each; returns the whole raw response.
+        /// </summary>
+        public string Post(string body, params int[] cuts)
         {
             using (var c = new TcpClient("127.0.0.1", Port))
             {
                 c.ReceiveTimeout = 15000;
-                byte[] b = Encoding.UTF8.GetBytes(body);
-                byte[] head = Encoding.ASCII.GetBytes("POST / HTTP/1.1\r\nHost: 127.0.0.1\r\nContent-Type: text/xml\r\nContent-Length: " + b.Length + "\r\n\r\n");
+                c.NoDelay = true;
+                byte[] all = Head(body).Concat(Encoding.UTF8.GetBytes(body)).ToArray();
                 var s = c.GetStream();
-                s.Write(head, 0, head.Length);
-                s.Write(b, 0, b.Length);
+                int from = 0;
+                foreach (int cut in cuts)
+                {
+                    s.Write(all, from, cut - from);
+                    from = cut;
+                    Thread.Sleep(300);
+                }
+                s.Write(all, from, all.Length - from);
                 return new StreamReader(s, Encoding.UTF8).ReadToEnd();
             }
         }
 
+        internal static byte[] Head(string body)
+        {
+            return Encoding.ASCII.GetBytes("POST / HTTP/1.1\r\nHost: 127.0.0.1\r\nContent-Type: text/xml\r\nContent-Length: " + Encoding.UTF8.GetByteCount(body) + "\r\n\r\n");
+        }
+
         public XmlDocument Request(string name, string data)
         {
-            string raw = Post(Envelope("request", name, data));
+            return Reply(Post(Envelope("request", name, data)));
+        }
+
+        internal static XmlDocument Reply(string raw)
+        {
             var doc = new XmlDocument();
             doc.LoadXml(raw.Substring(raw.IndexOf("\r\n\r\n", StringComparison.Ordinal) + 4));
             return doc;
@@ -210,6 +228,16 @@ namespace Enterprise.Tests
             Assert.Equal("get_lm_state", r.SelectSingleNode("/dss_service/response/@name").Value);
             Assert.Equal("<x>1</x>", Data(r));
             Assert.Equal("0000", Result(r));
+        }
+
+        [Fact]
+        public void GetLmState_RequestArrivingInPieces_IsReadWhole()
+        {
+            // The header's blank line comes in a later piece, and the body's "é" is cut between two reads.
+            string body = LAServiceFixture.Envelope("request", "get_lm_state", "<x>é</x>");
+            int head = LAServiceFixture.Head(body).Length;
+            string raw = fx.Post(body, head - 2, head + Encoding.UTF8.GetByteCount(body.Substring(0, body.IndexOf('é'))) + 1);
+            Assert.Equal("<x>é</x>", Data(LAServiceFixture.Reply(raw)));
         }
 
         [Fact]
