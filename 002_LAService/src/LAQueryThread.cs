@@ -221,6 +221,10 @@ namespace LAService
                 ApplicationLog.Error("LAQueryThread", ApplicationLog.cHTTPRecvErrorMessage);
                 return;
             }
+            finally
+            {
+                httpWRes.Close();
+            }
         }
 
         /// <summary>

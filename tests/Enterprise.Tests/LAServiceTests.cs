@@ -296,6 +296,31 @@ namespace Enterprise.Tests
             Assert.Equal(new[] { "Alpha:" + answering + ":01" }, Accounts(fx.AccountFile));
         }
 
+        [Fact]
+        public void QueryAllAccounts_AgainAndAgain_ReachesTheClientEachTime()
+        {
+            int port = LAServiceFixture.FreePort();
+            WriteAccounts(fx.AccountFile, Acc("Alpha", port, DM, "00"));
+            using (var client = new HttpListener())
+            {
+                client.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                client.Start();
+                for (int i = 0; i < 3; i++)
+                {
+                    var pending = client.BeginGetContext(null, null);
+                    var reply = Task.Run(() => fx.Request("query_all_accounts", ""));
+                    Assert.True(pending.AsyncWaitHandle.WaitOne(10000), "query " + i + " did not reach the client");
+                    var ctx = client.EndGetContext(pending);
+                    string query = new StreamReader(ctx.Request.InputStream).ReadToEnd();
+                    byte[] answer = Encoding.UTF8.GetBytes(query.Replace("<request", "<response").Replace("<status></status>", "<status>01</status>"));
+                    ctx.Response.ContentLength64 = answer.Length;
+                    ctx.Response.OutputStream.Write(answer, 0, answer.Length);
+                    ctx.Response.Close();
+                    Assert.True(reply.Wait(10000));
+                }
+            }
+        }
+
         [Theory]
         [InlineData("01", "Alpha:5999:01")] // answer from the client: account updated
         [InlineData("00", null)]            // no/idle answer: account deleted
