@@ -342,6 +342,11 @@ namespace LicenseAccountConsole.Configuration.XML
 				{
 					// Targetにある対象の属性を取得する
 					XmlAttribute clsEquipmentAttribute 	= clsTarget.Attributes[clsAttribute.Name ];
+					// Targetに属性がない場合は追加する
+					if( clsEquipmentAttribute == null )
+					{
+						clsEquipmentAttribute = clsTarget.Attributes.Append( xmlDoc.CreateAttribute( clsAttribute.Name, clsAttribute.NamespaceURI ) );
+					}
 					// 値を洗い替えする
 					clsEquipmentAttribute.InnerText 	= clsAttribute.InnerText;
 				}
