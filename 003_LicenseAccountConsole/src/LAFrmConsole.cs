@@ -1836,6 +1836,31 @@ namespace LicenseAccountConsole
         }
 
         /// <summary>
+        /// Returns false when the kept response is not a get_all_accounts reply. With no kept
+        /// response it returns true.
+        /// </summary>
+        private bool IsKeptReplyAccounts()
+        {
+            if (_stbReceiveData == null)
+            {
+                return true;
+            }
+            try
+            {
+                XmlDocument xdoc = new XmlDocument();
+                xdoc.XmlResolver = null;
+                xdoc.LoadXml(_stbReceiveData.ToString());
+                XmlNode node = xdoc.SelectSingleNode(_strGetResponseXpath);
+                return node != null && node.Attributes.Count > 0
+                    && node.Attributes[0].Value == _strGetAllAccount;
+            }
+            catch (XmlException)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
         /// バックグラウンドワーカースレッドのワーカー処理
         /// 要求発行 --> 応答確認 の実行
         /// </summary>
@@ -2071,11 +2096,11 @@ namespace LicenseAccountConsole
             lvwAccount.Items.Clear();
             try
             {
-                // A kept response whose result is "0000" is reused without a new request. Any
-                // other kept response triggers a fresh get_all_accounts. With no kept response at
+                // A kept get_all_accounts response whose result is "0000" is reused without a new
+                // request. Any other kept response triggers a fresh get_all_accounts. With no kept response at
                 // all, GetResultSimpleCHK returns true, so nothing is sent and ReadXML below sees
                 // null and returns 0.
-                if (GetResultSimpleCHK())
+                if (GetResultSimpleCHK() && IsKeptReplyAccounts())
                 {
                     ;
                 }
@@ -2136,7 +2161,7 @@ namespace LicenseAccountConsole
             {
                 // Same reuse rule as ListAllUsers. The kept response is parsed afresh so removing
                 // nodes here never changes _stbReceiveData.
-                if (GetResultSimpleCHK())
+                if (GetResultSimpleCHK() && IsKeptReplyAccounts())
                 {
                     ;
                 }
