@@ -115,7 +115,14 @@ namespace LicenseAccountConsole
     #region ------------------------ Dispose ---------------------------
     public void Dispose()
     {
-      _progForm.Invoke(new MethodInvoker(_progForm.Dispose));
+      if (_blnClosing && _thread != null)
+      {
+        _thread.Join();
+      }
+      if (_progForm != null && !_progForm.IsDisposed)
+      {
+        _progForm.Invoke(new MethodInvoker(_progForm.Dispose));
+      }
     }
     #endregion
 
