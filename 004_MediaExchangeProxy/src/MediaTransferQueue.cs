@@ -76,13 +76,21 @@ namespace MediaExchangeProxy
         }
 
         /// <summary>
-        /// Returns false only when no free segment exists. The result of WriteData is ignored, so a
-        /// failed copy is still queued.
+        /// Returns false only when no free segment exists and none is freed by dropping the oldest
+        /// sample of a full fixed-size queue. The result of WriteData is ignored, so a failed copy is
+        /// still queued.
         /// </summary>
         public bool Push(IntPtr ptrBuffer, int nSize)
         {
 
             IMediaSegment mediaSegment = _mediaPool.Find(MediaSegmentState.Free);
+            if (mediaSegment == null && _bFixedSize && _lstQueue.Count > 0 && _lstQueue.Count >= _nSize)
+            {
+                OnOverflow(this,null);
+                _lstQueue.Last.Value.State = MediaSegmentState.Free;
+                _lstQueue.RemoveLast();
+                mediaSegment = _mediaPool.Find(MediaSegmentState.Free);
+            }
             if (mediaSegment == null)
             {
                 return false;
@@ -147,10 +155,14 @@ namespace MediaExchangeProxy
         }
 
         /// <summary>
-        /// Empties the list but leaves segment states as they are.
+        /// Empties the list and marks its segments free.
         /// </summary>
         public void Reset()
         {
+            foreach (IMediaSegment segment in _lstQueue)
+            {
+                segment.State = MediaSegmentState.Free;
+            }
             _lstQueue.Clear();
         }
     }

@@ -59,28 +59,40 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void PushFailsWhileThePoolIsFullAndWorksAgainOnceASampleIsPopped()
+        public void PushOnAFullQueueDropsTheOldestSampleAndRaisesOverflow()
         {
+            int overflows = 0;
+            EventHandler onOverflow = (s, e) => overflows++;
             queue.MaxSize = 3;
-            Assert.True(PushNative(1));
-            Assert.True(PushNative(2));
-            Assert.True(PushNative(3));
-            Assert.False(PushNative(4));
+            queue.OnOverflow += onOverflow;
+            try
+            {
+                Assert.True(PushNative(1));
+                Assert.True(PushNative(2));
+                Assert.True(PushNative(3));
+                Assert.True(PushNative(4));
+            }
+            finally
+            {
+                queue.OnOverflow -= onOverflow;
+            }
+            Assert.Equal(1, overflows);
             Assert.Equal(3, queue.Size);
-
-            Assert.Equal(1, queue.Pop().Buffer.Buffer[0]);
-            Assert.True(PushNative(5));
-            Assert.Equal(new byte[] { 2, 3, 5 }, new[] { queue.Pop().Buffer.Buffer[0], queue.Pop().Buffer.Buffer[0], queue.Pop().Buffer.Buffer[0] });
+            Assert.Equal(new byte[] { 2, 3, 4 }, new[] { queue.Pop().Buffer.Buffer[0], queue.Pop().Buffer.Buffer[0], queue.Pop().Buffer.Buffer[0] });
         }
 
         [Fact]
-        public void ResetEmptiesTheQueue()
+        public void ResetEmptiesTheQueueAndFreesItsSegments()
         {
+            queue.MaxSize = 2;
             PushNative(1);
             PushNative(2);
             queue.Reset();
             Assert.Equal(0, queue.Size);
             Assert.Throws<NullReferenceException>(() => queue.Peek());
+            Assert.True(PushNative(3));
+            Assert.True(PushNative(4));
+            Assert.Equal(3, queue.Pop().Buffer.Buffer[0]);
         }
     }
 }
