@@ -51,10 +51,18 @@ namespace Minoza.DSS.RepositoryService.Core.CommandHandler.Command
                     {
                         ps = new ProfileStream(profileType, targetName, true);    // Need w-lock
                     }
-                    // Invalid Base64 throws here and is reported as a file IO error; for a locked
-                    // write the stream has already been taken out of the lock manager by then.
-                    byte[] data = Convert.FromBase64String(b64Profile);
-                    ps.Overwrite(data);
+                    // Invalid Base64 throws here and is reported as a file IO error. The stream is
+                    // closed first, as for a locked write it is no longer in the lock manager.
+                    try
+                    {
+                        byte[] data = Convert.FromBase64String(b64Profile);
+                        ps.Overwrite(data);
+                    }
+                    catch
+                    {
+                        ps.Close();
+                        throw;
+                    }
                     ps.Close();
 
                     // Update cache
