@@ -47,12 +47,21 @@ namespace Minoza.DSS.RepositoryService.Core.CommandHandler.DCMCommand
                     catch
                     {
                         this.result = CommandResult.Error_FailToDecodeBase64;
+                        stream.Close();
                         return;
                     }
 
                     if (profile != null)
                     {
-                        stream.Overwrite(profile);
+                        try
+                        {
+                            stream.Overwrite(profile);
+                        }
+                        catch
+                        {
+                            stream.Close();
+                            throw;
+                        }
                         stream.Close();
 
                         string newProfilePath = stream.GetProfileFullPath();
