@@ -34,6 +34,7 @@ namespace Minoza.DSS.RepositoryService.Core.HTTPServer
             catch (SocketException se)
             {
                 RSLog.Instance.Error.Write(RSInternalError.Error_SocketException, se);
+                tcpListener = null;
             }
             catch (ObjectDisposedException ode)
             {
