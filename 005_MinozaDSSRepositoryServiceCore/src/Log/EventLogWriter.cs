@@ -133,14 +133,17 @@ namespace Minoza.DSS.RepositoryService.Core.Log
             sb.AppendLine(indentString + "[Exception:Message] " + ex.Message);
             sb.AppendLine(indentString + "[Exception:Source] " + ex.Source);
             sb.AppendLine(indentString + "[Exception:StackTrace] " + ex.StackTrace);
-            sb.AppendLine(indentString + "[Exception:TargetSite.Module] " + ex.TargetSite.Module);
-            // DeclaringType is null for global methods, so that line is skipped rather than
-            // dereferenced.
-            if (ex.TargetSite.DeclaringType != null)
+            if (ex.TargetSite != null)
             {
-                sb.AppendLine(indentString + "[Exception:TargetSite.DeclaringType] " + ex.TargetSite.DeclaringType.FullName);
+                sb.AppendLine(indentString + "[Exception:TargetSite.Module] " + ex.TargetSite.Module);
+                // DeclaringType is null for global methods, so that line is skipped rather than
+                // dereferenced.
+                if (ex.TargetSite.DeclaringType != null)
+                {
+                    sb.AppendLine(indentString + "[Exception:TargetSite.DeclaringType] " + ex.TargetSite.DeclaringType.FullName);
+                }
+                sb.AppendLine(indentString + "[Exception:TargetSite.Name] " + ex.TargetSite.Name);
             }
-            sb.AppendLine(indentString + "[Exception:TargetSite.Name] " + ex.TargetSite.Name);
 
             Exception innerException = ex.InnerException;
             if (innerException != null)
