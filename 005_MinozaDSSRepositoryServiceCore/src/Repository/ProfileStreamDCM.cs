@@ -159,7 +159,13 @@ namespace Minoza.DSS.RepositoryService.Core.Repository
 		internal string GetProfileFullPath()
 		{
 			string filename = targetName + ".xml";
-			return Path.Combine(RepositoryManagerDCM.Instance.UserProfileRepositoryPath, filename);
+			string path = Path.Combine(RepositoryManagerDCM.Instance.UserProfileRepositoryPath, filename);
+			string rootPrefix = Path.GetFullPath(RepositoryManagerDCM.Instance.UserProfileRepositoryPath).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+			if (!Path.GetFullPath(path).StartsWith(rootPrefix, StringComparison.OrdinalIgnoreCase))
+			{
+				throw new ArgumentException("Profile target name is outside the profile repository.");
+			}
+			return path;
 		}
 	}
 }
