@@ -732,6 +732,7 @@ namespace Enterprise.Tests
             Assert.Equal(new DateTime(2026, 3, 14, 15, 16, 17), dtm.dtmValue);
             Assert.Throws<FormatException>(() => new MTDTMClass("19000101"));
             Assert.True(new MTDTMClass("19000101T000000") < dtm);
+            Assert.Equal(DateTime.MinValue, OptionManager.ConvertStrToDatetime("2026-03-14T15:16:17"));
 
             var tim = new MTTIMEClass("7:05");
             Assert.Equal(new TimeSpan(7, 5, 0), tim.tmsValue);

@@ -768,10 +768,12 @@ namespace ManagerTool.Common.Wrap
             string newName = user.UserName + Path.GetExtension(profile);
             string newProfile = Path.Combine(Path.GetDirectoryName(profile), newName);
 
-            // File.Copy without the overwrite flag throws IOException if a file with the new name
-            // already exists, so a second save for the same login in the same folder fails here.
-            // The original file is left in place.
-            File.Copy(profile, newProfile);
+            // An existing file with the new name is overwritten, so a second save for the same
+            // login in the same folder replaces it. The original file is left in place.
+            if (!string.Equals(Path.GetFullPath(profile), Path.GetFullPath(newProfile), StringComparison.OrdinalIgnoreCase))
+            {
+                File.Copy(profile, newProfile, true);
+            }
             // The manager is pointed at the copy after the identifier has been written. Later Save
             // and GetProfileName calls therefore work on the login-named file.
             SetProfileName(newProfile);
@@ -1806,6 +1808,10 @@ namespace ManagerTool.Common.Wrap
             }
 
             //秒以下を分割する
+            if (dataTime[2].LastIndexOf('.') < 0)
+            {
+                return DateTime.MinValue;
+            }
             string Megasecond = dataTime[2].Substring(dataTime[2].LastIndexOf('.') + 1);
             // The last '.' separates whole seconds from the fraction. For "56.789", the fraction
             // is "789" and the seconds become "56".
