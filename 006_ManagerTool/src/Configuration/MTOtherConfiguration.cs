@@ -215,8 +215,12 @@ namespace ManagerTool.Configuration
             clsNetworkOption.AppendChild(clsRetryElem);
 
             clsRoot.AppendChild(clsNetworkOption);
-            // OutEventLog is never written here, so a round trip through toXml and setProperty
-            // always clears the flag.
+            // OutEventLog is written as an empty element only when the flag is set, since
+            // setProperty reads it by presence alone.
+            if (OutEventLog)
+            {
+                clsRoot.AppendChild(clsDocument.CreateElement(cXML_ELEM_OUT_EVT_LOG));
+            }
             return clsRoot;
         }
         /// <summary>
