@@ -346,9 +346,14 @@ namespace Enterprise.Tests
                 var doc = new XmlDocument();
                 doc.Load(Path.Combine(r5Dir, "ManagerToolConfig.xml"));
                 doc.SelectSingleNode("//Update/Interval").InnerText = "05";
+                // an element the older file lacks leaves the ones after it read
+                XmlNode x = doc.SelectSingleNode("//Window/Position/X");
+                x.ParentNode.RemoveChild(x);
+                doc.SelectSingleNode("//Window/Position/Y").InnerText = "77";
                 doc.Save(Path.Combine(r5Dir, "ManagerToolConfig.xml"));
                 conf = RestartConfiguration();
                 Assert.Equal(5, conf.clsOption.intAutoUpdateInterval);
+                Assert.Equal(77, conf.clsWindow.intPositionY);
                 conf.saveConfiguration();
                 Assert.True(File.Exists(r6));
                 Assert.Equal(5, RestartConfiguration().clsOption.intAutoUpdateInterval);

@@ -904,6 +904,10 @@ namespace ManagerTool.Configuration
 					// leave this method.
 					intPositionX = int.Parse(clsNode.InnerText);
 				}
+				catch (NullReferenceException excep)
+				{
+					testExcep = excep;
+				}
 				catch (ArgumentException excep)
 				{
 					testExcep = excep;
@@ -917,6 +921,10 @@ namespace ManagerTool.Configuration
 					// 位置（Y座標）
 					clsNode = posi.SelectSingleNode(cXML_ELEM_POSI_Y);
 					intPositionY = int.Parse(clsNode.InnerText);
+				}
+				catch (NullReferenceException excep)
+				{
+					testExcep = excep;
 				}
 				catch (ArgumentException excep)
 				{
@@ -935,6 +943,10 @@ namespace ManagerTool.Configuration
 					clsNode = posi.SelectSingleNode(cXML_ELEM_SIZE_WIDTH);
 					intSizeWidth = int.Parse(clsNode.InnerText);
 				}
+				catch (NullReferenceException excep)
+				{
+					testExcep = excep;
+				}
 				catch (ArgumentException excep)
 				{
 					testExcep = excep;
@@ -948,6 +960,10 @@ namespace ManagerTool.Configuration
 					// サイズ（高さ）
 					clsNode = posi.SelectSingleNode(cXML_ELEM_SIZE_HEIGHT);
 					intSizeHeight = int.Parse(clsNode.InnerText);
+				}
+				catch (NullReferenceException excep)
+				{
+					testExcep = excep;
 				}
 				catch (ArgumentException excep)
 				{
@@ -968,6 +984,10 @@ namespace ManagerTool.Configuration
 						clsNode = posi.SelectSingleNode(cXML_ELEM_SIZE_USER_TREE_WIDTH);
 						intUserTreeWidth = int.Parse(clsNode.InnerText);
 					}
+					catch (NullReferenceException excep)
+					{
+						testExcep = excep;
+					}
 					catch (ArgumentException excep)
 					{
 						testExcep = excep;
@@ -981,6 +1001,10 @@ namespace ManagerTool.Configuration
 						// ユーザー管理ページのプロパティ高さ
 						clsNode = posi.SelectSingleNode(cXML_ELEM_SIZE_USER_PROF_HEIGHT);
 						intUserProfHeight = int.Parse(clsNode.InnerText);
+					}
+					catch (NullReferenceException excep)
+					{
+						testExcep = excep;
 					}
 					catch (ArgumentException excep)
 					{
@@ -996,6 +1020,10 @@ namespace ManagerTool.Configuration
 						clsNode = posi.SelectSingleNode(cXML_ELEM_SIZE_USER_DETAIL_HEIGHT);
 						intUserDetailHeight = int.Parse(clsNode.InnerText);
 					}
+					catch (NullReferenceException excep)
+					{
+						testExcep = excep;
+					}
 					catch (ArgumentException excep)
 					{
 						testExcep = excep;
@@ -1009,6 +1037,10 @@ namespace ManagerTool.Configuration
 						// ユーザー管理ページの詳細パネル項目幅
 						clsNode = posi.SelectSingleNode(cXML_ELEM_SIZE_USER_DETAIL_ITEM);
 						intUserDetailItem = int.Parse(clsNode.InnerText);
+					}
+					catch (NullReferenceException excep)
+					{
+						testExcep = excep;
 					}
 					catch (ArgumentException excep)
 					{
@@ -1024,6 +1056,10 @@ namespace ManagerTool.Configuration
 						clsNode = posi.SelectSingleNode(cXML_ELEM_SIZE_USER_DETAIL_VALUE);
 						intUserDetailValue = int.Parse(clsNode.InnerText);
 					}
+					catch (NullReferenceException excep)
+					{
+						testExcep = excep;
+					}
 					catch (ArgumentException excep)
 					{
 						testExcep = excep;
@@ -1037,6 +1073,10 @@ namespace ManagerTool.Configuration
 						// ソフトウェア管理ページのツリーペイン幅
 						clsNode = posi.SelectSingleNode(cXML_ELEM_SIZE_SOFT_TREE_WIDTH);
 						intSoftTreeWidth = int.Parse(clsNode.InnerText);
+					}
+					catch (NullReferenceException excep)
+					{
+						testExcep = excep;
 					}
 					catch (ArgumentException excep)
 					{
@@ -1052,6 +1092,10 @@ namespace ManagerTool.Configuration
 						clsNode = posi.SelectSingleNode(cXML_ELEM_SIZE_SOFT_PACK_HEIGHT);
 						intSoftPackHeight = int.Parse(clsNode.InnerText);
 					}
+					catch (NullReferenceException excep)
+					{
+						testExcep = excep;
+					}
 					catch (ArgumentException excep)
 					{
 						testExcep = excep;
@@ -1066,6 +1110,10 @@ namespace ManagerTool.Configuration
 						clsNode = posi.SelectSingleNode(cXML_ELEM_SIZE_FIRM_TREE_WIDTH);
 						intFirmTreeWidth = int.Parse(clsNode.InnerText);
 					}
+					catch (NullReferenceException excep)
+					{
+						testExcep = excep;
+					}
 					catch (ArgumentException excep)
 					{
 						testExcep = excep;
@@ -1079,6 +1127,10 @@ namespace ManagerTool.Configuration
 						// ファームウェア管理ページのモジュールペイン高さ
 						clsNode = posi.SelectSingleNode(cXML_ELEM_SIZE_FIRM_MOD_HEIGHT);
 						intFirmModHeight = int.Parse(clsNode.InnerText);
+					}
+					catch (NullReferenceException excep)
+					{
+						testExcep = excep;
 					}
 					catch (ArgumentException excep)
 					{
@@ -1102,6 +1154,10 @@ namespace ManagerTool.Configuration
 					// ArgumentException, so the catch below still handles it.
 					intViewToolBar = (BarView)Enum.Parse(typeof(BarView), clsNode.InnerText);
 				}
+				catch (NullReferenceException excep)
+				{
+					testExcep = excep;
+				}
 				catch (ArgumentException excep)
 				{
 					testExcep = excep;
@@ -1116,6 +1172,10 @@ namespace ManagerTool.Configuration
 					clsNode = posi.SelectSingleNode(cXML_ELEM_VIEW_STATUS);
 					intViewStatusBar = (BarView)Enum.Parse(typeof(BarView), clsNode.InnerText);
 				}
+				catch (NullReferenceException excep)
+				{
+					testExcep = excep;
+				}
 				catch (ArgumentException excep)
 				{
 					testExcep = excep;
@@ -1129,6 +1189,10 @@ namespace ManagerTool.Configuration
 					// タスクバー表示状態
 					clsNode = posi.SelectSingleNode(cXML_ELEM_VIEW_TASK);
 					intViewTaskBar = (BarView)Enum.Parse(typeof(BarView), clsNode.InnerText);
+				}
+				catch (NullReferenceException excep)
+				{
+					testExcep = excep;
 				}
 				catch (ArgumentException excep)
 				{
@@ -1150,6 +1214,10 @@ namespace ManagerTool.Configuration
 						// as shown, so "2" reads back as true, and toXml writes it out again as 2.
 						_intViewProperty = int.Parse(clsNode.InnerText);
 					}
+					catch (NullReferenceException excep)
+					{
+						testExcep = excep;
+					}
 					catch (ArgumentException excep)
 					{
 						testExcep = excep;
@@ -1170,6 +1238,10 @@ namespace ManagerTool.Configuration
 				// is why it is selected from clsData itself.
 				intSelectedTask = (Task)Enum.Parse(typeof(Task),clsNode.InnerText);
 			}
+			catch (NullReferenceException excep)
+			{
+				testExcep = excep;
+			}
 			catch (ArgumentException excep)
 			{
 				testExcep = excep;
@@ -1189,6 +1261,10 @@ namespace ManagerTool.Configuration
 					// SortItem and are rejected by the setter.
 					intSortItem = (SortItem)Enum.Parse(typeof(SortItem), clsNode.InnerText);
 				}
+				catch (NullReferenceException excep)
+				{
+					testExcep = excep;
+				}
 				catch (ArgumentException excep)
 				{
 					testExcep = excep;
@@ -1202,6 +1278,10 @@ namespace ManagerTool.Configuration
 					// ソート順
 					clsNode = posi.SelectSingleNode(cXML_ELEM_SORT_ORDER);
 					intSortOrder = (SortOrder)Enum.Parse(typeof(SortOrder), clsNode.InnerText);
+				}
+				catch (NullReferenceException excep)
+				{
+					testExcep = excep;
 				}
 				catch (ArgumentException excep)
 				{
