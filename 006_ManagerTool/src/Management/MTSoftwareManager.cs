@@ -101,8 +101,11 @@ namespace ManagerTool.Management
 				foreach( XmlNode CurXmlData in clsItrRoot ) {
 					// Several XML entries can share one module name. Their modules are merged into
 					// the first category created for that name. createPackageInst returns null on
-					// a parse error, which would throw at the strName access.
+					// a parse error, and such an entry is skipped.
 					MTCategory clsNewPackage = (MTCategory)createPackageInst( CurXmlData , strXMLPath );
+					if( null == clsNewPackage ) {
+						continue;
+					}
 					if( !hstAllPackageList.ContainsKey( clsNewPackage.strName ) ) {
 						hstAllPackageList.Add( clsNewPackage.strName , clsNewPackage );
 					}
@@ -585,9 +588,10 @@ namespace ManagerTool.Management
 			}
 
 			Dictionary<string , MTModule>	hstDefualtModuleList	= clsPackage.getModuleList( delegate( MTModule clsModule ) {
-				// Only modules named after the built-in categories DSS, CC, TSC or LM are
-				// stripped. The package is then accepted only if nothing else remains; a
-				// same-named package already present blocks the add.
+				// Modules not named after the built-in categories DSS, CC, TSC or LM are
+				// stripped. The package is then accepted only if nothing else remains, so one
+				// holding a built-in module is refused; a same-named package already present
+				// blocks the add.
 				if( clsModule.strName != cDSS_TREE_NAME && 
 					clsModule.strName != cCC_TREE_NAME &&
 					clsModule.strName != cTSC_TREE_NAME &&
@@ -693,7 +697,7 @@ namespace ManagerTool.Management
 					// entry is stored under its version plus patch number, and both the copy and
 					// the original get state 7; otherwise the original gets state 6. Every group
 					// the module was published to then has its update XML rebuilt.
-					if( objTargetMsiPackage.intState != 6 || objTargetMsiPackage.intState != 7 ) {
+					if( objTargetMsiPackage.intState != 6 && objTargetMsiPackage.intState != 7 ) {
 						if( bUninstall ) {
 							MTMSIPackage	objNewPatch			= new MTMSIPackage();
 							// The copy is built by round-tripping the original through XML, so the
