@@ -368,7 +368,7 @@ namespace ManagerTool.ManagerToolGUI
           replace = true;
           setNewRecord = true;
         }
-        if ( replace )
+        if ( replace && !userInfoTable.ContainsKey( userName ) )
         {
           AppUserInfo tmp = null;
           if ( userInfoTable.TryGetValue( unTrim, out tmp ) )
