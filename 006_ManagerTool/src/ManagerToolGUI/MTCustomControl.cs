@@ -279,6 +279,7 @@ namespace ManagerTool.ManagerToolGUI
                            "or Property = 'REPOSITORY' or Property = 'RS_ADDRESS' or Property = 'RS_PORT' " +
                            "or Property = 'ProductCode' " +
                            "or Property = 'R5DEFAULTINSTALLPATH' or Property = 'DEFAULTINSTALLPATH' " +
+                           "or Property = 'MODULE' " +
                            "or Property = 'SYSTEM'";
 
 					vwQuery = _db.OpenView(strQuery1);
