@@ -733,13 +733,20 @@ namespace ManagerTool.ManagerToolGUI
 
         public override void SetControlsSize()
         {
-            // The saved splitter positions are applied only once, and here they are not wrapped in
-            // a try.
+            // The saved splitter positions are applied only once. A value that does not fit is
+            // logged and the layout default is kept.
             if (!_blnControlsInit)
             {
                 MTWindowConfiguration winConfig = MTConfiguration.getInstance().clsWindow;
-                splitContainer1.SplitterDistance = winConfig.intFirmTreeWidth;
-                splitContainer2.SplitterDistance = winConfig.intFirmModHeight;
+                try
+                {
+                    splitContainer1.SplitterDistance = winConfig.intFirmTreeWidth;
+                    splitContainer2.SplitterDistance = winConfig.intFirmModHeight;
+                }
+                catch (Exception e)
+                {
+                    MTConfiguration.outErrorLog(e);
+                }
                 _blnControlsInit = true;
             }
         }
