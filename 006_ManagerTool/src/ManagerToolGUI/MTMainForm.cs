@@ -1602,7 +1602,6 @@ namespace ManagerTool.ManagerToolGUI
                 objMastOptConf.intAutoUpdateInterval = objNewOpt.intAutoUpdateInterval;
             }
 
-            objMastOptConf.intAutoUpdate = objNewOpt.intAutoUpdate;
             if (blnUpdateNoticeOldEnabled ||
                 objMastOptConf.intAutoUpdate != objNewOpt.intAutoUpdate)
             {
