@@ -252,7 +252,7 @@ namespace ManagerTool.ManagerToolGUI
 
 				// Assigning DialogResult on a modal form ends ShowDialog; Yes means the action
 				// returned without throwing.
-				this.DialogResult = DialogResult.Yes;
+				this.Invoke((MethodInvoker)delegate { this.DialogResult = DialogResult.Yes; });
 			}
 			catch (Exception ex)
 			{
@@ -277,7 +277,15 @@ namespace ManagerTool.ManagerToolGUI
 			_clsThrowException = e.GetException();	// エラー情報の取得
 			// The exception is stored before DialogResult is set, so the caller can read
 			// BGThrowException as soon as ShowDialog returns No.
-			this.DialogResult = DialogResult.No;	// フォームを閉じる
+			MethodInvoker action = delegate { this.DialogResult = DialogResult.No; };	// フォームを閉じる
+			if (this.InvokeRequired)
+			{
+				this.Invoke(action);						// Form以外の方（スレッド）から実行された場合の処理
+			}
+			else
+			{
+				action();								// 通常処理
+			}
 		}
 		#endregion
 	}
