@@ -252,7 +252,7 @@ namespace ManagerTool.ManagerToolGUI
 				// with either takes this branch.
 				if (System.Text.RegularExpressions.Regex.IsMatch(txtInp1.Text, strUNCPath))	//サーバー名部分がUNCパスか
 				{
-					if (!System.Text.RegularExpressions.Regex.IsMatch(txtInp1.Text, strUseChar))//ファイル名の長さを制限する目的　※\
+					if (txtInp1.Text.Length > 1 && !System.Text.RegularExpressions.Regex.IsMatch(txtInp1.Text, strUseChar))//ファイル名の長さを制限する目的　※\
 					{
 						// Searching from index 2 skips the leading pair of backslashes. For
 						// example, \\srv\share\dir gives 5 and 11, so only \\srv\share is tested
