@@ -437,11 +437,15 @@ namespace ManagerTool.ManagerToolGUI.UpdateService
                 if (!this._blnExistUpdater)
                 {
                     // 新規Updaterがない場合
-                    _ucMsgControl.DlgMessage = rDLG_MSG_MSG_NOT_EXISTS_UPDTR;
-                    _ucMsgControl.Icon = MessageBoxIcon.Asterisk;
-                    _ucMsgControl.Buttons = MTUpdateServiceMsgUC.UpdtSvcMsgFormButtons.OK;
-                    _ucMsgControl.OKButtonClicked += _ucMsgControl_OKButtonClicked;
-                    this.changeUserControl(_ucMsgControl);
+                    MethodInvoker method = delegate
+                    {
+                        _ucMsgControl.DlgMessage = rDLG_MSG_MSG_NOT_EXISTS_UPDTR;
+                        _ucMsgControl.Icon = MessageBoxIcon.Asterisk;
+                        _ucMsgControl.Buttons = MTUpdateServiceMsgUC.UpdtSvcMsgFormButtons.OK;
+                        _ucMsgControl.OKButtonClicked += _ucMsgControl_OKButtonClicked;
+                        this.changeUserControl(_ucMsgControl);
+                    };
+                    Invoke(method);
                     return;
                 }
                 else
@@ -469,7 +473,13 @@ namespace ManagerTool.ManagerToolGUI.UpdateService
                 MTManagerToolUpdateDownloader clsDownloader = _clsUpdtThread.getUpdaterDownloader(MTManagerToolUpdateThread.DownloadTarget.DescriptionFile);
                 _clsDownloader = clsDownloader;
                 clsDownloader.DownloadErrorEvent += clsDownloader_DownloadErrorEvent;
+                bool blnDLError = false;
+                clsDownloader.DownloadErrorEvent += delegate { blnDLError = true; };
                 clsDownloader.Download();
+                if (blnDLError)
+                {
+                    return;
+                }
 
                 // 確認用コントロール生成
                 _ucUpdateConfirm = new MTUpdateConfirmUC(_strLanguage);
@@ -545,6 +555,12 @@ namespace ManagerTool.ManagerToolGUI.UpdateService
         /// <param name="ex">エラー情報</param>
         private void actionShowErrDlg(Exception ex)
         {
+            if (this.InvokeRequired)
+            {
+                Invoke((MethodInvoker)delegate { actionShowErrDlg(ex); });
+                return;
+            }
+
             MTConfiguration.outErrorLog(ex);
 
             this.makeMsgUserControl();
@@ -870,7 +886,10 @@ namespace ManagerTool.ManagerToolGUI.UpdateService
                 if (File.Exists(strDownloadFilePath))
                 {
                     //threadをキャンセルしたとはいえ、念のためスレッド同期して削除しよう    
-                    this._thrdSubThread.Join();
+                    while (!this._thrdSubThread.Join(0))
+                    {
+                        Application.DoEvents();
+                    }
                     File.Delete(strDownloadFilePath);
                 }
 
