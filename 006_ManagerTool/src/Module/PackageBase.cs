@@ -54,10 +54,10 @@ namespace ManagerTool.Module
       if (strBaseUrl.CompareTo(clsPackage.strBaseUrl) != 0) return false;
       if (hstModules.Count != clsPackage.hstModules.Count) return false;
       IDictionaryEnumerator enumBase = hstModules.GetEnumerator();
-      IDictionaryEnumerator enumModule = clsPackage.hstModules.GetEnumerator();
-      while (enumBase.MoveNext() && enumModule.MoveNext()) {
+      while (enumBase.MoveNext()) {
+        if (! clsPackage.hstModules.ContainsKey(enumBase.Key)) return false;
         ModuleBase clsBase = (ModuleBase)enumBase.Value;
-        ModuleBase clsModule = (ModuleBase)enumModule.Value;
+        ModuleBase clsModule = (ModuleBase)clsPackage.hstModules[enumBase.Key];
         if (! clsBase.compareTo(clsModule)) return false;
       }
       return true;
