@@ -215,8 +215,7 @@ namespace ManagerTool.Repository
         /// </summary>
         public bool SkipON()
         {
-            if (intLockSemaphore != 0) return false;//skip
-            intLockSemaphore = 1;
+            if (Interlocked.CompareExchange(ref intLockSemaphore, 1, 0) != 0) return false;//skip
             return true;
         }
 
