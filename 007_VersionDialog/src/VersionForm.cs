@@ -220,7 +220,7 @@ namespace VersionDialog
                 }
                 if (regkey != null)
                 {
-                    strLangCode = regkey.GetValue(cLANGUAGE).ToString();
+                    strLangCode = (regkey.GetValue(cLANGUAGE) ?? string.Empty).ToString();
                 }
                 else
                 {
