@@ -92,24 +92,42 @@ namespace Enterprise.Tests
             public void Dispose() { action(); }
         }
 
-        /// <summary>One HTTP POST on localhost; returns the whole raw response.</summary>
-        public string Post(string body)
+        /// <summary>
+        /// One HTTP POST on localhost, sent in pieces cut at the given byte offsets of the whole request, with a
+        /// pause after each; returns the whole raw response.
+        /// </summary>
+        public string Post(string body, params int[] cuts)
         {
             using (var c = new TcpClient("127.0.0.1", Port))
             {
                 c.ReceiveTimeout = 15000;
-                byte[] b = Encoding.UTF8.GetBytes(body);
-                byte[] head = Encoding.ASCII.GetBytes("POST / HTTP/1.1\r\nHost: 127.0.0.1\r\nContent-Type: text/xml\r\nContent-Length: " + b.Length + "\r\n\r\n");
+                c.NoDelay = true;
+                byte[] all = Head(body).Concat(Encoding.UTF8.GetBytes(body)).ToArray();
                 var s = c.GetStream();
-                s.Write(head, 0, head.Length);
-                s.Write(b, 0, b.Length);
+                int from = 0;
+                foreach (int cut in cuts)
+                {
+                    s.Write(all, from, cut - from);
+                    from = cut;
+                    Thread.Sleep(300);
+                }
+                s.Write(all, from, all.Length - from);
                 return new StreamReader(s, Encoding.UTF8).ReadToEnd();
             }
         }
 
+        internal static byte[] Head(string body)
+        {
+            return Encoding.ASCII.GetBytes("POST / HTTP/1.1\r\nHost: 127.0.0.1\r\nContent-Type: text/xml\r\nContent-Length: " + Encoding.UTF8.GetByteCount(body) + "\r\n\r\n");
+        }
+
         public XmlDocument Request(string name, string data)
         {
-            string raw = Post(Envelope("request", name, data));
+            return Reply(Post(Envelope("request", name, data)));
+        }
+
+        internal static XmlDocument Reply(string raw)
+        {
             var doc = new XmlDocument();
             doc.LoadXml(raw.Substring(raw.IndexOf("\r\n\r\n", StringComparison.Ordinal) + 4));
             return doc;
@@ -213,6 +231,16 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void GetLmState_RequestArrivingInPieces_IsReadWhole()
+        {
+            // The header's blank line comes in a later piece, and the body's "é" is cut between two reads.
+            string body = LAServiceFixture.Envelope("request", "get_lm_state", "<x>é</x>");
+            int head = LAServiceFixture.Head(body).Length;
+            string raw = fx.Post(body, head - 2, head + Encoding.UTF8.GetByteCount(body.Substring(0, body.IndexOf('é'))) + 1);
+            Assert.Equal("<x>é</x>", Data(LAServiceFixture.Reply(raw)));
+        }
+
+        [Fact]
         public void GetAllAccounts_ListsStoredAccounts()
         {
             WriteAccounts(fx.AccountFile, Acc("Alpha", 4001, DM, "01"), Acc("Beta", 4002, TM, "00"));
@@ -266,6 +294,31 @@ namespace Enterprise.Tests
                 Assert.Equal("0000", Result(reply.Result));
             }
             Assert.Equal(new[] { "Alpha:" + answering + ":01" }, Accounts(fx.AccountFile));
+        }
+
+        [Fact]
+        public void QueryAllAccounts_AgainAndAgain_ReachesTheClientEachTime()
+        {
+            int port = LAServiceFixture.FreePort();
+            WriteAccounts(fx.AccountFile, Acc("Alpha", port, DM, "00"));
+            using (var client = new HttpListener())
+            {
+                client.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                client.Start();
+                for (int i = 0; i < 3; i++)
+                {
+                    var pending = client.BeginGetContext(null, null);
+                    var reply = Task.Run(() => fx.Request("query_all_accounts", ""));
+                    Assert.True(pending.AsyncWaitHandle.WaitOne(10000), "query " + i + " did not reach the client");
+                    var ctx = client.EndGetContext(pending);
+                    string query = new StreamReader(ctx.Request.InputStream).ReadToEnd();
+                    byte[] answer = Encoding.UTF8.GetBytes(query.Replace("<request", "<response").Replace("<status></status>", "<status>01</status>"));
+                    ctx.Response.ContentLength64 = answer.Length;
+                    ctx.Response.OutputStream.Write(answer, 0, answer.Length);
+                    ctx.Response.Close();
+                    Assert.True(reply.Wait(10000));
+                }
+            }
         }
 
         [Theory]

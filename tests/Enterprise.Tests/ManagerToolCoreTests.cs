@@ -346,9 +346,14 @@ namespace Enterprise.Tests
                 var doc = new XmlDocument();
                 doc.Load(Path.Combine(r5Dir, "ManagerToolConfig.xml"));
                 doc.SelectSingleNode("//Update/Interval").InnerText = "05";
+                // an element the older file lacks leaves the ones after it read
+                XmlNode x = doc.SelectSingleNode("//Window/Position/X");
+                x.ParentNode.RemoveChild(x);
+                doc.SelectSingleNode("//Window/Position/Y").InnerText = "77";
                 doc.Save(Path.Combine(r5Dir, "ManagerToolConfig.xml"));
                 conf = RestartConfiguration();
                 Assert.Equal(5, conf.clsOption.intAutoUpdateInterval);
+                Assert.Equal(77, conf.clsWindow.intPositionY);
                 conf.saveConfiguration();
                 Assert.True(File.Exists(r6));
                 Assert.Equal(5, RestartConfiguration().clsOption.intAutoUpdateInterval);
@@ -732,6 +737,7 @@ namespace Enterprise.Tests
             Assert.Equal(new DateTime(2026, 3, 14, 15, 16, 17), dtm.dtmValue);
             Assert.Throws<FormatException>(() => new MTDTMClass("19000101"));
             Assert.True(new MTDTMClass("19000101T000000") < dtm);
+            Assert.Equal(DateTime.MinValue, OptionManager.ConvertStrToDatetime("2026-03-14T15:16:17"));
 
             var tim = new MTTIMEClass("7:05");
             Assert.Equal(new TimeSpan(7, 5, 0), tim.tmsValue);
