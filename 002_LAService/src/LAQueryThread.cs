@@ -169,8 +169,8 @@ namespace LAService
                 // セッション問い合わせ無応答エラー時のダミー応答を作成
                 try
                 {
-                    strRecvBuff = MakeQueryDummyResponseMessage((string)strName, (string)strPC,
-                                                                ((string)strIp), (string)strPort, (string)strModule);
+                    strRecvBuff = MakeQueryDummyResponseMessage(strName, strPC,
+                                                                strIp, strPort, strModule);
                     if (strRecvBuff != String.Empty)
                     {
                         CmdData SetDataStruct = new CmdData();
