@@ -1477,7 +1477,7 @@ namespace LAService
 					clsXDoc.Load( strAccountFilePath );
 
 					XmlNodeList clsAccNodes = clsXDoc.SelectNodes( cFILE_ACCOUNT_ELEM_TAG );
-					intRes = (Int32)clsAccNodes.Count;
+					intRes = clsAccNodes.Count;
 				}
 				catch( System.Xml.XPath.XPathException )
 				{
