@@ -558,7 +558,7 @@ namespace LAService
 									// xml化
 									clsXDoc = new XmlDocument();
 									clsXDoc.XmlResolver = null;
-									clsXDoc.LoadXml(_QueryAllAccountCmd.strData.ToString());
+									clsXDoc.LoadXml(_QueryAllAccountCmd.strData);
 									//実行要求
 									TcpClient clsTemp = _QueryAllAccountCmd.clsTC;
 									// レスポンスデータ生成

@@ -56,7 +56,7 @@ namespace LAService
                     cNetStream.Write(bytBuf, 0, bytBuf.Length);
 
                     //応答コマンドログ出力
-                    ApplicationLog.LogSendCommand(strBuf.ToString());
+                    ApplicationLog.LogSendCommand(strBuf);
 
                     // Closing the stream from GetStream also closes the connection, which ends the
                     // response. When CanWrite is false nothing is sent and the connection is left
