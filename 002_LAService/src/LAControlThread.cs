@@ -559,12 +559,10 @@ namespace LAService
 									clsXDoc = new XmlDocument();
 									clsXDoc.XmlResolver = null;
 									clsXDoc.LoadXml(_QueryAllAccountCmd.strData);
-									//実行要求
-									TcpClient clsTemp = _QueryAllAccountCmd.clsTC;
 									// レスポンスデータ生成
 									strResData = MakeResponseData( ref clsXDoc, (int)enResultCode.Success );
 									// レスポンス送信スレッド起動
-									clsLASnd = new LAHttpSenderThread(clsTemp, ref strResData );
+									clsLASnd = new LAHttpSenderThread(_QueryAllAccountCmd.clsTC, ref strResData );
 									clsTh = new Thread( new ThreadStart(clsLASnd.SenderThread) );
 									clsTh.Name = "LAControlThread - clsLASnd.SenderThread";
 									clsTh.Start();
@@ -1508,9 +1506,7 @@ namespace LAService
 		private String GetNowSystemDate()
 		{
 			DateTime dt = DateTime.Now;
-			String strDateTime = dt.ToString("yyyyMMdd") + "T" + dt.ToString("HHmmss");
-
-			return strDateTime;
+			return dt.ToString("yyyyMMdd") + "T" + dt.ToString("HHmmss");
 		}
 		/// <summary>
 		/// 「UpdateLicenseXML」メソッド
