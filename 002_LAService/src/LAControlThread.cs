@@ -2465,12 +2465,12 @@ namespace LAService
 		///	<returns>query_all_accountsコマンドの場合はTrue</returns>
 		private Boolean IsQueryAllAccountCommand(XmlDocument clsXDoc){
 			
-			Boolean intRes = false;
+			Boolean blnRes = false;
 
 			try{
 				XmlNode clsNode = clsXDoc.SelectSingleNode( cDS_REQUEST_TAG );
 				if(clsNode.InnerText.Equals(cDS_QUERY_ALL_ACCOUNT)){
-					intRes = true;
+					blnRes = true;
 				}
 			}
 			catch(Exception)
@@ -2478,7 +2478,7 @@ namespace LAService
 				// 無処理
 			}
 
-			return intRes;
+			return blnRes;
 
 		}
 
