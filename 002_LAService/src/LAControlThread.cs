@@ -2229,7 +2229,7 @@ namespace LAService
 					foreach ( XmlNode node in clsLicNodes )
 					{
 						String targetLicenseData = node.FirstChild.InnerText;
-						if(targetLicenseData.Substring(0,3) == "RD6") {
+						if(targetLicenseData.Substring(cLICENSE_MODULE_POS, cLICENSE_MODULE_LENG) == "RD6") {
 							destinationCode = targetLicenseData.Substring(3,1);
 							break;
 						}
