@@ -75,7 +75,7 @@ namespace Minoza.DSS.RepositoryService.Core.CommandHandler.Command
 
         private bool CheckParameters()
         {
-            if (this.executeVersion == 1)
+            if (this.executeVersion == supportedVersion)
             {
                 try
                 {

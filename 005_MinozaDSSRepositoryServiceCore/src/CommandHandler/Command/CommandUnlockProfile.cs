@@ -63,7 +63,7 @@ namespace Minoza.DSS.RepositoryService.Core.CommandHandler.Command
 
         bool CheckParameters()
         {
-            if (this.executeVersion != 1)
+            if (this.executeVersion != supportedVersion)
             {
                 return false;
             }

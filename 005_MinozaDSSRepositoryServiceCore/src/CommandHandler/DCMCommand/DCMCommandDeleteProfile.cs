@@ -107,7 +107,7 @@ namespace Minoza.DSS.RepositoryService.Core.CommandHandler.DCMCommand
 
         private bool CheckParameters()
         {
-            if (executeVersion == 1)
+            if (executeVersion == supportedVersion)
             {
                 // get and check target parameter
                 try

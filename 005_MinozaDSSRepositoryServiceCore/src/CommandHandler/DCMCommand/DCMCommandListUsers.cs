@@ -88,7 +88,7 @@ namespace Minoza.DSS.RepositoryService.Core.CommandHandler.DCMCommand
         private bool CheckParameters()
         {
             // Only version 1 is accepted; there are no parameters to check.
-            if (this.executeVersion == 1)
+            if (this.executeVersion == supportedVersion)
             {
                 return true;
             }
