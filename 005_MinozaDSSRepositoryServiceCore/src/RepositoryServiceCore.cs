@@ -51,8 +51,7 @@ namespace Minoza.DSS.RepositoryService.Core
                 this.httpServer = new HTTP.HttpServerMain();
             }
 
-            int portNumber = this.settings.PortNo;
-            this.httpServer.StartServer(portNumber, "/RepositoryService/");
+            this.httpServer.StartServer(this.settings.PortNo, "/RepositoryService/");
         }
 
         public void StopService()

@@ -29,8 +29,7 @@ namespace Minoza.DSS.RepositoryService.Core.CommandHandler
         {
             // A missing name throws KeyNotFoundException; commands use this to detect absent
             // parameters.
-            string value = paramDict[paramName];
-            return value;
+            return paramDict[paramName];
         }
 
         /**
@@ -42,8 +41,7 @@ namespace Minoza.DSS.RepositoryService.Core.CommandHandler
 
             // A null value makes int.Parse throw ArgumentNullException; a non-number or overflow
             // throws as well.
-            int value = int.Parse(valueStr);
-            return value;
+            return int.Parse(valueStr);
         }
 
         /**

@@ -168,8 +168,7 @@ namespace Minoza.DSS.RepositoryService.Core.Repository
                 stream.Close();
                 stream = null;
             }
-            string profileFullPath = GetProfileFullPath();
-            File.Delete(profileFullPath);
+            File.Delete(GetProfileFullPath());
         }
 
         #region Helper functions

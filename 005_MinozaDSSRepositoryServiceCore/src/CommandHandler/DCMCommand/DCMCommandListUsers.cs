@@ -59,9 +59,7 @@ namespace Minoza.DSS.RepositoryService.Core.CommandHandler.DCMCommand
         /// </summary>
         private IdentifierCache<XmlNode> GetUserCache()
         {
-            IdentifierCache<XmlNode> userCache = null;
-            userCache = CacheManagerDCM.Instance.DCMUsers;
-            return userCache;
+            return CacheManagerDCM.Instance.DCMUsers;
         }
 
         public CommandResult GetResult()
