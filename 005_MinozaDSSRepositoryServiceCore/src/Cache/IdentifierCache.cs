@@ -9,15 +9,15 @@ namespace Minoza.DSS.RepositoryService.Core.Cache
     /// </summary>
     internal class IdentifierCache<T>
     {
-        private SortedDictionary<String, T> groupDict = new SortedDictionary<String, T>();
+        private SortedDictionary<String, T> identifierDict = new SortedDictionary<String, T>();
         private Object syncObj = new Object();
 
-        internal void Add(String name, T group)
+        internal void Add(String name, T identifier)
         {
             lock (this.syncObj)
             {
                 // Adding an existing name replaces its value instead of throwing.
-                this.groupDict[name.ToLower()] = group;
+                this.identifierDict[name.ToLower()] = identifier;
             }
         }
 
@@ -27,7 +27,7 @@ namespace Minoza.DSS.RepositoryService.Core.Cache
             lock (this.syncObj)
             {
                 // An unknown name yields default(T), null for reference types.
-                this.groupDict.TryGetValue(name.ToLower(), out value);
+                this.identifierDict.TryGetValue(name.ToLower(), out value);
             }
             return value;
         }
@@ -36,7 +36,7 @@ namespace Minoza.DSS.RepositoryService.Core.Cache
         {
             lock (this.syncObj)
             {
-                this.groupDict.Remove(name.ToLower());
+                this.identifierDict.Remove(name.ToLower());
             }
         }
 
@@ -48,7 +48,7 @@ namespace Minoza.DSS.RepositoryService.Core.Cache
             List<KeyValuePair<String, T>> list = null;
             lock (this.syncObj)
             {
-                list = new List<KeyValuePair<string, T>>(this.groupDict);
+                list = new List<KeyValuePair<string, T>>(this.identifierDict);
             }
             return list;
         }
