@@ -558,13 +558,11 @@ namespace LAService
 									// xml化
 									clsXDoc = new XmlDocument();
 									clsXDoc.XmlResolver = null;
-									clsXDoc.LoadXml(_QueryAllAccountCmd.strData.ToString());
-									//実行要求
-									TcpClient clsTemp = _QueryAllAccountCmd.clsTC;
+									clsXDoc.LoadXml(_QueryAllAccountCmd.strData);
 									// レスポンスデータ生成
 									strResData = MakeResponseData( ref clsXDoc, (int)enResultCode.Success );
 									// レスポンス送信スレッド起動
-									clsLASnd = new LAHttpSenderThread(clsTemp, ref strResData );
+									clsLASnd = new LAHttpSenderThread(_QueryAllAccountCmd.clsTC, ref strResData );
 									clsTh = new Thread( new ThreadStart(clsLASnd.SenderThread) );
 									clsTh.Name = "LAControlThread - clsLASnd.SenderThread";
 									clsTh.Start();
@@ -1477,7 +1475,7 @@ namespace LAService
 					clsXDoc.Load( strAccountFilePath );
 
 					XmlNodeList clsAccNodes = clsXDoc.SelectNodes( cFILE_ACCOUNT_ELEM_TAG );
-					intRes = (Int32)clsAccNodes.Count;
+					intRes = clsAccNodes.Count;
 				}
 				catch( System.Xml.XPath.XPathException )
 				{
@@ -1508,9 +1506,7 @@ namespace LAService
 		private String GetNowSystemDate()
 		{
 			DateTime dt = DateTime.Now;
-			String strDateTime = dt.ToString("yyyyMMdd") + "T" + dt.ToString("HHmmss");
-
-			return strDateTime;
+			return dt.ToString("yyyyMMdd") + "T" + dt.ToString("HHmmss");
 		}
 		/// <summary>
 		/// 「UpdateLicenseXML」メソッド
@@ -2233,7 +2229,7 @@ namespace LAService
 					foreach ( XmlNode node in clsLicNodes )
 					{
 						String targetLicenseData = node.FirstChild.InnerText;
-						if(targetLicenseData.Substring(0,3) == "RD6") {
+						if(targetLicenseData.Substring(cLICENSE_MODULE_POS, cLICENSE_MODULE_LENG) == "RD6") {
 							destinationCode = targetLicenseData.Substring(3,1);
 							break;
 						}
@@ -2469,12 +2465,12 @@ namespace LAService
 		///	<returns>query_all_accountsコマンドの場合はTrue</returns>
 		private Boolean IsQueryAllAccountCommand(XmlDocument clsXDoc){
 			
-			Boolean intRes = false;
+			Boolean blnRes = false;
 
 			try{
 				XmlNode clsNode = clsXDoc.SelectSingleNode( cDS_REQUEST_TAG );
 				if(clsNode.InnerText.Equals(cDS_QUERY_ALL_ACCOUNT)){
-					intRes = true;
+					blnRes = true;
 				}
 			}
 			catch(Exception)
@@ -2482,7 +2478,7 @@ namespace LAService
 				// 無処理
 			}
 
-			return intRes;
+			return blnRes;
 
 		}
 

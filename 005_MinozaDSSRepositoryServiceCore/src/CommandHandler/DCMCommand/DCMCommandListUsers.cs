@@ -59,9 +59,7 @@ namespace Minoza.DSS.RepositoryService.Core.CommandHandler.DCMCommand
         /// </summary>
         private IdentifierCache<XmlNode> GetUserCache()
         {
-            IdentifierCache<XmlNode> userCache = null;
-            userCache = CacheManagerDCM.Instance.DCMUsers;
-            return userCache;
+            return CacheManagerDCM.Instance.DCMUsers;
         }
 
         public CommandResult GetResult()
@@ -88,7 +86,7 @@ namespace Minoza.DSS.RepositoryService.Core.CommandHandler.DCMCommand
         private bool CheckParameters()
         {
             // Only version 1 is accepted; there are no parameters to check.
-            if (this.executeVersion == 1)
+            if (this.executeVersion == supportedVersion)
             {
                 return true;
             }
