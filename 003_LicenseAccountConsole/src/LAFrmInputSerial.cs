@@ -318,7 +318,7 @@ namespace LicenseAccountConsole
                 e.SuppressKeyPress = true;
             }
 
-            //Bug#1537 Delキー, Bsキー押下の場合はフラグを立てる
+            //Delキー, Bsキー押下の場合はフラグを立てる
             if (e.KeyCode == Keys.Delete || e.KeyCode == Keys.Back)
             {
                 _blnDelflg = true;
