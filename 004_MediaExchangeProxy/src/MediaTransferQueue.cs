@@ -150,8 +150,7 @@ namespace MediaExchangeProxy
         /// </summary>
         public IMediaSegment Peek()
         {
-            IMediaSegment mediaSegment = _lstQueue.Last.Value;            
-            return mediaSegment; 
+            return _lstQueue.Last.Value;
         }
 
         /// <summary>
