@@ -1868,7 +1868,7 @@ namespace LicenseAccountConsole
         /// <param name="e">イベント発生時のデータ</param>
         private void bgWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            int intToken = (int)e.Argument;
+            int intPortNum = (int)e.Argument;
             BackgroundWorker workerObject = (BackgroundWorker)sender;
 
             StringBuilder stbSendData = new StringBuilder();
@@ -1880,7 +1880,7 @@ namespace LicenseAccountConsole
             stbSendData.Append("<data/>");
             stbSendData.Append("</dss_service>");
 
-            string strRequestUrl = "http://localhost:" + intToken.ToString() + "/";
+            string strRequestUrl = "http://localhost:" + intPortNum.ToString() + "/";
 
             // 要求送信
             try
