@@ -1034,30 +1034,30 @@ namespace LicenseAccountConsole
         {
             treeView.ImageList = imageListTreeView;
             treeView.Nodes.Clear();
-            TreeNode treeNodeLicenseDM = new TreeNode(clsParent.clsCombase.treeLicenseKey);
-            TreeNode treeNodeLicenseTM = new TreeNode(clsParent.clsCombase.treeLicenseKey);
-            treeNodeLicenseDM.ImageIndex = (int)enumTreeViewImageIndex.license;
-            treeNodeLicenseTM.ImageIndex = (int)enumTreeViewImageIndex.license;
-            treeNodeLicenseDM.SelectedImageIndex = (int)enumTreeViewImageIndex.license;
-            treeNodeLicenseTM.SelectedImageIndex = (int)enumTreeViewImageIndex.license;
+            TreeNode treeNodeLicenseR5 = new TreeNode(clsParent.clsCombase.treeLicenseKey);
+            TreeNode treeNodeLicenseR6 = new TreeNode(clsParent.clsCombase.treeLicenseKey);
+            treeNodeLicenseR5.ImageIndex = (int)enumTreeViewImageIndex.license;
+            treeNodeLicenseR6.ImageIndex = (int)enumTreeViewImageIndex.license;
+            treeNodeLicenseR5.SelectedImageIndex = (int)enumTreeViewImageIndex.license;
+            treeNodeLicenseR6.SelectedImageIndex = (int)enumTreeViewImageIndex.license;
 
-            TreeNode treeNodeAccountDM = new TreeNode(clsParent.clsCombase.treeAccount);
-            TreeNode treeNodeAccountTM = new TreeNode(clsParent.clsCombase.treeAccount);
-            treeNodeAccountDM.ImageIndex = (int)enumTreeViewImageIndex.account;
-            treeNodeAccountTM.ImageIndex = (int)enumTreeViewImageIndex.account;
-            treeNodeAccountDM.SelectedImageIndex = (int)enumTreeViewImageIndex.account;
-            treeNodeAccountTM.SelectedImageIndex = (int)enumTreeViewImageIndex.account;
+            TreeNode treeNodeAccountR5 = new TreeNode(clsParent.clsCombase.treeAccount);
+            TreeNode treeNodeAccountR6 = new TreeNode(clsParent.clsCombase.treeAccount);
+            treeNodeAccountR5.ImageIndex = (int)enumTreeViewImageIndex.account;
+            treeNodeAccountR6.ImageIndex = (int)enumTreeViewImageIndex.account;
+            treeNodeAccountR5.SelectedImageIndex = (int)enumTreeViewImageIndex.account;
+            treeNodeAccountR6.SelectedImageIndex = (int)enumTreeViewImageIndex.account;
 
-            TreeNode[] treeNodeR6 = { treeNodeLicenseDM, treeNodeAccountDM };
-            TreeNode[] treeNodeR5 = { treeNodeLicenseTM, treeNodeAccountTM };
+            TreeNode[] treeNodeR5 = { treeNodeLicenseR5, treeNodeAccountR5 };
+            TreeNode[] treeNodeR6 = { treeNodeLicenseR6, treeNodeAccountR6 };
 
             // Both child arrays hold the same license and account pair, so which array goes under
             // which version node makes no difference.
-            TreeNode treeNodeR5Version = new TreeNode("DSS Player Pro R5", treeNodeR6);
+            TreeNode treeNodeR5Version = new TreeNode("DSS Player Pro R5", treeNodeR5);
             treeNodeR5Version.ImageIndex = (int)enumTreeViewImageIndex.ProR5;
             treeNodeR5Version.SelectedImageIndex = (int)enumTreeViewImageIndex.ProR5;
 
-            TreeNode treeNodeR6Version = new TreeNode("ODMS R6 DM/TM", treeNodeR5);
+            TreeNode treeNodeR6Version = new TreeNode("ODMS R6 DM/TM", treeNodeR6);
             treeNodeR6Version.ImageIndex = (int)enumTreeViewImageIndex.ODMS_R6;
             treeNodeR6Version.SelectedImageIndex = (int)enumTreeViewImageIndex.ODMS_R6;
 
