@@ -342,7 +342,7 @@ namespace LicenseAccountConsole
             }
             // Level 2 nodes are license (index 0) or account (index 1) under a version node. The
             // parent's index picks the version: 0 is always R6, 1 is R5 when present.
-            if (treeView.SelectedNode.Index == (int)enumChileNodeIndexLicense.licensekey
+            if (treeView.SelectedNode.Index == (int)enumTreeviewIndex.license
                 && treeView.SelectedNode.Level == (int)enumTreeViewSelectnodeLevel.element)
             {
                 _intVersionflg = treeView.SelectedNode.Parent.Index;
