@@ -726,15 +726,15 @@ namespace LicenseAccountConsole
                     {
                         // Column 1 is numeric only in LicensedMode. The trial placeholders hold
                         // text, which is why parsing is limited to this branch.
-                        if (lvwLicense.Items[i].SubItems[1].Text != null)
+                        if (lvwLicense.Items[i].SubItems[(int)enumListLicenseSubItemIndex.license].Text != null)
                         {
-                            intAccnt = int.Parse(lvwLicense.Items[i].SubItems[1].Text);
+                            intAccnt = int.Parse(lvwLicense.Items[i].SubItems[(int)enumListLicenseSubItemIndex.license].Text);
                             SumData += intAccnt;
-                            if (lvwLicense.Items[i].SubItems[0].Text.IndexOf("D") == cINDEXOFPOSITION)
+                            if (lvwLicense.Items[i].SubItems[(int)enumListLicenseSubItemIndex.licensekey].Text.IndexOf("D") == cINDEXOFPOSITION)
                             {
                                 intDM += intAccnt;
                             }
-                            else if (lvwLicense.Items[i].SubItems[0].Text.IndexOf("T") == cINDEXOFPOSITION)
+                            else if (lvwLicense.Items[i].SubItems[(int)enumListLicenseSubItemIndex.licensekey].Text.IndexOf("T") == cINDEXOFPOSITION)
                             {
                                 intTM += intAccnt;
                             }
@@ -1215,9 +1215,9 @@ namespace LicenseAccountConsole
                 {
                     for (int i = 0; i < cnt; i++)
                     {
-                        outStream.WriteLine(lvwAccount.Items[i].SubItems[0].Text + "," + lvwAccount.Items[i].SubItems[1].Text
-                            + "," + lvwAccount.Items[i].SubItems[2].Text + "," + lvwAccount.Items[i].SubItems[3].Text
-                            + "," + lvwAccount.Items[i].SubItems[4].Text);
+                        outStream.WriteLine(lvwAccount.Items[i].SubItems[(int)enumListAccountSubItemIndex.accountName].Text + "," + lvwAccount.Items[i].SubItems[(int)enumListAccountSubItemIndex.pcName].Text
+                            + "," + lvwAccount.Items[i].SubItems[(int)enumListAccountSubItemIndex.status].Text + "," + lvwAccount.Items[i].SubItems[(int)enumListAccountSubItemIndex.accessTime].Text
+                            + "," + lvwAccount.Items[i].SubItems[(int)enumListAccountSubItemIndex.moduleName].Text);
                     }
                 }
 
