@@ -342,7 +342,7 @@ namespace LicenseAccountConsole
             }
             // Level 2 nodes are license (index 0) or account (index 1) under a version node. The
             // parent's index picks the version: 0 is always R6, 1 is R5 when present.
-            if (treeView.SelectedNode.Index == (int)enumChileNodeIndexLicense.licensekey
+            if (treeView.SelectedNode.Index == (int)enumTreeviewIndex.license
                 && treeView.SelectedNode.Level == (int)enumTreeViewSelectnodeLevel.element)
             {
                 _intVersionflg = treeView.SelectedNode.Parent.Index;
@@ -726,15 +726,15 @@ namespace LicenseAccountConsole
                     {
                         // Column 1 is numeric only in LicensedMode. The trial placeholders hold
                         // text, which is why parsing is limited to this branch.
-                        if (lvwLicense.Items[i].SubItems[1].Text != null)
+                        if (lvwLicense.Items[i].SubItems[(int)enumListLicenseSubItemIndex.license].Text != null)
                         {
-                            intAccnt = int.Parse(lvwLicense.Items[i].SubItems[1].Text);
+                            intAccnt = int.Parse(lvwLicense.Items[i].SubItems[(int)enumListLicenseSubItemIndex.license].Text);
                             SumData += intAccnt;
-                            if (lvwLicense.Items[i].SubItems[0].Text.IndexOf("D") == cINDEXOFPOSITION)
+                            if (lvwLicense.Items[i].SubItems[(int)enumListLicenseSubItemIndex.licensekey].Text.IndexOf("D") == cINDEXOFPOSITION)
                             {
                                 intDM += intAccnt;
                             }
-                            else if (lvwLicense.Items[i].SubItems[0].Text.IndexOf("T") == cINDEXOFPOSITION)
+                            else if (lvwLicense.Items[i].SubItems[(int)enumListLicenseSubItemIndex.licensekey].Text.IndexOf("T") == cINDEXOFPOSITION)
                             {
                                 intTM += intAccnt;
                             }
@@ -1034,30 +1034,30 @@ namespace LicenseAccountConsole
         {
             treeView.ImageList = imageListTreeView;
             treeView.Nodes.Clear();
-            TreeNode treeNodeLicenseDM = new TreeNode(clsParent.clsCombase.treeLicenseKey);
-            TreeNode treeNodeLicenseTM = new TreeNode(clsParent.clsCombase.treeLicenseKey);
-            treeNodeLicenseDM.ImageIndex = (int)enumTreeViewImageIndex.license;
-            treeNodeLicenseTM.ImageIndex = (int)enumTreeViewImageIndex.license;
-            treeNodeLicenseDM.SelectedImageIndex = (int)enumTreeViewImageIndex.license;
-            treeNodeLicenseTM.SelectedImageIndex = (int)enumTreeViewImageIndex.license;
+            TreeNode treeNodeLicenseR5 = new TreeNode(clsParent.clsCombase.treeLicenseKey);
+            TreeNode treeNodeLicenseR6 = new TreeNode(clsParent.clsCombase.treeLicenseKey);
+            treeNodeLicenseR5.ImageIndex = (int)enumTreeViewImageIndex.license;
+            treeNodeLicenseR6.ImageIndex = (int)enumTreeViewImageIndex.license;
+            treeNodeLicenseR5.SelectedImageIndex = (int)enumTreeViewImageIndex.license;
+            treeNodeLicenseR6.SelectedImageIndex = (int)enumTreeViewImageIndex.license;
 
-            TreeNode treeNodeAccountDM = new TreeNode(clsParent.clsCombase.treeAccount);
-            TreeNode treeNodeAccountTM = new TreeNode(clsParent.clsCombase.treeAccount);
-            treeNodeAccountDM.ImageIndex = (int)enumTreeViewImageIndex.account;
-            treeNodeAccountTM.ImageIndex = (int)enumTreeViewImageIndex.account;
-            treeNodeAccountDM.SelectedImageIndex = (int)enumTreeViewImageIndex.account;
-            treeNodeAccountTM.SelectedImageIndex = (int)enumTreeViewImageIndex.account;
+            TreeNode treeNodeAccountR5 = new TreeNode(clsParent.clsCombase.treeAccount);
+            TreeNode treeNodeAccountR6 = new TreeNode(clsParent.clsCombase.treeAccount);
+            treeNodeAccountR5.ImageIndex = (int)enumTreeViewImageIndex.account;
+            treeNodeAccountR6.ImageIndex = (int)enumTreeViewImageIndex.account;
+            treeNodeAccountR5.SelectedImageIndex = (int)enumTreeViewImageIndex.account;
+            treeNodeAccountR6.SelectedImageIndex = (int)enumTreeViewImageIndex.account;
 
-            TreeNode[] treeNodeR6 = { treeNodeLicenseDM, treeNodeAccountDM };
-            TreeNode[] treeNodeR5 = { treeNodeLicenseTM, treeNodeAccountTM };
+            TreeNode[] treeNodeR5 = { treeNodeLicenseR5, treeNodeAccountR5 };
+            TreeNode[] treeNodeR6 = { treeNodeLicenseR6, treeNodeAccountR6 };
 
             // Both child arrays hold the same license and account pair, so which array goes under
             // which version node makes no difference.
-            TreeNode treeNodeR5Version = new TreeNode("DSS Player Pro R5", treeNodeR6);
+            TreeNode treeNodeR5Version = new TreeNode("DSS Player Pro R5", treeNodeR5);
             treeNodeR5Version.ImageIndex = (int)enumTreeViewImageIndex.ProR5;
             treeNodeR5Version.SelectedImageIndex = (int)enumTreeViewImageIndex.ProR5;
 
-            TreeNode treeNodeR6Version = new TreeNode("ODMS R6 DM/TM", treeNodeR5);
+            TreeNode treeNodeR6Version = new TreeNode("ODMS R6 DM/TM", treeNodeR6);
             treeNodeR6Version.ImageIndex = (int)enumTreeViewImageIndex.ODMS_R6;
             treeNodeR6Version.SelectedImageIndex = (int)enumTreeViewImageIndex.ODMS_R6;
 
@@ -1215,9 +1215,9 @@ namespace LicenseAccountConsole
                 {
                     for (int i = 0; i < cnt; i++)
                     {
-                        outStream.WriteLine(lvwAccount.Items[i].SubItems[0].Text + "," + lvwAccount.Items[i].SubItems[1].Text
-                            + "," + lvwAccount.Items[i].SubItems[2].Text + "," + lvwAccount.Items[i].SubItems[3].Text
-                            + "," + lvwAccount.Items[i].SubItems[4].Text);
+                        outStream.WriteLine(lvwAccount.Items[i].SubItems[(int)enumListAccountSubItemIndex.accountName].Text + "," + lvwAccount.Items[i].SubItems[(int)enumListAccountSubItemIndex.pcName].Text
+                            + "," + lvwAccount.Items[i].SubItems[(int)enumListAccountSubItemIndex.status].Text + "," + lvwAccount.Items[i].SubItems[(int)enumListAccountSubItemIndex.accessTime].Text
+                            + "," + lvwAccount.Items[i].SubItems[(int)enumListAccountSubItemIndex.moduleName].Text);
                     }
                 }
 
@@ -1868,7 +1868,7 @@ namespace LicenseAccountConsole
         /// <param name="e">イベント発生時のデータ</param>
         private void bgWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            int intToken = (int)e.Argument;
+            int intPortNum = (int)e.Argument;
             BackgroundWorker workerObject = (BackgroundWorker)sender;
 
             StringBuilder stbSendData = new StringBuilder();
@@ -1880,7 +1880,7 @@ namespace LicenseAccountConsole
             stbSendData.Append("<data/>");
             stbSendData.Append("</dss_service>");
 
-            string strRequestUrl = "http://localhost:" + intToken.ToString() + "/";
+            string strRequestUrl = "http://localhost:" + intPortNum.ToString() + "/";
 
             // 要求送信
             try
