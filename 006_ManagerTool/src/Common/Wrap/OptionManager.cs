@@ -1812,7 +1812,7 @@ namespace ManagerTool.Common.Wrap
             {
                 return DateTime.MinValue;
             }
-            string Megasecond = dataTime[2].Substring(dataTime[2].LastIndexOf('.') + 1);
+            string Millisecond = dataTime[2].Substring(dataTime[2].LastIndexOf('.') + 1);
             // The last '.' separates whole seconds from the fraction. For "56.789", the fraction
             // is "789" and the seconds become "56".
             dataTime[2] = dataTime[2].Substring(0, dataTime[2].LastIndexOf('.'));
@@ -1832,7 +1832,7 @@ namespace ManagerTool.Common.Wrap
                 // The fraction is read as a whole number of milliseconds, not as a decimal
                 // fraction. So "789" gives 789 ms, "005" gives 5 ms and "5" also gives 5 ms. A
                 // fraction over 999 makes the constructor throw, and the result is MinValue.
-                int Mseconds = Int32.Parse(Megasecond);
+                int Mseconds = Int32.Parse(Millisecond);
 
                 // Out-of-range parts, such as month 13 or day 31 in April, throw here. The empty
                 // catch turns that into DateTime.MinValue, the same result as malformed text.
