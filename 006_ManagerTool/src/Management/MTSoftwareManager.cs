@@ -587,7 +587,7 @@ namespace ManagerTool.Management
 				return false;
 			}
 
-			Dictionary<string , MTModule>	hstDefualtModuleList	= clsPackage.getModuleList( delegate( MTModule clsModule ) {
+			Dictionary<string , MTModule>	hstNonDefaultModuleList	= clsPackage.getModuleList( delegate( MTModule clsModule ) {
 				// Modules not named after the built-in categories DSS, CC, TSC or LM are
 				// stripped. The package is then accepted only if nothing else remains, so one
 				// holding a built-in module is refused; a same-named package already present
@@ -601,7 +601,7 @@ namespace ManagerTool.Management
 				return false;
 			});
 
-			foreach( MTModule clsModule in hstDefualtModuleList.Values ) {
+			foreach( MTModule clsModule in hstNonDefaultModuleList.Values ) {
 				clsPackage.hstModules.Remove( clsModule.strVersion );
 			}
 			
