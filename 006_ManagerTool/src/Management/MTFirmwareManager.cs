@@ -142,7 +142,7 @@ namespace ManagerTool.Management
                 if (fnSearchModule == null) {
                     fnSearchModule = delegate(MTModule obj) {
                         return (obj.compareTo(clsMTModule) == true &&
-                                (obj.intState != (int)MTModule.State.stateNonDownload && obj.intState != 6 && obj.intState != 5)) ? true : false;
+                                (obj.intState != (int)MTModule.State.stateNonDownload && obj.intState != (int)MTModule.State.stateRemove && obj.intState != (int)MTModule.State.stateDownloadFailure)) ? true : false;
                     };
                 }
                 if(clsPackage.getModule(fnSearchModule) == null) {

@@ -166,9 +166,9 @@ namespace ManagerTool.Management
 
 					// State 6 marks a module as removed. The module stays in hstModules, so
 					// removing it a second time throws InvalidOperationException.
-					if (hitModule.intState != 6)
+					if (hitModule.intState != (int)MTModule.State.stateRemove)
 					{
-						hitModule.intState = 6;
+						hitModule.intState = (int)MTModule.State.stateRemove;
 
 						// Each publish name of each top group is handed to the repository together
 						// with this manager, once per name.

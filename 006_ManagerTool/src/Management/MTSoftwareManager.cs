@@ -230,7 +230,7 @@ namespace ManagerTool.Management
 					// 1, 5, 6 or 7. A match in one of those states does not block the add, so a
 					// file can be added again in that case.
 					if( clsModule.compareTo( clsMTMSIPackage ) ) {
-						if( clsModule.intState != 1 && clsModule.intState != 6 && clsModule.intState != 5 && clsModule.intState != 7 ) {
+						if( clsModule.intState != (int)MTModule.State.stateNonDownload && clsModule.intState != (int)MTModule.State.stateRemove && clsModule.intState != (int)MTModule.State.stateDownloadFailure && clsModule.intState != (int)MTModule.State.stateUninstall ) {
 							return true;
 						}
 						else {
@@ -248,7 +248,7 @@ namespace ManagerTool.Management
 						MTCategory clsPatch = clsPackage;
 						MTPackage.dlgSelectOpt dlgActiveModuleOpt = delegate( MTModule clsModule ) {
 							if( clsModule.strVersion == clsMTMSIPackage.strVersion ) {
-								if( clsModule.intState != 4 && clsModule.intState != 3 ) {
+								if( clsModule.intState != (int)MTModule.State.stateDownloadSuccessChoice && clsModule.intState != (int)MTModule.State.stateDownloadSuccessNonChoice ) {
 									return false;
 								}
 								else {
@@ -536,7 +536,7 @@ namespace ManagerTool.Management
 				clsNewModule.objRegtime		= clsModuel.objRegtime;
 				clsNewModule.strDescription	= clsModuel.strDescription;
 				clsNewModule.strExtname		= clsModuel.strExtname;
-				clsNewModule.intState		= 1;
+				clsNewModule.intState		= (int)MTModule.State.stateNonDownload;
 				clsNewModule.strFilesize	= clsModuel.strFilesize;
 				// Installers listed in INVALID_PACKAGE_LIST are dropped while converting, so they
 				// never appear in the tree. Loaded modules always start in state 1.
@@ -697,7 +697,7 @@ namespace ManagerTool.Management
 					// entry is stored under its version plus patch number, and both the copy and
 					// the original get state 7; otherwise the original gets state 6. Every group
 					// the module was published to then has its update XML rebuilt.
-					if( objTargetMsiPackage.intState != 6 && objTargetMsiPackage.intState != 7 ) {
+					if( objTargetMsiPackage.intState != (int)MTModule.State.stateRemove && objTargetMsiPackage.intState != (int)MTModule.State.stateUninstall ) {
 						if( bUninstall ) {
 							MTMSIPackage	objNewPatch			= new MTMSIPackage();
 							// The copy is built by round-tripping the original through XML, so the
@@ -706,16 +706,16 @@ namespace ManagerTool.Management
 							objNewPatch.setProperty( objTargetMsiPackage.toXml() );
 							objNewPatch.strVersion				= this.GetVersionWithPatch( objNewPatch );
 							objTargetPackage.hstModules[objNewPatch.strVersion]	= objNewPatch;
-							objNewPatch.intState				= 7;		// uninstall
+							objNewPatch.intState				= (int)MTModule.State.stateUninstall;		// uninstall
 							
-							objTargetMsiPackage.intState				= 7;		// uninstall
+							objTargetMsiPackage.intState				= (int)MTModule.State.stateUninstall;		// uninstall
 							// The copy is added straight into hstModules rather than through
 							// addModule. It has to be hooked to the package's change handler by
 							// hand.
 							objNewPatch.evtChangeData			+= new MTModule.ChangeEventHandler( objTargetPackage.changeModuleData );
 						}
 						else {
-							objTargetMsiPackage.intState				= 6;		// remove
+							objTargetMsiPackage.intState				= (int)MTModule.State.stateRemove;		// remove
 						}
 
 						IDictionaryEnumerator	itrEnum	= objTargetMsiPackage.hstPublishInfo.GetEnumerator();

@@ -228,7 +228,7 @@ namespace ManagerTool.Update
                 {
                     foreach (MTModule clsModElem in clsTargetPack.hstModules.Values)
                     {
-                        if (clsModElem.intState == 1)
+                        if (clsModElem.intState == (int)MTModule.State.stateNonDownload)
                         {
                             //gJnàsíÈ¢pbP[WÌ
                             startDownload(clsTargetPack, clsModElem);
