@@ -253,7 +253,7 @@ namespace ManagerTool.Management
 		/// </summary>
 		public static bool dlgSelectOpt_DownloadEnable(MTPackage n)
 		{
-			return (n.intAutoDownload == 1);
+			return (n.intAutoDownload == (int)MTPackage.AutoDownload.downloadEnable);
 		}
 
 		/// <summary>

@@ -191,7 +191,7 @@ namespace ManagerTool.Management
 				clsPackage.strBaseUrl		= string.Empty;
 				clsPackage.evtChangeData	+= new MTPackage.ChangeEventHandler( changePackageData );
 				// The Patch category is never auto-downloaded, whatever the package list says.
-				clsPackage.intAutoDownload	= 0;
+				clsPackage.intAutoDownload	= (int)MTPackage.AutoDownload.downloadDisable;
 				_hstPackageList.Add( cPATCH_TREE_NAME , clsPackage );
 			}
 

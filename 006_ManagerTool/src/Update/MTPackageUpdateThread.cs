@@ -115,7 +115,7 @@ namespace ManagerTool.Update
 			this.checkUpdate(true, null);
 			foreach (MTPackage clsPackage in _clsPackageMgr.hstPackageList.Values)
 			{
-				if (clsPackage.intAutoDownload != 0)
+				if (clsPackage.intAutoDownload != (int)MTPackage.AutoDownload.downloadDisable)
 				{
 					MTModule clsRetModule = clsPackage.getModule(MTPackage.dlgSelectOpt_FailNonDownload);
 					if (clsRetModule != null)
@@ -184,7 +184,7 @@ namespace ManagerTool.Update
 					continue;
 				}
 				//NWAbvf[gÂFÌ±Ù©çsí½ß
-				if (blnUpdateChkEnableFlg && clsTgtPack.intAutoDownload == 0)
+				if (blnUpdateChkEnableFlg && clsTgtPack.intAutoDownload == (int)MTPackage.AutoDownload.downloadDisable)
 				{
 					continue;
 				}
@@ -224,7 +224,7 @@ namespace ManagerTool.Update
                 _clsPackageMgr.outputUpdateXML();
 
                 //|·èEh[hí
-                if (clsTargetPack != null && clsTargetPack.intAutoDownload == 1)
+                if (clsTargetPack != null && clsTargetPack.intAutoDownload == (int)MTPackage.AutoDownload.downloadEnable)
                 {
                     foreach (MTModule clsModElem in clsTargetPack.hstModules.Values)
                     {
