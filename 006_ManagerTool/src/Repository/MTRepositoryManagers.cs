@@ -140,7 +140,7 @@ namespace ManagerTool.Repository
                     rk.SetValue(cREG_REPO_VAL_NAME, clsRepositoryNewSetting.strName);
                     rk.SetValue(cREG_REPO_VAL_TYPE, (UInt32)clsRepositoryNewSetting.Type, RegistryValueKind.DWord);
                     rk.SetValue(cREG_REPO_VAL_INTERVAL, (UInt32)clsRepositoryNewSetting.Interval, RegistryValueKind.DWord);
-                    rk.SetValue(cREG_REPO_VAL_PORT, (int)clsRepositoryNewSetting.PortNumber, RegistryValueKind.DWord);
+                    rk.SetValue(cREG_REPO_VAL_PORT, clsRepositoryNewSetting.PortNumber, RegistryValueKind.DWord);
                     rk.SetValue(cREG_REPO_VAL_ADDRESS, clsRepositoryNewSetting.strAddress);
                     if (clsRepositoryNewSetting.Type != RepositoryType.ODMS_Service)
                     {
