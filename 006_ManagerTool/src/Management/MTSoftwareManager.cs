@@ -556,8 +556,7 @@ namespace ManagerTool.Management
 		 */
 		public override CheckAddRetrun CheckSupportPackage( string strPackageName ) {
 			// Always reports addPossible; no package name is refused here.
-			CheckAddRetrun	response	= CheckAddRetrun.addPossible;
-			return response;
+			return CheckAddRetrun.addPossible;
 		}
 
 		/*
