@@ -87,7 +87,7 @@ namespace ManagerTool.Repository
                             rk.SetValue(cREG_REPO_VAL_PATH, strR5RepositoryPath);
                             rk.SetValue(cREG_REPO_VAL_NAME, cREPO_R5_DEFAULT_NAME);
                             rk.SetValue(cREG_REPO_VAL_TYPE, (uint)RepositoryType.R5, RegistryValueKind.DWord);
-                            rk.SetValue(cREG_REPO_VAL_INTERVAL, 600, RegistryValueKind.DWord);
+                            rk.SetValue(cREG_REPO_VAL_INTERVAL, MTRepositorySetting.cDEF_REPO_INTERVAL, RegistryValueKind.DWord);
                             rk.SetValue(cREG_REPO_VAL_PORT, 0, RegistryValueKind.DWord);
                             rk.SetValue(cREG_REPO_VAL_ADDRESS, "");
 
