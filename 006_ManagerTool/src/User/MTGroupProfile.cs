@@ -21,7 +21,7 @@ namespace ManagerTool.User
         public MTGroupProfile()
         {
             //強制登録グループフラグ設定
-            _intType = 2;
+            _intType = (int)MTProfileClass.Type.Group;
         }
 
         /// <summary>

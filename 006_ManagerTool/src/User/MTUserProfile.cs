@@ -12,7 +12,7 @@ namespace ManagerTool.User
 		/// </summary>
 		public MTUserProfile()
 		{
-			_intType = 1;
+			_intType = (int)MTProfileClass.Type.User;
 		}
 
 		/// <summary>
