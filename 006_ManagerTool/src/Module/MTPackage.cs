@@ -252,7 +252,7 @@ namespace ManagerTool.Module
       XmlDocument clsDocument = new XmlDocument();
       XmlNode clsNode = base.toXml();
       clsDocument = clsNode.OwnerDocument;
-      XmlElement clsAuto = (XmlElement)clsDocument.CreateElement(cAUTO_DL_TAG);
+      XmlElement clsAuto = clsDocument.CreateElement(cAUTO_DL_TAG);
       clsAuto.InnerText = ((int)_intAutoDownload).ToString();
       clsNode.AppendChild(clsAuto);
       IDictionaryEnumerator iEnum = hstModules.GetEnumerator();
