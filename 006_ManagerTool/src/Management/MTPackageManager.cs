@@ -166,9 +166,9 @@ namespace ManagerTool.Management
 
 					// State 6 marks a module as removed. The module stays in hstModules, so
 					// removing it a second time throws InvalidOperationException.
-					if (hitModule.intState != 6)
+					if (hitModule.intState != (int)MTModule.State.stateRemove)
 					{
-						hitModule.intState = 6;
+						hitModule.intState = (int)MTModule.State.stateRemove;
 
 						// Each publish name of each top group is handed to the repository together
 						// with this manager, once per name.
@@ -253,7 +253,7 @@ namespace ManagerTool.Management
 		/// </summary>
 		public static bool dlgSelectOpt_DownloadEnable(MTPackage n)
 		{
-			return (n.intAutoDownload == 1);
+			return (n.intAutoDownload == (int)MTPackage.AutoDownload.downloadEnable);
 		}
 
 		/// <summary>

@@ -87,7 +87,7 @@ namespace ManagerTool.Repository
                             rk.SetValue(cREG_REPO_VAL_PATH, strR5RepositoryPath);
                             rk.SetValue(cREG_REPO_VAL_NAME, cREPO_R5_DEFAULT_NAME);
                             rk.SetValue(cREG_REPO_VAL_TYPE, (uint)RepositoryType.R5, RegistryValueKind.DWord);
-                            rk.SetValue(cREG_REPO_VAL_INTERVAL, 600, RegistryValueKind.DWord);
+                            rk.SetValue(cREG_REPO_VAL_INTERVAL, MTRepositorySetting.cDEF_REPO_INTERVAL, RegistryValueKind.DWord);
                             rk.SetValue(cREG_REPO_VAL_PORT, 0, RegistryValueKind.DWord);
                             rk.SetValue(cREG_REPO_VAL_ADDRESS, "");
 
@@ -140,7 +140,7 @@ namespace ManagerTool.Repository
                     rk.SetValue(cREG_REPO_VAL_NAME, clsRepositoryNewSetting.strName);
                     rk.SetValue(cREG_REPO_VAL_TYPE, (UInt32)clsRepositoryNewSetting.Type, RegistryValueKind.DWord);
                     rk.SetValue(cREG_REPO_VAL_INTERVAL, (UInt32)clsRepositoryNewSetting.Interval, RegistryValueKind.DWord);
-                    rk.SetValue(cREG_REPO_VAL_PORT, (int)clsRepositoryNewSetting.PortNumber, RegistryValueKind.DWord);
+                    rk.SetValue(cREG_REPO_VAL_PORT, clsRepositoryNewSetting.PortNumber, RegistryValueKind.DWord);
                     rk.SetValue(cREG_REPO_VAL_ADDRESS, clsRepositoryNewSetting.strAddress);
                     if (clsRepositoryNewSetting.Type != RepositoryType.ODMS_Service)
                     {
