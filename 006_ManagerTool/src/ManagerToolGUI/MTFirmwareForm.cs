@@ -1000,9 +1000,9 @@ namespace ManagerTool.ManagerToolGUI
             _strConnectError = olyApi.GetDataString(1319);
             // モジュール 追加完了メッセージ  '(D5000/7000通信要求)'   ####### ★★★
             _strAddedPackageMsg = olyApi.GetDataString(1329);
-            // ダウンロードキャンセル中表示のメッセージ  AutoDownload、選択時にファイル削除ができるようになるタイミングで表示する（D5000/7000通信要求対応、設計のみの親タスク修正）
+            // ダウンロードキャンセル中表示のメッセージ  AutoDownload、選択時にファイル削除ができるようになるタイミングで表示する
             _strDownloadCancelingMsg = olyApi.GetDataString(1336);
-            // ユーザー 全体単位で統一を図る（D5000/7000通信要求対応、設計のみの親タスク修正）
+            // ユーザー 全体単位で統一を図る
             _AuthorsName = olyApi.GetDataString(1040);
             // グループがチェックされていません　####### ★★★
             _strNotCheckGroup = olyApi.GetDataString(1340);

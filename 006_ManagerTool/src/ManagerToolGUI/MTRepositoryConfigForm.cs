@@ -48,16 +48,12 @@ namespace ManagerTool.ManagerToolGUI
 
         private string rGLS_DIALOG_ERR_INVALID_FOLDER = string.Empty;
 
-        // #2 Mod
         private bool _bModeIsModify = false;
 
-        // #6 Mod
         private MTOptionForm frmOption = null;
 
-        // #8 Mod
         private MTRepositorySetting _clsRepositorySetting = null;
 
-        // #21 Mod
         private bool _bClickedOK = false;
 
         private GlossaryLibrary.api glossary;
@@ -75,7 +71,7 @@ namespace ManagerTool.ManagerToolGUI
         }
 
 
-        // #21 Mod - OK 버튼을 클릭해서 창이 닫혔는지 취소해서 창이 닫혔는지 구분하기 위함
+        // OK 버튼을 클릭해서 창이 닫혔는지 취소해서 창이 닫혔는지 구분하기 위함
         /// <summary>
         /// OK button을 클릭했는지 여부
         /// </summary>
@@ -282,13 +278,13 @@ namespace ManagerTool.ManagerToolGUI
                 return false;
             }
 
-            // #2 Mod - Modify 여부 확인하고 repository name까지도 동일한지 확인하는 로직 추가
+            // Modify 여부 확인하고 repository name까지도 동일한지 확인하는 로직 추가
             if (_bModeIsModify && (clsRepositorySetting.strName.Equals(strRepositoryName, StringComparison.CurrentCultureIgnoreCase)))
             {
                 return (true);
             }
 
-            // #3 Mod - Repository name 중복 체크
+            // Repository name 중복 체크
             foreach (MTRepositoryManager repository in frmOption.aryRepositories)
             {
                 // Names that differ only in case count as duplicates.
@@ -426,7 +422,7 @@ namespace ManagerTool.ManagerToolGUI
                 return (false);
             }
 
-            // #9 Mod - 같은 경로를 가진 Repository가 있는지 체크
+            // 같은 경로를 가진 Repository가 있는지 체크
             foreach (MTRepositoryManager repo in frmOption.aryRepositories)
             {
                 if (repo.strRepositoryPath.Equals(strRepoPath, StringComparison.CurrentCultureIgnoreCase))
@@ -443,7 +439,7 @@ namespace ManagerTool.ManagerToolGUI
                 }
             }
 
-            // #10 Mod - 서버 주소가 공유폴더가 아닐 경우 클라이언트 에러 메시지를 보낸다.
+            // 서버 주소가 공유폴더가 아닐 경우 클라이언트 에러 메시지를 보낸다.
             if (!MTRepositoryManager.CheckShareFolder(strRepoPath))
             {
                 MessageBox.Show(rGLS_DLG_ERR_SHARE_FOLDER, "System Configuration Program", MessageBoxButtons.OK, MessageBoxIcon.Warning);    // 1345: Please make sure the share share folder.	
@@ -474,7 +470,6 @@ namespace ManagerTool.ManagerToolGUI
             }
         }
 
-        // #20 Mod
         /// <summary>
         /// Converting File Path To UNC Path
         /// </summary>
@@ -679,7 +674,6 @@ namespace ManagerTool.ManagerToolGUI
             // on clsRepositorySetting holding the new values. Cancel leaves the flag false.
             _clsRepositorySetting.SetData(temp_rs);
 
-            // #21 Mod
             _bClickedOK = true;
 
             Close();
