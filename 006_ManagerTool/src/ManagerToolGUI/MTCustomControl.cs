@@ -240,7 +240,7 @@ namespace ManagerTool.ManagerToolGUI
             Cursor.Current = Cursors.WaitCursor;
             
             //リポジトリ内のMSIのデータを全部読み込む
-            Installer objInstaller = (Installer)new Installer();
+            Installer objInstaller = new Installer();
             bool blnresult = false;
 
             //ファイルを検索
@@ -638,7 +638,7 @@ namespace ManagerTool.ManagerToolGUI
             Cursor.Current = Cursors.WaitCursor;
                 
 			// インストーラークラスのインスタンス作成
-			 Installer objInstaller = (Installer)new Installer();
+			 Installer objInstaller = new Installer();
 				
 			// プロパティのデータが入っているdt取得
 			string strMsiPath = GetMsiFilePath();
@@ -801,7 +801,7 @@ namespace ManagerTool.ManagerToolGUI
                 Cursor.Current = Cursors.WaitCursor;
 
                 // インストーラークラスのインスタンス作成
-                Installer objInstaller = (Installer)new Installer();
+                Installer objInstaller = new Installer();
 
                 // MST用の下地のmsiパス取得
                 string strMsiPath = GetMsiFilePath();
@@ -1229,7 +1229,7 @@ namespace ManagerTool.ManagerToolGUI
 			// "?" marker and cleared, so it cannot leak into the next statement. CreateDeleteSql
 			// leaves it null, so a DELETE runs with no record.
 			if (_strSqlValue != null) {
-				Installer objInstaller = (Installer)new Installer();
+				Installer objInstaller = new Installer();
 				rec = objInstaller.CreateRecord(1);
 				rec.set_StringData(1, _strSqlValue);
 				_strSqlValue = null;

@@ -1193,7 +1193,7 @@ namespace ManagerTool.ManagerToolGUI
                 Graphics g = stpStatus.CreateGraphics();
                 SizeF s1 = g.MeasureString(strStatus, stpStatus.Font);
                 Padding ms = this._stpLabel.Margin;
-                ms.Left = (int)ms.Left - ((int)s1.Width + cREPO_PROGRESS_ADJUST_VALUE);
+                ms.Left = ms.Left - ((int)s1.Width + cREPO_PROGRESS_ADJUST_VALUE);
                 this._stpLabel.Margin = ms;
             }
 
@@ -2745,7 +2745,7 @@ namespace ManagerTool.ManagerToolGUI
             if (this.stpStatus.Items.Contains(this._stpLabel))
             {
                 Padding ms = this._stpLabel.Margin;
-                ms.Left = (int)ms.Left - ((int)this._stpProgressBar.Size.Width 
+                ms.Left = ms.Left - (this._stpProgressBar.Size.Width 
                     + cREPO_PROGRESS_ADJUST_VALUE);
                 this._stpLabel.Margin = ms;
             }

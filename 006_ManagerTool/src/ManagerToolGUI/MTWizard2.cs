@@ -200,7 +200,7 @@ namespace ManagerTool.ManagerToolGUI
             {
                 if (this._dgtGetFilePath != null)
                 {
-                    strMstPath = (string)this._dgtGetFilePath();
+                    strMstPath = this._dgtGetFilePath();
                 }
             }
             else
