@@ -89,8 +89,7 @@ namespace ManagerTool.ManagerToolGUI
                 plainBytes[index] = convertedBytes[2 + (index * 2)];
             }
 
-            string stPlainValue = Encoding.Unicode.GetString(plainBytes);
-            return stPlainValue;
+            return Encoding.Unicode.GetString(plainBytes);
         }
     }
 }

@@ -171,8 +171,7 @@ namespace ManagerTool.ManagerToolGUI
             frm.SetIcon(mbIcon);
             frm.SetMessage(strMainMsg, strSubMsg, strTitle);
             // Yes and No come from the DialogResult set on each button. Esc returns Cancel.
-            DialogResult dg = frm.ShowDialog();
-            return dg;
+            return frm.ShowDialog();
         }
 
         /// <summary>

@@ -1366,8 +1366,7 @@ namespace ManagerTool.ManagerToolGUI
                 IWin32Window obj;
                 if (MTSplashForm.Form == null)
                 {
-                    IWin32Window iw32win = this;
-                    obj = iw32win;
+                    obj = this;
                 }
                 else
                 {
@@ -1393,8 +1392,7 @@ namespace ManagerTool.ManagerToolGUI
                 IWin32Window obj;
                 if (MTSplashForm.Form == null)
                 {
-                    IWin32Window iw32win = this;
-                    obj = iw32win;
+                    obj = this;
                 }
                 else
                 {
