@@ -459,7 +459,7 @@ namespace ManagerTool.ManagerToolGUI
         {
             //余計なやつも選択されないように親も対象にしちゃう
             //自身が呼ばれる可能性があるのでロジックを分ける（下限なし無限ループ防止）
-            if (intInst == 0)
+            if (intInst == (int)enumImageIndex.Install)
             {
                 // Only Install spreads to ancestors: choosing a child also chooses its parents.
                 // Don't-install goes only downward here.
