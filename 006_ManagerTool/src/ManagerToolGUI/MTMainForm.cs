@@ -1193,7 +1193,7 @@ namespace ManagerTool.ManagerToolGUI
                 Graphics g = stpStatus.CreateGraphics();
                 SizeF s1 = g.MeasureString(strStatus, stpStatus.Font);
                 Padding ms = this._stpLabel.Margin;
-                ms.Left = (int)ms.Left - ((int)s1.Width + cREPO_PROGRESS_ADJUST_VALUE);
+                ms.Left = ms.Left - ((int)s1.Width + cREPO_PROGRESS_ADJUST_VALUE);
                 this._stpLabel.Margin = ms;
             }
 
@@ -1366,8 +1366,7 @@ namespace ManagerTool.ManagerToolGUI
                 IWin32Window obj;
                 if (MTSplashForm.Form == null)
                 {
-                    IWin32Window iw32win = this;
-                    obj = iw32win;
+                    obj = this;
                 }
                 else
                 {
@@ -1393,8 +1392,7 @@ namespace ManagerTool.ManagerToolGUI
                 IWin32Window obj;
                 if (MTSplashForm.Form == null)
                 {
-                    IWin32Window iw32win = this;
-                    obj = iw32win;
+                    obj = this;
                 }
                 else
                 {
@@ -2745,7 +2743,7 @@ namespace ManagerTool.ManagerToolGUI
             if (this.stpStatus.Items.Contains(this._stpLabel))
             {
                 Padding ms = this._stpLabel.Margin;
-                ms.Left = (int)ms.Left - ((int)this._stpProgressBar.Size.Width 
+                ms.Left = ms.Left - (this._stpProgressBar.Size.Width 
                     + cREPO_PROGRESS_ADJUST_VALUE);
                 this._stpLabel.Margin = ms;
             }
