@@ -430,12 +430,8 @@ namespace Enterprise.Tests
                         var uc = Shown<MTLicenseAgreementUC>(dlg);
                         UiRun.Find<RadioButton>(uc, "rdoAgree").Checked = true;
                         Click(uc, "btnYes");
-                    })
-                    // the installer started, the dialog closes (an error message, if one came, is closed)
-                    .When(() => !dlg.Visible || Shown<MTUpdateServiceMsgUC>(dlg) != null, () =>
-                    {
-                        if (dlg.Visible) Click(Shown<MTUpdateServiceMsgUC>(dlg), "btnClose");
                     });
+                // the installer started, the dialog closes itself (it may do so before a further step could look)
                 ui.Run(() =>
                 {
                     using (dlg = new MTUpdateServiceDialog(thread)) dlg.ShowDialog(null);
