@@ -119,6 +119,25 @@ namespace Minoza.DSS.RepositoryService.Core.Cache
             initializedUser= true;
         }
 
+        /// <summary>
+        /// Reads a profile for the cache. A profile that is not XML is logged and gives null.
+        /// </summary>
+        private XmlDocument ReadProfileXml(ProfileType type, string name, string profile)
+        {
+            ProfileStream newStream = new ProfileStream(type, name, false);
+            try
+            {
+                XmlDocument doc = newStream.ReadXml();
+                newStream.Close();
+                return doc;
+            }
+            catch (System.Xml.XmlException)
+            {
+                RSLog.Instance.Error.Write(RSInternalError.Error_InvalidProfileException, profile);
+                return null;
+            }
+        }
+
         internal void RegisterGroupProfile(string profile)
         {
             if (this.IsValidProfileExtension(profile) == false)
@@ -127,19 +146,7 @@ namespace Minoza.DSS.RepositoryService.Core.Cache
             }
 
             string groupName = Path.GetFileNameWithoutExtension(profile);
-            ProfileStream newStream = new ProfileStream(ProfileType.Group, groupName, false);
-            XmlDocument doc = null;
-            try
-            {
-                doc = newStream.ReadXml();
-                newStream.Close();
-            }
-            catch (System.Xml.XmlException)
-            {
-                RSLog.Instance.Error.Write(RSInternalError.Error_InvalidProfileException, profile);
-                return;
-            }
-
+            XmlDocument doc = ReadProfileXml(ProfileType.Group, groupName, profile);
             if (doc != null)
             {
                 IdentifierCreater creator = new IdentifierCreater(doc);
@@ -176,19 +183,7 @@ namespace Minoza.DSS.RepositoryService.Core.Cache
             }
 
             string userName = Path.GetFileNameWithoutExtension(profile);
-            ProfileStream newStream = new ProfileStream(ProfileType.User, userName, false);
-            XmlDocument doc = null;
-            try
-            {
-                doc = newStream.ReadXml();
-                newStream.Close();
-            }
-            catch (System.Xml.XmlException)
-            {
-                RSLog.Instance.Error.Write(RSInternalError.Error_InvalidProfileException, profile);
-                return;
-            }
-
+            XmlDocument doc = ReadProfileXml(ProfileType.User, userName, profile);
             if (doc != null)
             {
                 IdentifierCreater creator = new IdentifierCreater(doc);
