@@ -4,6 +4,7 @@ using System.Text;
 using System.ComponentModel;
 using System.Drawing;
 using System.IO;
+using System.Security;
 using System.Security.Principal;
 using System.Windows.Forms;
 using Microsoft.Win32;
@@ -244,7 +245,26 @@ namespace LicenseAccountConsole
             }
             catch (UnauthorizedAccessException)
             {
-                IsAnAdministrator();
+                // Without administrator rights the login is skipped only while none is set up (the Admin entry
+                // could not be written); a login that is set up, or can't be read, ends the start as a failed login.
+                bool loginSetUp = true;
+                try
+                {
+                    loginSetUp = Registry.ClassesRoot.OpenSubKey("CLSID\\{400D9B32-3300-41AD-9521-6D4CF055464B}\\ProgID\\Data0") != null;
+                }
+                catch (SecurityException)
+                {
+                }
+                if (!IsAnAdministrator() && loginSetUp)
+                {
+                    if (_hDLL != 0)
+                    {
+                        FreeLibrary(_hDLL);
+                        _hDLL = 0;
+                    }
+                    PasswordFlg = false;
+                    return;
+                }
             }
 
             clsCon.Show();

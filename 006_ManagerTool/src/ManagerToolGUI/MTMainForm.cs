@@ -8,6 +8,7 @@ using System.Security.Principal;
 using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
+using Microsoft.Win32;
 
 using DSS.DSSLogger;
 
@@ -754,9 +755,11 @@ namespace ManagerTool.ManagerToolGUI
             }
             catch (UnauthorizedAccessException uerr)
             {
-                if (!this.IsAnAdministrator())
+                if (!this.IsAnAdministrator()
+                    && Registry.ClassesRoot.OpenSubKey(@"CLSID\{4762527D-52FB-4078-8D1C-F6F2951A61C1}\ProgID\Data0") == null)
                 {
-                    // 管理者権限が無くても、ログインダイアログをスキップして起動
+                    // 管理者権限が無くても、ログインがまだ設定されていなければ(Adminを書き込めない)、ログインダイアログをスキップして起動
+                    // 設定されたログインが読めない時は、ログインを飛ばさず起動しない
                 }
                 else
                 {
